@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// Any GravityObject staying in the gravity trigger has its custom gravity applied every physics
+/// step.
+/// </summary>
+public class Gravity
+{
+    public Gravity(Transform gravity)
+    {
+        TriggerHandler TH = gravity.gameObject.AddComponent<TriggerHandler>();
+        TH.TriggerStayed += OnInteract;
+    }
+
+    public void OnInteract(Collider2D collision)
+    {
+        GravityObject obj = collision.gameObject.GetComponent<GravityObject>();
+        if (obj != null)
+            obj.CustomGravity();
+    }
+}

@@ -1,0 +1,42 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class LaserGunSettings
+{
+    public float speed;
+
+    public float damage;
+
+    public float lifeTime;
+
+    public int reflect;
+
+    public int forcePower;
+
+    public GeneralNameSpace.LaserGunMode mode;
+
+    [HideInInspector] public SpaceObject owner;
+
+    [HideInInspector] public Weapon weapon;
+
+    /// <summary>
+    /// Mutates and returns the same instance, so the gun's own settings change too.
+    /// </summary>
+    public static LaserGunSettings operator *(LaserGunSettings settings, float damage)
+    {
+        settings.damage *= damage;
+        // Force stays an integer; 3 times 7 becomes 21, and 0.5 times 5 rounds to 2.
+        settings.forcePower = Mathf.RoundToInt(settings.forcePower * damage);
+        return settings;
+    }
+
+    /// <summary>
+    /// Also mutates in place; repeated use keeps lowering speed.
+    /// </summary>
+    public static LaserGunSettings operator -(LaserGunSettings settings, float speed)
+    {
+        settings.speed -= speed;
+        return settings;
+    }
+}

@@ -1,0 +1,113 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+using UnityEngine.EventSystems;
+using UnityEngine.Events;
+
+/// <summary>
+/// Floating dialog for one robot at a time, with Info and Remove buttons whose hover swaps the
+/// title.
+/// </summary>
+public class RobotDialog : MonoBehaviour
+{
+    private Robot robot;
+    public TextMeshProUGUI title;
+    public Button info;
+    public Button remove;
+
+    public void EnableDialog(Robot robot)
+    {
+        gameObject.SetActive(true);
+        // Places the dialog objectUIOffset above the robot along the robot's own up axis, so it
+        // follows the robot's rotation.
+        transform.position = robot.transform.position + robot.transform.localRotation * new Vector3(0, robot.objectUIOffset, 0);
+        transform.localRotation = robot.transform.localRotation;
+        transform.localScale = Vector3.one;
+
+        // Hides the robot's regular object UI while this dialog covers it.
+        SC.System.uiController.objectsUI[robot].DisableObjectUI();
+
+        // Listeners are rebuilt only when the robot changes; reopening for the same robot keeps
+        // them.
+        if (this.robot != robot)
+        {
+            this.robot = robot;
+            robot.RandomSound();
+
+            title.text = robot.gameObject.name;
+
+            // onClick is cleared first, but the EventTrigger lists are only appended to, so each
+            // new robot adds another pair of hover entries.
+            info.onClick.RemoveAllListeners();
+            info.onClick.AddListener(() => Info());
+
+            EventTrigger trigger = info.gameObject.GetComponent<EventTrigger>();
+            EventTrigger.Entry entry1 = new EventTrigger.Entry();
+            entry1.eventID = EventTriggerType.PointerEnter;
+            entry1.callback.AddListener((UnityAction<BaseEventData>)((item) => this.InfoDialog()));
+            trigger.triggers.Add(entry1);
+            EventTrigger.Entry entry2 = new EventTrigger.Entry();
+            entry2.eventID = EventTriggerType.PointerExit;
+            entry2.callback.AddListener((UnityAction<BaseEventData>)((item) => this.DefalultName()));
+            trigger.triggers.Add(entry2);
+
+            remove.onClick.RemoveAllListeners();
+            remove.onClick.AddListener(() => Remove());
+
+            EventTrigger trigger2 = remove.gameObject.GetComponent<EventTrigger>();
+            EventTrigger.Entry entry3 = new EventTrigger.Entry();
+            entry3.eventID = EventTriggerType.PointerEnter;
+            entry3.callback.AddListener((UnityAction<BaseEventData>)((item) => this.RemoveDialog()));
+            trigger2.triggers.Add(entry3);
+            // The same PointerExit entry is shared by both buttons, so leaving either restores the
+            // robot name.
+            trigger2.triggers.Add(entry2);
+        }
+    }
+
+    public void DisableDialog(Robot robot)
+    {
+        if (this.robot == robot)
+        {
+            gameObject.SetActive(false);
+            // Restores the name in case a hover label was still showing when the dialog closed.
+            title.text = robot.gameObject.name;
+        }
+    }    
+    public void DisableDialog()
+    {
+        gameObject.SetActive(false);
+        if(this.robot != null)
+        {
+            title.text = robot.gameObject.name;
+        }
+    }
+
+    public bool CheckRobot(Robot robot)
+    {
+        return gameObject.activeSelf && this.robot == robot;
+    }
+    private void Info()
+    {
+        SC.System.uiController.EnableObjectInfo(robot);
+    }
+
+    private void Remove()
+    {
+    }
+
+    public void DefalultName()
+    {
+        title.text = robot.gameObject.name;
+    }
+
+    public void InfoDialog()
+    {
+        title.text = GC.main.localization.GetText("INFO");
+    }
+
+    public void RemoveDialog()
+    {
+        this.title.text = GC.main.localization.GetText("REMOVE");
+    }
+}
