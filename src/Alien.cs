@@ -2,6 +2,7 @@ using GeneralNameSpace;
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Enemy that walks around the central body, aims along a laser raycast and on death swaps its

@@ -1,5 +1,4 @@
 using UnityEngine;
-using SC;
 using GeneralNameSpace;
 
 /// <summary>

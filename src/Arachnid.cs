@@ -202,7 +202,7 @@ public class Arachnid : ControlableMachine {
     }
 
     public void Aiming(Vector2 target) {
-        SC.System.uiController.cursor.UpdateMode(CursorMode.AIMING);
+        SC.System.uiController.cursor.UpdateMode(2);
         Vector2 dir = target - (Vector2)weapon.transform.position;
         float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         // Converts the world aim angle into an angle relative to the body, offset by 180.
@@ -217,7 +217,7 @@ public class Arachnid : ControlableMachine {
     }
 
     public void HideWeapon() {
-        SC.System.uiController.cursor.UpdateMode(CursorMode.STANDART);
+        SC.System.uiController.cursor.UpdateMode(0);
         // Skips when already hiding or the weapon layer is already off.
         if (!hidingWeapon && animator.GetLayerWeight(1) != 0) {
             StartCoroutine(HidingWeapon());

@@ -74,7 +74,7 @@ public class ArachnidInput : InputPC {
                     // A click without aiming is thrown away, not kept for later.
                     shot = false;
                     arachnid.Laser(false);
-                    SC.System.uiController.cursor.UpdateMode(CursorMode.STANDART);
+                    SC.System.uiController.cursor.UpdateMode(0);
                 }
                 if (move.x != 0) {
                     arachnid.Move(move);

@@ -1,6 +1,3 @@
-using PC =  PlayerControl;
-using SC = StaticClass;
-using AC = AudioController;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 using Random = UnityEngine.Random;
 using GeneralNameSpace;
-using SC;
+using Assets;
 
 /// <summary>
 /// Armoured enemy that drives along the surface, stays upright relative to the planet and passes

@@ -2,7 +2,6 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 using System;
 using GeneralNameSpace;
-using SC;
 
 /// <summary>
 /// Drives the train through a swappable state object and links it to the shared alien AI

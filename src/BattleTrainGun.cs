@@ -1,7 +1,7 @@
 using UnityEngine;
 using GeneralNameSpace;
-using SC;
 using Random = UnityEngine.Random;
+using Assets;
 
 /// <summary>
 /// Turret that engages only robots, and only for a random 7 to 13 seconds after last being

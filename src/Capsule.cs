@@ -3,6 +3,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections;
 using UnityEngine.Experimental.Rendering.Universal;
+using Assets;
 
 /// <summary>
 /// Landing pod: when an astronaut or robot opens it, it grants XP based on how soon that happened

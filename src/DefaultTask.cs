@@ -1,5 +1,4 @@
 using GeneralNameSpace;
-using ResourceManagerNameSpace;
 using UnityEngine;
 
 [System.Serializable]

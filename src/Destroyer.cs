@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Heavy surface enemy: stays upright against the planet, rolls along it, and hands decisions to

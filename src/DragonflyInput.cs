@@ -75,7 +75,7 @@ public class DragonflyInput : InputPC
 
                 if (aim)
                 {
-                    SC.System.uiController.cursor.UpdateMode(ModeCursor.Weapon);
+                    SC.System.uiController.cursor.UpdateMode(2);
                     dragonfly.Aiming(mousePos);
                     if (shot)
                     {
@@ -85,7 +85,7 @@ public class DragonflyInput : InputPC
                 }
                 else
                 {
-                    SC.System.uiController.cursor.UpdateMode(ModeCursor.Default);
+                    SC.System.uiController.cursor.UpdateMode(0);
                     dragonfly.HideWeapon();
                     // Clearing here stops a click made without aiming from firing later when aim
                     // is pressed.

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using TMPro;
+using Assets;
 
 /// <summary>
 /// Enemy drone that orbits the planet, always facing it, and is steered by its DroneAI child.

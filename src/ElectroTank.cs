@@ -1,4 +1,5 @@
 using UnityEngine;
+using GeneralNameSpace;
 public class ElectroTank : ControlableMachine
 {
     public GeneralNameSpace.AnimState activeAnim;

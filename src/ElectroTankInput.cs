@@ -70,7 +70,7 @@ public class ElectroTankInput : InputPC
                     tank.Brake(move, brake);
                     if (aim)
                     {
-                        SC.System.uiController.cursor.UpdateMode(CursorMode.Aim);
+                        SC.System.uiController.cursor.UpdateMode(2);
                         tank.Aiming(mousePos);
                         if (shot)
                         {
@@ -80,7 +80,7 @@ public class ElectroTankInput : InputPC
                     }
                     else
                     {
-                        SC.System.uiController.cursor.UpdateMode(CursorMode.Free);
+                        SC.System.uiController.cursor.UpdateMode(0);
                         tank.HideWeapon();
                         // Fire clicks without aim are thrown away.
                         shot = false;

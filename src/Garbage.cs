@@ -1,4 +1,6 @@
 using UnityEngine;
+using Assets;
+using GeneralNameSpace;
 public class Garbage : Enemy
 {
     [Header("Elements")]

@@ -1,4 +1,5 @@
 using UnityEngine;
+using GeneralNameSpace;
 public class GarbageAI : AgentAI
 {
     public Garbage garbage { get; private set; }

@@ -2,7 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
-using static GeneralNameSpace;
+using GeneralNameSpace;
 
 /* Security robot*/
 public class Guard : ControlableMachine

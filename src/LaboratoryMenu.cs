@@ -1,5 +1,6 @@
 using UnityEngine;
 using TMPro;
+using Assets;
 
 /// <summary>
 /// Menu for the laboratory slot: a floating dialog above the slot opens a technology window where

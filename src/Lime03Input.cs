@@ -1,6 +1,5 @@
 using UnityEngine;
 using GeneralNameSpace;
-using SC;
 
 public class Lime03Input : InputPC {
     Lime03 craft;

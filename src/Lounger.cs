@@ -1,7 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
-using static GeneralNameSpace;
+using GeneralNameSpace;
+using Assets;
 
 /* Loader and lighter robot, with access to warehouses and hubs*/
 public class Lounger : ControlableMachine

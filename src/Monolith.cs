@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Monolith that rewards the first astronaut to touch it with experience and drones, then fades

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine; 
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Flying saucer enemy that circles the planet and fires a laser-bomb gun, driven by the PlateAI in

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// An alien spawner. It faces Elysium and creates an alien every 15 to 24 seconds until destroyed.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using GeneralNameSpace;
-using SC;
 
 /// <summary>
 /// Reads keys in Update and applies them to the racer in FixedUpdate, so presses that land between
@@ -60,14 +59,14 @@ public class RacerInput: InputPC {
                 getout = false;
                 racer.Engine(move, brake);
                 if(aim) {
-                    SC.System.uiController.cursor.UpdateMode(CursorMode.Progress);
+                    SC.System.uiController.cursor.UpdateMode(2);
                     racer.Aiming(mousePos);
                     if(shot) {
                         racer.Shot();
                         shot = false;
                     }
                 } else {
-                    SC.System.uiController.cursor.UpdateMode(CursorMode.Select);
+                    SC.System.uiController.cursor.UpdateMode(0);
                     racer.HideWeapon();
                     shot = false;
                 }

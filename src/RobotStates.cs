@@ -5,7 +5,6 @@ using UnityEngine;
 
 using GeneralNameSpace;
 
-using SC;
 
 public class RobotNormal : RobotState
 {

@@ -2,6 +2,7 @@ using GeneralNameSpace;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
+using Assets;
 
 /// <summary>
 /// Меню порта сборки роботов

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
+using Assets;
 
 /// <summary>
 /// Scene-wide controller: owns the player's active input, day/night cycle, spawning on day start,

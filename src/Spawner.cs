@@ -473,7 +473,7 @@ public class Spawner : MonoBehaviour
             redBlood.transform.rotation = Quaternion.Euler(0, 0, rotation - 90);
         }
     }
-    public void CreatePartsExplosion(Vector3 position, int partsAmount, float partsSize)
+    public void CreatePartsExplosion(Vector3 position, int partsAmount, float partsSize = 0.1f)
     {
         if (Vector2.Distance(position, SC.System.mainCameraT.position) > SC.System.AspectDistance() * 1.5f)
         {

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using Assets;
 
 /// <summary>
 /// Static access point for the saved game state and the only place resources change; each change

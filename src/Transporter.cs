@@ -2,7 +2,8 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Experimental.Rendering.Universal;
-using static GeneralNameSpace;
+using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Player-driven cargo vehicle: four box slots, a fuel tank drained by driving, and a searchlight

@@ -1,5 +1,5 @@
 using UnityEngine;
-using static GeneralNameSpace;
+using GeneralNameSpace;
 
 /// <summary>
 /// Reads input in Update and applies it in FixedUpdate according to the vehicle's animation state.

@@ -1,7 +1,8 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using static GeneralNameSpace;
+using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Enemy saucer that flies around the planet, shoots in bursts and drops new objects and boxes.

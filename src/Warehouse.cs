@@ -1,6 +1,6 @@
 using UnityEngine;
-using SC;
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Each warehouse adds 1000 to energy capacity and 1000 to parts capacity, and takes energy and

@@ -2,6 +2,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using GeneralNameSpace;
+using Assets;
 
 /// <summary>
 /// Spends a point budget on random enemies and sends them in a UFO that appears at a fixed distance

@@ -3,6 +3,7 @@ using UnityEngine.EventSystems;
 using GeneralNameSpace;
 using System.Collections;
 using System.Collections.Generic;
+using Assets;
 
 /// <summary>
 /// Walking alien that circles the home world and fires rockets at robots.

@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using GeneralNameSpace;
 using System.Collections.Generic;
+using Assets;
 
 /// <summary>
 /// Crawling alien that walks around the home world and can blow itself up.

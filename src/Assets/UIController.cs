@@ -103,7 +103,7 @@ namespace Assets
             }
         }
 
-        public BuildingSlotUI SetSlot(Vector2 position, float rotationZ, int id, bool unlocked, string descriptionKey)
+        public BuildingSlotUI SetSlot(Vector2 position, float rotationZ, int id, bool unlocked, string descriptionKey = null)
         {
             GameObject go = Instantiate(slotPrefab);
             go.transform.SetParent(SC.System.uiController.buildSlots);
