@@ -26,6 +26,12 @@ namespace UnityEngine
             timeSinceLevelLoad += deltaTime;
         }
         internal static void LevelLoaded() => timeSinceLevelLoad = 0f;
+        internal static void Reset()
+        {
+            timeScale = 1f;
+            fixedDeltaTime = 0.02f;
+            deltaTime = unscaledDeltaTime = time = timeSinceLevelLoad = 0f;
+        }
     }
 
     public enum KeyCode { None, Tab, Escape, Space, Alpha1, Alpha2, Alpha3, Alpha4, E, F, Q, LeftShift, LeftAlt }
@@ -58,6 +64,15 @@ namespace UnityEngine
         public static bool GetMouseButtonDown(int button) => buttonsPressed.Contains(button);
         public static float GetAxis(string axisName) => axes.TryGetValue(axisName, out float v) ? v : 0f;
         public static bool anyKeyDown => pressed.Count > 0 || buttonsPressed.Count > 0;
+
+        internal static void Reset()
+        {
+            held.Clear();
+            buttons.Clear();
+            axes.Clear();
+            mousePosition = Vector3.zero;
+            EndFrame();
+        }
 
         internal static void EndFrame()
         {

@@ -195,10 +195,12 @@ namespace UnityEngine
         internal override void DestroyNow()
         {
             if (!Alive(this)) return;
-            foreach (Transform child in transform.children.ToArray()) child.gameObject.DestroyNow();
+            Transform t = transform;
+            foreach (Transform child in t.children.ToArray()) child.gameObject.DestroyNow();
             bool wasActive = activeInHierarchy;
-            foreach (Component c in components.ToArray()) c.DetachAndDestroy(wasActive);
-            if (transform.parent != null) transform.parent.children.Remove(transform);
+            foreach (Component c in components.ToArray()) if (c != t) c.DetachAndDestroy(wasActive);
+            t.parentValue?.children.Remove(t);
+            t.destroyed = true;
             destroyed = true;
             all.Remove(this);
         }

@@ -210,6 +210,19 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
+        /// <summary>Starts over as a fresh player would: every object is destroyed and time, input
+        /// and pending destroys and loads are cleared.</summary>
+        public static void Reset()
+        {
+            foreach (GameObject go in GameObject.all.ToArray())
+                if (Object.Alive(go) && go.transform.parent == null) go.DestroyNow();
+            pendingDestroys.Clear();
+            fixedAccumulator = 0f;
+            Time.Reset();
+            Input.Reset();
+            SceneManagement.SceneManager.Reset();
+        }
+
         static void EndOfFrame()
         {
             foreach (var entry in pendingDestroys.ToArray())

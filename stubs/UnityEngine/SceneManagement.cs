@@ -44,6 +44,13 @@ namespace UnityEngine.SceneManagement
             return pendingOperation = new AsyncOperation();
         }
 
+        internal static void Reset()
+        {
+            pendingScene = null;
+            pendingOperation = null;
+            sceneLoaded = null;
+        }
+
         /// <summary>Runs at the end of the frame in which a load was asked for: every object that
         /// DontDestroyOnLoad did not keep is destroyed, the loader builds the scene and sceneLoaded
         /// is raised.</summary>
