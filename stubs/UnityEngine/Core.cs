@@ -81,18 +81,30 @@ namespace UnityEngine
         }
     }
 
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogWarning(object message) => Console.WriteLine("Warning: " + message);
-        public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
+        public static void Log(object message) => Write(message.ToString(), "", LogType.Log);
+        public static void LogWarning(object message) => Write(message.ToString(), "", LogType.Warning);
+        public static void LogException(Exception exception) => Write(exception.GetType().Name + ": " + exception.Message, exception.StackTrace, LogType.Exception);
         public static void Break() { }
+
+        static void Write(string condition, string stackTrace, LogType type)
+        {
+            if (type == LogType.Exception) Console.Error.WriteLine(condition + "\n" + stackTrace);
+            else Console.WriteLine(type == LogType.Warning ? "Warning: " + condition : condition);
+            Application.RaiseLog(condition, stackTrace, type);
+        }
     }
 
     public static class Application
     {
         public static int targetFrameRate = -1;
         public static event Action quitting;
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void RaiseLog(string condition, string stackTrace, LogType type) => logMessageReceived?.Invoke(condition, stackTrace, type);
 
         /// <summary>The folder in GAME_DATA_PATH when set, else one under the user's home.</summary>
         public static string persistentDataPath

@@ -192,6 +192,14 @@ namespace UnityEngine
 
         public bool CompareTag(string value) => tag == value;
 
+        /// <summary>Calls the named method, taking the one value, on every MonoBehaviour of this
+        /// object: how a host or a test delivers what the physics engine would.</summary>
+        public void SendMessage(string methodName, object value)
+        {
+            foreach (Component c in components.ToArray())
+                if (c is MonoBehaviour mb && Alive(mb)) mb.SendMessageLocal(methodName, value);
+        }
+
         internal override void DestroyNow()
         {
             if (!Alive(this)) return;

@@ -9,27 +9,32 @@ namespace UnityEngine
 {
     public class MonoBehaviour : Behaviour
     {
-        static readonly Dictionary<(Type, string), MethodInfo> messages = new Dictionary<(Type, string), MethodInfo>();
+        static readonly Dictionary<(Type, string, Type), MethodInfo> messages = new Dictionary<(Type, string, Type), MethodInfo>();
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<(string method, float due)> invokes = new List<(string, float)>();
         internal bool started;
 
         public static void print(object message) => Debug.Log(message);
 
-        static MethodInfo FindMessage(Type type, string message)
+        static MethodInfo FindMessage(Type type, string message, Type argument)
         {
-            if (messages.TryGetValue((type, message), out MethodInfo found)) return found;
+            if (messages.TryGetValue((type, message, argument), out MethodInfo found)) return found;
+            Type[] parameters = argument == null ? Type.EmptyTypes : new[] { argument };
             for (Type t = type; found == null && t != null && t != typeof(MonoBehaviour); t = t.BaseType)
-                found = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            return messages[(type, message)] = found;
+                found = t.GetMethod(message, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, parameters, null);
+            return messages[(type, message, argument)] = found;
         }
 
-        internal override void SendMessageLocal(string message)
+        internal bool HasMessage(string message) => FindMessage(GetType(), message, null) != null;
+
+        internal override void SendMessageLocal(string message) => SendMessageLocal(message, null);
+
+        internal void SendMessageLocal(string message, object value)
         {
-            MethodInfo method = FindMessage(GetType(), message);
+            MethodInfo method = FindMessage(GetType(), message, value?.GetType());
             if (method == null) return;
             object result;
-            try { result = method.Invoke(this, null); }
+            try { result = method.Invoke(this, value == null ? null : new[] { value }); }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException); return; }
             if (result is IEnumerator routine) StartCoroutine(routine);
         }
@@ -171,41 +176,42 @@ namespace UnityEngine
 
         internal static void ScheduleDestroy(Object target, float delay) => pendingDestroys.Add((target, Time.time + delay));
 
-        static List<MonoBehaviour> Live()
+        /// <summary>The awake behaviours on active objects, enabled or not.</summary>
+        static List<MonoBehaviour> AwakeBehaviours()
         {
             var list = new List<MonoBehaviour>();
-            foreach (GameObject go in GameObject.all.ToArray())
-                if (Object.Alive(go) && go.activeInHierarchy)
+            foreach (GameObject go in GameObject.all)
+                if (go.activeInHierarchy)
                     foreach (Component c in go.components)
-                        if (c is MonoBehaviour mb && mb.enabled && mb.awoken) list.Add(mb);
+                        if (c is MonoBehaviour mb && mb.awoken) list.Add(mb);
             return list;
         }
 
-        static void Each(Action<MonoBehaviour> action)
+        static void Send(List<MonoBehaviour> behaviours, string message)
         {
-            foreach (MonoBehaviour mb in Live())
-                if (mb.isActiveAndEnabled) action(mb);
+            foreach (MonoBehaviour mb in behaviours)
+                if (mb.started && mb.HasMessage(message) && mb.isActiveAndEnabled) mb.SendMessageLocal(message);
         }
 
         public static void Step(float deltaTime)
         {
             Time.Advance(deltaTime);
-            Each(mb => { if (!mb.started) mb.RunStart(); });
+            // Behaviours added by a Start get theirs in the same pass, before any Update.
+            for (List<MonoBehaviour> pending; (pending = AwakeBehaviours().FindAll(mb => !mb.started && mb.enabled)).Count > 0;)
+                foreach (MonoBehaviour mb in pending) if (mb.isActiveAndEnabled && !mb.started) mb.RunStart();
+            List<MonoBehaviour> behaviours = AwakeBehaviours();
             fixedAccumulator += Time.deltaTime;
             while (Time.timeScale > 0f && fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
-                Each(mb => { if (mb.started) mb.SendMessageLocal("FixedUpdate"); });
+                Send(behaviours, "FixedUpdate");
             }
-            Each(mb => { if (mb.started) mb.SendMessageLocal("Update"); });
-            foreach (GameObject go in GameObject.all.ToArray())
-                foreach (Component c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && Object.Alive(mb)) mb.RunInvokes();
-            foreach (GameObject go in GameObject.all.ToArray())
-                if (Object.Alive(go) && go.activeInHierarchy)
-                    foreach (Component c in go.components.ToArray())
-                        if (c is MonoBehaviour mb && Object.Alive(mb)) mb.RunCoroutines();
-            Each(mb => { if (mb.started) mb.SendMessageLocal("LateUpdate"); });
+            Send(behaviours, "Update");
+            foreach (MonoBehaviour mb in behaviours)
+                if (mb.invokes.Count > 0 && Object.Alive(mb)) mb.RunInvokes();
+            foreach (MonoBehaviour mb in behaviours)
+                if (mb.coroutines.Count > 0 && Object.Alive(mb) && mb.gameObject.activeInHierarchy) mb.RunCoroutines();
+            Send(behaviours, "LateUpdate");
             EndOfFrame();
             Input.EndFrame();
         }
