@@ -205,6 +205,9 @@ namespace UnityEngine
                 if (Object.Alive(go) && go.activeInHierarchy)
                     foreach (Component c in go.components.ToArray())
                         if (c is MonoBehaviour mb && Object.Alive(mb)) mb.RunCoroutines();
+            // Behaviours made during this frame (in Start, Update or a coroutine) start before
+            // LateUpdate, as Unity's delayed start does.
+            Each(mb => { if (!mb.started) mb.RunStart(); });
             Each(mb => { if (mb.started) mb.SendMessageLocal("LateUpdate"); });
             EndOfFrame();
             Input.EndFrame();
