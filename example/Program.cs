@@ -1,8 +1,6 @@
 using System;
 using System.Globalization;
-using System.IO;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
