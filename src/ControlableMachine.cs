@@ -21,6 +21,15 @@ public abstract class ControlableMachine : Machine {
         SystemStatus.onSaved += OnSaved;
         this.dataIndex = dataIndex;
     }
+    /// <summary>
+    /// Scraps the machine: its save entry is freed, so the machine port can build it again.
+    /// </summary>
+    public void Remove() {
+        isDead = true;
+        SystemStatus.status.machinesData[dataIndex].isActive = false;
+        SC.System.uiController.RemoveObjectUI(this);
+        Destroy(gameObject);
+    }
     public void RecreateEnergyLevel() {
         // Restores the absolute level from the saved fraction, e.g. 0.4 of a 700 tank gives 280.
         energy = SystemStatus.status.machinesData[dataIndex].energyPercent * fullEnergy;

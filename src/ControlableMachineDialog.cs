@@ -152,7 +152,8 @@ public class ControlableMachineDialog : MonoBehaviour
     /// </summary>
     void Remove()
     {
-
+        DisableDialog();
+        machine.Remove();
     }
 
     /// <summary>

@@ -24,6 +24,7 @@ public class Lime03 : ControlableMachine {
     /// blend in.
     /// </summary>
     void Awake() {
+        type = SpaceType.Lime03;
         rb2 = GetComponent<Rigidbody2D>();
         collider = GetComponent<Collider2D>();
         animator = GetComponent<Animator>();
@@ -88,6 +89,7 @@ public class Lime03 : ControlableMachine {
     }
 
     public override void Enable() {
+        SC.System.RunLime03(this);
         activeAnim = AnimState.Waiting;
     }
 

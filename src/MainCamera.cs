@@ -50,6 +50,7 @@ public class MainCamera
                 case GeneralNameSpace.PlayerControl.Arachnid:
                 case GeneralNameSpace.PlayerControl.MineLayer:
                 case GeneralNameSpace.PlayerControl.Dragonfly:
+                case GeneralNameSpace.PlayerControl.Lime03:
                     CameraPosition();
                     CameraRotation();
                     // The zoom offset is always 0, so the size simply eases to the mode's base
@@ -152,6 +153,7 @@ public class MainCamera
             case GeneralNameSpace.PlayerControl.Mech:
             case GeneralNameSpace.PlayerControl.Guard:
             case GeneralNameSpace.PlayerControl.Dragonfly:
+            case GeneralNameSpace.PlayerControl.Lime03:
                 positionTarget = SC.System.PlayerTransform;
                 rotationTarget = SC.System.elysiumT;
                 cameraOffset = new Vector2(0f, -1f);

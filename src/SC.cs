@@ -27,6 +27,7 @@ public class SC : MonoBehaviour
     private MineLayerInput mineLayerInput;
     private RacerInput racerInput;
     private DragonflyInput dragonflyInput;
+    private Lime03Input lime03Input;
 
     /// <summary>
     /// Whichever input component was last enabled by a Run method; TurnInput re-enables it after
@@ -151,6 +152,7 @@ public class SC : MonoBehaviour
         mineLayerInput = transform.GetChild(0).GetComponent<MineLayerInput>(); mineLayerInput.enabled = false;
         racerInput = transform.GetChild(0).GetComponent<RacerInput>(); racerInput.enabled = false;
         dragonflyInput = transform.GetChild(0).GetComponent<DragonflyInput>(); dragonflyInput.enabled = false;
+        lime03Input = transform.GetChild(0).GetComponent<Lime03Input>(); lime03Input.enabled = false;
 
 
         mainCamera = mainCameraT.GetComponent<Camera>();
@@ -302,7 +304,8 @@ public class SC : MonoBehaviour
     {
         if (type <= GeneralNameSpace.SpaceType.Robot_Death
             || (type >= GeneralNameSpace.SpaceType.Astronaut && type <= GeneralNameSpace.SpaceType.Dragonfly)
-            || (type >= GeneralNameSpace.SpaceType.Mech && type <= GeneralNameSpace.SpaceType.SuperMech))
+            || (type >= GeneralNameSpace.SpaceType.Mech && type <= GeneralNameSpace.SpaceType.SuperMech)
+            || type == GeneralNameSpace.SpaceType.Lime03)
         {
             return true;
         }
@@ -480,6 +483,19 @@ public class SC : MonoBehaviour
         layerController.UpdateControlledElement(dragonfly);
     }
 
+    public void RunLime03(Lime03 craft)
+    {
+        controledObject = craft;
+        DisableAllInput();
+        lime03Input.enabled = true;
+        activeInput = lime03Input;
+        lime03Input.EnableInput(craft);
+        PlayerControl = GeneralNameSpace.PlayerControl.Lime03;
+        mainCameraControl = new MainCamera(PlayerControl);
+        elysium.architecture.activeSlot?.building?.menu.OnPlayerExited();
+        layerController.UpdateControlledElement(craft);
+    }
+
     public void SetDay()
     {
         // Day and the day stat stop counting once day reaches 51.
@@ -534,6 +550,7 @@ public class SC : MonoBehaviour
         electroTankInput.enabled = false;
         racerInput.enabled = false;
         dragonflyInput.enabled = false;
+        lime03Input.enabled = false;
     }
 
     public void TurnInput()

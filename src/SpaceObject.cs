@@ -112,6 +112,7 @@ public class SpaceObject : GravityObject
             case GeneralNameSpace.SpaceType.Monolith:
             case GeneralNameSpace.SpaceType.Racer:
             case GeneralNameSpace.SpaceType.Dragonfly:
+            case GeneralNameSpace.SpaceType.Lime03:
             case GeneralNameSpace.SpaceType.BattleTrain:
             case GeneralNameSpace.SpaceType.BattleTrainGun:
             case GeneralNameSpace.SpaceType.Well:

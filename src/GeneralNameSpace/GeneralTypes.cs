@@ -100,7 +100,8 @@ namespace GeneralNameSpace
 		ElectroTank,
 		MineLayer,
 		Racer,
-		Dragonfly
+		Dragonfly,
+		Lime03
 	}
 
 	public enum ResourceInfoMode
@@ -162,6 +163,7 @@ namespace GeneralNameSpace
 		Elysium,
 		Barrel,
 		MicroMisteryObject,
-		MediumMisteryObject
+		MediumMisteryObject,
+		Lime03
 	}
 }

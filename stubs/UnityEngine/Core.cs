@@ -12,7 +12,8 @@ namespace UnityEngine
         public static float fixedDeltaTime = 0.02f;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
+        /// <summary>The real time between fixed steps: the fixed step divided by the time scale.</summary>
+        public static float fixedUnscaledDeltaTime => timeScale > 0f ? fixedDeltaTime / timeScale : fixedDeltaTime;
         public static float time { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
         public static float realtimeSinceStartup { get; private set; }

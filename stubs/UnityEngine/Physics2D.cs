@@ -31,7 +31,10 @@ namespace UnityEngine
     {
         public bool isTrigger;
         public Vector2 offset;
-        public bool IsTouchingLayers(int layerMask) => false;
+        /// <summary>The layers the collider touches, as the physics engine would find them: set by the
+        /// host program or a test.</summary>
+        public int touchingLayers;
+        public bool IsTouchingLayers(int layerMask) => (touchingLayers & layerMask) != 0;
         public bool IsTouching(Collider2D other) => false;
         public int OverlapCollider(ContactFilter2D contactFilter, List<Collider2D> results) { results.Clear(); return 0; }
     }

@@ -101,6 +101,7 @@ namespace UnityEngine
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        readonly string[] playing = new string[4];
         public RuntimeAnimatorController runtimeAnimatorController;
         public int layerCount = 1;
 
@@ -112,7 +113,11 @@ namespace UnityEngine
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
         public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        /// <summary>Enters the named state on the layer (layer 0 when none is given); the layer then
+        /// reports a clip of that name, as the state machine would.</summary>
+        public void Play(string stateName, int layer = -1) => playing[Math.Max(layer, 0)] = stateName;
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
+            playing[layerIndex] == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = new AnimationClip { name = playing[layerIndex] } } };
     }
 
     public class ParticleSystem : Component
