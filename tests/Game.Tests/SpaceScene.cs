@@ -269,6 +269,7 @@ public partial class SpaceScene
             Add<MineLayerInput>(inputs);
             Add<RacerInput>(inputs);
             Add<DragonflyInput>(inputs);
+            Add<Lime03Input>(inputs);
             Add<WaveController>(go);
             Add<ActivityController>(go);
             Add<SC>(go, s =>

@@ -12,7 +12,7 @@ public class SpaceTypeTests
         SC sc = go.AddComponent<SC>();
 
         SpaceType[] robots = { SpaceType.Astronaut, SpaceType.Robot, SpaceType.Mech, SpaceType.Transporter, SpaceType.Arachnid,
-            SpaceType.Guard, SpaceType.Lounger, SpaceType.ElectroTank, SpaceType.Minelayer, SpaceType.Racer, SpaceType.Dragonfly };
+            SpaceType.Guard, SpaceType.Lounger, SpaceType.ElectroTank, SpaceType.Minelayer, SpaceType.Racer, SpaceType.Dragonfly, SpaceType.Lime03 };
         SpaceType[] aliens = { SpaceType.AlienPistol, SpaceType.AlienCarabine, SpaceType.AlienShotgun, SpaceType.Weaver, SpaceType.Ufo,
             SpaceType.Drone, SpaceType.Portal, SpaceType.Destroyer, SpaceType.Garbage, SpaceType.Plate, SpaceType.Well,
             SpaceType.BattleTrain, SpaceType.BattleTrainGun };

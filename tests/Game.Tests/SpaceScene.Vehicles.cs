@@ -1,0 +1,253 @@
+using System;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.Experimental.Rendering.Universal;
+using UnityEngine.UI;
+
+/// <summary>
+/// The vehicles of the Space scene: the nine machine prefabs of the machine port (in the order of
+/// its buttons and of SystemData.machinesData), the machine port building with its menu, the
+/// Lime03 craft, the vehicle dialog and the mech HUD.
+/// </summary>
+public partial class SpaceScene
+{
+    public MachinePortMenu portMenu;
+    public GameObject lime03;
+
+    public SpaceScene Vehicles()
+    {
+        ui.mechStatus = MechStatus(ui.transform);
+        ui.machineDialog = Child<ControlableMachineDialog>(ui.transform, "MachineDialog", d =>
+        {
+            d.title = Child<TextMeshProUGUI>(d.transform, "Title");
+            d.info = Child<Button>(d.transform, "Info", b => Add<EventTrigger>(b.gameObject));
+            d.enter = Child<Button>(d.transform, "Enter", b => Add<EventTrigger>(b.gameObject));
+            d.remove = Child<Button>(d.transform, "Remove", b => Add<EventTrigger>(b.gameObject));
+            d.gameObject.SetActive(false);
+        });
+        ui.robotDialog = ui.robotDialog ?? Child<RobotDialog>(ui.transform, "RobotDialog", d => d.gameObject.SetActive(false));
+        spawner.hugeBoom = spawner.sparksBoom = spawner.partsExplosion = Prefab("Boom");
+        spawner.mina = Body<Mina>("Mina");
+        spawner.dustEffect = Prefab("Dust");
+        Add<ParticleSystem>(spawner.dustEffect);
+        GameObject laser = Body<LaserMissile>("VehicleLaser"), rocket = Missile<Rocket>("Rocket");
+        var rockets = new RocketGunSettings { speed = 20, damage = 50, lifeTime = 30 };
+        spawner.machinesPrefabs = new[]
+        {
+            Machine(GeneralNameSpace.SpaceType.Mech, 300, Vehicle<Mech>("Mech", (m, t) =>
+            {
+                GameObject shot = Missile<AutoRocket>("AutoRocket");
+                foreach (int arm in new[] { 4, 5 })
+                    Weapon<AutoRocketGun>(t.GetChild(0).GetChild(0).GetChild(arm), g => { g.prefab = shot; g.settings = new AutoRocketGunSettings { speed = 20, startSpeed = 5, lifeTime = 30 }; });
+            })),
+            Machine(GeneralNameSpace.SpaceType.Transporter, 200, Vehicle<Transporter>("Transporter", (m, t) =>
+            {
+                m.lightPipe = Obj("LightPipe", t).transform;
+                Child<Light2D>(m.lightPipe, "Reflector");
+                m.diods = Obj("Diods", t).transform;
+                m.boxesRnds = new SpriteRenderer[4];
+                for (int i = 0; i < 4; i++) m.boxesRnds[i] = Child<SpriteRenderer>(t, "Box" + i);
+                m.wheels = new[] { Obj("Wheel", t).transform };
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+            Machine(GeneralNameSpace.SpaceType.Guard, 200, Vehicle<Guard>("Guard", (m, t) =>
+                Weapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; }))),
+            Machine(GeneralNameSpace.SpaceType.Arachnid, 400, Vehicle<Arachnid>("Arachnid", (m, t) => Weapon<LaserGun>(t, g => LaserGun(g, laser)))),
+            Machine(GeneralNameSpace.SpaceType.Lounger, 300, Vehicle<Lounger>("Lounger", (m, t) =>
+            {
+                m.headPipe = Obj("HeadPipe", t).transform;
+                Child<Light2D>(m.headPipe, "Reflector");
+                m.boxRnd = Child<SpriteRenderer>(t, "Box");
+                m.wheels = new[] { Obj("Wheel", t).transform };
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+            Machine(GeneralNameSpace.SpaceType.ElectroTank, 500, Vehicle<ElectroTank>("ElectroTank", (m, t) =>
+            {
+                GameObject magnet = Body<Magnet>("Magnet");
+                m.weaponTransform = Weapon<MagneticGun>(t, g => { g.prefab = magnet; g.settings = new MagneticGunSettings { startSpeed = 10, damage = 50, lifeTime = 30 }; });
+                m.wheels = new[] { Obj("Wheel", t).transform };
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+            Machine(GeneralNameSpace.SpaceType.Minelayer, 400, Vehicle<MineLayer>("MineLayer", (m, t) =>
+            {
+                m.reflector = Obj("Reflector", t).transform;
+                m.reflectorLight2D = Child<Light2D>(m.reflector, "Light");
+                m.minaPos = Obj("MinaPos", t).transform;
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+            Machine(GeneralNameSpace.SpaceType.Racer, 400, Vehicle<Racer>("Racer", (m, t) =>
+            {
+                m.weaponTransform = Weapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; });
+                m.wheels = new[] { Obj("Wheel", t).transform };
+                m.engineParticles = new[] { Child<ParticleSystem>(t, "Exhaust") };
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+            Machine(GeneralNameSpace.SpaceType.Dragonfly, 500, Vehicle<Dragonfly>("Dragonfly", (m, t) =>
+            {
+                m.weaponTransform = Weapon<LaserGun>(t, g => LaserGun(g, laser));
+                m.wings = new[] { Obj("WingL", t).transform, Obj("WingR", t).transform };
+                m.engineSound = Child<AudioSource>(t, "Engine");
+            })),
+        };
+        lime03 = Vehicle<Lime03>("Lime03", (m, t) =>
+        {
+            m.engineParticles = new[] { Child<ParticleSystem>(t, "Engine") };
+            m.thrusterParticle = Child<ParticleSystem>(t, "Thruster");
+        });
+        spawner.buildingsPrefabs[2] = new BuildingPrefab { prefab = MachinePortPrefab(), menu = portMenu = PortMenu(ui.transform), cost = 100 };
+        return this;
+    }
+
+    static MachinePrefab Machine(GeneralNameSpace.SpaceType type, float cost, GameObject prefab) =>
+        new MachinePrefab { type = type, cost = cost, prefab = prefab, image = new Sprite(), thumbnailColor = new Sprite(), thumbnailWhite = new Sprite() };
+
+    /// <summary>A vehicle: the script with a sprite, a body, a collider, an animator and a light on
+    /// its root; child 0 the rig (Appearance/Body/Part0..5, Part0 the facing pivot, Part4 and Part5
+    /// the mech's arms), child 1 the interaction trigger; then what the builder adds. Its animator
+    /// starts in the Waiting state.</summary>
+    GameObject Vehicle<T>(string name, Action<T, Transform> build) where T : MonoBehaviour
+    {
+        GameObject go = Body<T>(name);
+        Add<Light2D>(go);
+        Transform body = Obj("Body", Obj("Appearance", go.transform).transform).transform;
+        for (int i = 0; i < 6; i++) Child<SpriteRenderer>(body, "Part" + i, r => r.sortingLayerName = "Space");
+        Add<CircleCollider2D>(Obj("Interactions", go.transform), c => c.isTrigger = true);
+        go.GetComponent<Animator>().Play("Waiting");
+        build(go.GetComponent<T>(), go.transform);
+        return go;
+    }
+
+    /// <summary>A weapon with its muzzle flash and laser sight under it.</summary>
+    static Transform Weapon<W>(Transform parent, Action<W> set) where W : Weapon
+    {
+        W weapon = Child(parent, "Weapon", set);
+        Child<ParticleSystem>(weapon.transform, "Flash");
+        Child<LineRenderer>(weapon.transform, "Sight", l => l.positionCount = 2);
+        return weapon.transform;
+    }
+
+    static void LaserGun(LaserGun gun, GameObject missile)
+    {
+        gun.prefab = missile;
+        gun.settings = new LaserGunSettings { speed = 40f, damage = 20f, lifeTime = 2f, mode = GeneralNameSpace.LaserGunMode.Pistol };
+    }
+
+    /// <summary>A rocket: child 0 its smoke, a box collider and a light.</summary>
+    GameObject Missile<B>(string name) where B : MonoBehaviour
+    {
+        GameObject go = Body<B>(name);
+        Add<BoxCollider2D>(go);
+        Add<Light2D>(go);
+        Child<ParticleSystem>(go.transform, "Smoke");
+        return go;
+    }
+
+    static MechStatusUI MechStatus(Transform parent) => Child<MechStatusUI>(parent, "MechStatus", m =>
+    {
+        Transform Bars(string name)
+        {
+            Transform bars = Obj(name, m.transform).transform;
+            for (int i = 0; i < 10; i++) Child<Image>(bars, name + i);
+            return bars;
+        }
+        m.healthT = Bars("Health");
+        m.shieldT = Bars("Shield");
+        m.energyT = Bars("Energy");
+        m.objectHealthT = Bars("ObjectHealth");
+        m.rocketsAmount = Child<TextMeshProUGUI>(m.transform, "Rockets");
+        m.actual = Child<RectTransform>(m.transform, "Target");
+        m.infoWindow = Obj("Info", m.transform).transform;
+        m.objectName = Child<TextMeshProUGUI>(m.infoWindow, "Name");
+        m.objectInfo = Child<TextMeshProUGUI>(m.infoWindow, "Description");
+        m.statusIcon = Child<Image>(m.transform, "StatusIcon");
+        m.shieldIcon = Child<Image>(m.transform, "ShieldIcon");
+        m.fuelIcon = Child<Image>(m.transform, "FuelIcon");
+        m.shotIcon = Child<Image>(m.transform, "ShotIcon");
+        m.panelRadar = Obj("Radar", m.transform).transform;
+        m.contentRadar = Child<Image>(m.panelRadar, "Blips").transform;
+        m.images = new Image[0];
+        m.gameObject.SetActive(false);
+    });
+
+    /// <summary>The machine port: its animator and diods; it fuels machines in its trigger.</summary>
+    GameObject MachinePortPrefab()
+    {
+        GameObject go = Prefab("MachinePort");
+        Add<SpriteRenderer>(go, r => r.sortingLayerName = "Planet");
+        Add<Animator>(go);
+        Add<BoxCollider2D>(go, c => c.isTrigger = true);
+        Diods diods = Add<Diods>(go);
+        foreach (string lamp in new[] { "red", "green" })
+            typeof(Diods).GetField(lamp, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(diods, Child<SpriteRenderer>(go.transform, lamp));
+        Add<MachinePort>(go);
+        return go;
+    }
+
+    static MachinePortMenu PortMenu(Transform parent) => Child<MachinePortMenu>(parent, "MachinePortMenu", m =>
+    {
+        m.dialog = Child<RectTransform>(m.transform, "Dialog");
+        m.dialogTitle = Child<TextMeshProUGUI>(m.dialog, "Title");
+        m.tankButton = Child<Button>(m.dialog, "Tank");
+        m.machineWindow = Child<RectTransform>(m.transform, "Window");
+        m.xp = Child<TextMeshProUGUI>(m.machineWindow, "XP");
+        m.energy = Child<TextMeshProUGUI>(m.machineWindow, "Energy");
+        m.parts = Child<TextMeshProUGUI>(m.machineWindow, "Parts");
+        m.machineButtons = new Button[9];
+        for (int i = 0; i < 9; i++)
+        {
+            m.machineButtons[i] = Child<Button>(m.machineWindow, "Machine" + i);
+            Child<Image>(m.machineButtons[i].transform, "Thumbnail");
+            Obj("Lock", m.machineButtons[i].transform);
+        }
+        m.buildButton = Child<Button>(m.machineWindow, "Build");
+        m.goButton = Child<Button>(m.machineWindow, "Go");
+        m.thumbnail = Child<Image>(m.machineWindow, "Image");
+        m.title = Child<TextMeshProUGUI>(m.machineWindow, "Title");
+        m.cost = Child<TextMeshProUGUI>(m.machineWindow, "Cost");
+        m.description = Child<TextMeshProUGUI>(m.machineWindow, "Description");
+        m.gameObject.SetActive(false);
+    });
+
+    public Astronaut astronaut => sc.controledObject as Astronaut;
+
+    /// <summary>Holds the key down for one frame, then lets it go and runs the given frames.</summary>
+    public void Press(KeyCode key, int frames = 3)
+    {
+        Input.SetKey(key, true);
+        Frames(1);
+        Input.SetKey(key, false);
+        Frames(frames);
+    }
+
+    /// <summary>The astronaut's interaction trigger meets the object, as the physics engine reports
+    /// it each step while they overlap.</summary>
+    public void Touch(Component obj) => astronaut.transform.GetChild(1).gameObject.SendMessage("OnTriggerStay2D", obj.GetComponent<Collider2D>());
+
+    /// <summary>Builds the machine port on slot 0, where the astronaut starts, as the slot menu
+    /// does, and gives the colony the parts.</summary>
+    public BuildingSlot Port(int parts = 1000)
+    {
+        SystemStatus.status.parts = parts;
+        BuildingSlot slot = sc.elysium.architecture.GetSlot(0);
+        slot.Build(2);
+        return slot;
+    }
+
+    /// <summary>The port menu's window, the machine's button, then build (or go when it was built
+    /// before): the machine bought, or null.</summary>
+    public ControlableMachine Buy(int index)
+    {
+        int before = sc.spaceT.GetComponentsInChildren<ControlableMachine>().Length;
+        portMenu.MachineWindow();
+        portMenu.machineButtons[index].onClick.Invoke();
+        (portMenu.buildButton.gameObject.activeSelf ? portMenu.buildButton : portMenu.goButton).onClick.Invoke();
+        Frames(1);
+        ControlableMachine[] all = sc.spaceT.GetComponentsInChildren<ControlableMachine>();
+        return all.Length > before ? all[all.Length - 1] : null;
+    }
+
+    public static void Ground(Component obj, bool touching = true) =>
+        obj.GetComponent<Collider2D>().touchingLayers = touching ? 1 << LayerMask.NameToLayer("Elysium") : 0;
+}
