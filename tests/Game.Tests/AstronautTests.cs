@@ -5,23 +5,23 @@ using Xunit;
 /// <summary>S2: the astronaut, driven by its keys through AstronautInputPC.</summary>
 public class AstronautTests
 {
-    static SpaceScene Start(out Astronaut a)
+    static SpaceScene Begin(out Astronaut a)
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Seconds(1.5f);
-        a = s.astronaut;
-        SpaceScene.Ground(a);
+        a = s.ControlledAstronaut;
+        SpaceScene.SetGrounded(a);
         return s;
     }
 
     static Vector2 Velocity(Component c) => c.GetComponent<Rigidbody2D>().velocity;
 
-    static void Aim(SpaceScene s, Vector3 offset) => Input.mousePosition = s.sc.mainCamera.WorldToScreenPoint(s.astronaut.transform.position + offset);
+    static void Aim(SpaceScene s, Vector3 offset) => Input.mousePosition = s.sc.mainCamera.WorldToScreenPoint(s.ControlledAstronaut.transform.position + offset);
 
     [Fact]
     public void AstronautWalksFliesAimsAndFires()
     {
-        var s = Start(out Astronaut a);
+        var s = Begin(out Astronaut a);
 
         Input.SetAxis("Horizontal", 1);
         s.Frames(10);
@@ -52,16 +52,37 @@ public class AstronautTests
         s.AssertNoExceptions();
     }
 
+    [Theory]
+    [InlineData(KeyCode.Alpha1, 1)]
+    [InlineData(KeyCode.Alpha2, 3)]
+    [InlineData(KeyCode.Alpha3, 3)]
+    public void EachGunFiresItsVolley(KeyCode key, int missiles)
+    {
+        var s = Begin(out Astronaut a);
+        SystemStatus.status.isCarabineUnlocked = SystemStatus.status.isShotgunUnlocked = true;
+        s.KeyTap(key);
+        s.Seconds(1);
+        Aim(s, new Vector3(10, 0));
+        Input.SetMouseButton(1, true);
+        s.Frames(2);
+        Input.SetMouseButton(0, true);
+        s.Frames(1);
+        Input.SetMouseButton(0, false);
+        s.Frames(30);
+        Assert.Equal(missiles, s.sc.spaceT.GetComponentsInChildren<LaserMissile>().Length);
+        s.AssertNoExceptions();
+    }
+
     [Fact]
     public void ModesSwitchByKeysAndWheelSkippingLockedGuns()
     {
-        var s = Start(out Astronaut a);
+        var s = Begin(out Astronaut a);
         void Wheel(float turn) { Input.SetAxis("Mouse ScrollWheel", turn); s.Frames(1); Input.SetAxis("Mouse ScrollWheel", 0); s.Frames(2); }
 
-        s.Press(KeyCode.Alpha2);
+        s.KeyTap(KeyCode.Alpha2);
         Assert.Equal(AstronautMode.Pistol, a.mode);
         Assert.False(s.ui.astronautStatus.modeElement[1].enabled);
-        s.Press(KeyCode.Q);
+        s.KeyTap(KeyCode.Q);
         Assert.Equal(AstronautMode.Hammer, a.mode);
         Assert.Null(a.weapon);
         Wheel(1);
@@ -70,7 +91,7 @@ public class AstronautTests
         SystemStatus.status.isShotgunUnlocked = true;
         Wheel(1);
         Assert.Equal(AstronautMode.Shotgun, a.mode);
-        s.Press(KeyCode.Alpha2);
+        s.KeyTap(KeyCode.Alpha2);
         Assert.Equal(AstronautMode.Shotgun, a.mode);
         Wheel(-1);
         Assert.Equal(AstronautMode.Pistol, a.mode);
@@ -82,8 +103,8 @@ public class AstronautTests
     [Fact]
     public void SlowMotionBurnsFuelAndLocksOnAnEmptyTankUntilItRefills()
     {
-        var s = Start(out Astronaut a);
-        SpaceScene.Ground(a, false);
+        var s = Begin(out Astronaut a);
+        SpaceScene.SetGrounded(a, false);
         Input.SetAxis("Horizontal", 1);
         Input.SetKey(KeyCode.LeftShift, true);
         s.Frames(5);
@@ -109,14 +130,14 @@ public class AstronautTests
     [Fact]
     public void AstronautPushesAndKicksTheBoxInFront()
     {
-        var s = Start(out Astronaut a);
+        var s = Begin(out Astronaut a);
         Box box = (Box)s.spawner.Create(SpaceType.EnergyBox, a.transform.position + new Vector3(0.4f, 0));
-        SpaceScene.Ground(box);
+        SpaceScene.SetGrounded(box);
         s.Frames(1);
 
         Input.SetAxis("Horizontal", 1);
         s.Frames(2);
-        s.Touch(box);
+        s.MeetAstronaut(box);
         s.Frames(2);
         Assert.Equal(AnimState.Pushing, a.activeAnim);
         Assert.NotEqual(Vector2.zero, Velocity(box));
@@ -125,7 +146,7 @@ public class AstronautTests
         s.Frames(2);
         box.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         a.GetComponent<Animator>().Play("Idle");
-        s.Press(KeyCode.F, 20);
+        s.KeyTap(KeyCode.F, 20);
         Assert.True(Velocity(box).y > 0, "the kick throws the box up");
         s.AssertNoExceptions();
     }
@@ -135,7 +156,7 @@ public class AstronautTests
     {
         var s = new SpaceScene().Space();
         s.Frames(5);
-        Astronaut a = s.astronaut;
+        Astronaut a = s.ControlledAstronaut;
         SpaceBody torso = a.GetComponentInChildren<SpaceBody>();
         void Hit(float damage) => torso.GetDamage(new SpaceDamage(null, null, torso.transform.position, damage, 0, Vector2.zero));
 

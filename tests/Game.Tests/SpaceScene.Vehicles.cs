@@ -18,7 +18,7 @@ public partial class SpaceScene
 
     public SpaceScene Vehicles()
     {
-        ui.mechStatus = MechStatus(ui.transform);
+        ui.mechStatus = MechStatusPanel(ui.transform);
         ui.machineDialog = Child<ControlableMachineDialog>(ui.transform, "MachineDialog", d =>
         {
             d.title = Child<TextMeshProUGUI>(d.transform, "Title");
@@ -32,17 +32,17 @@ public partial class SpaceScene
         spawner.mina = Body<Mina>("Mina");
         spawner.dustEffect = Prefab("Dust");
         Add<ParticleSystem>(spawner.dustEffect);
-        GameObject laser = Body<LaserMissile>("VehicleLaser"), rocket = Missile<Rocket>("Rocket");
+        GameObject laser = Body<LaserMissile>("VehicleLaser"), rocket = VehicleMissile<Rocket>("Rocket");
         var rockets = new RocketGunSettings { speed = 20, damage = 50, lifeTime = 30 };
         spawner.machinesPrefabs = new[]
         {
-            Machine(GeneralNameSpace.SpaceType.Mech, 300, Vehicle<Mech>("Mech", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Mech, 300, VehiclePrefab<Mech>("Mech", (m, t) =>
             {
-                GameObject shot = Missile<AutoRocket>("AutoRocket");
+                GameObject shot = VehicleMissile<AutoRocket>("AutoRocket");
                 foreach (int arm in new[] { 4, 5 })
-                    Weapon<AutoRocketGun>(t.GetChild(0).GetChild(0).GetChild(arm), g => { g.prefab = shot; g.settings = new AutoRocketGunSettings { speed = 20, startSpeed = 5, lifeTime = 30 }; });
+                    VehicleWeapon<AutoRocketGun>(t.GetChild(0).GetChild(0).GetChild(arm), g => { g.prefab = shot; g.settings = new AutoRocketGunSettings { speed = 20, startSpeed = 5, lifeTime = 30 }; });
             })),
-            Machine(GeneralNameSpace.SpaceType.Transporter, 200, Vehicle<Transporter>("Transporter", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Transporter, 200, VehiclePrefab<Transporter>("Transporter", (m, t) =>
             {
                 m.lightPipe = Obj("LightPipe", t).transform;
                 Child<Light2D>(m.lightPipe, "Reflector");
@@ -52,10 +52,10 @@ public partial class SpaceScene
                 m.wheels = new[] { Obj("Wheel", t).transform };
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
-            Machine(GeneralNameSpace.SpaceType.Guard, 200, Vehicle<Guard>("Guard", (m, t) =>
-                Weapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; }))),
-            Machine(GeneralNameSpace.SpaceType.Arachnid, 400, Vehicle<Arachnid>("Arachnid", (m, t) => Weapon<LaserGun>(t, g => LaserGun(g, laser)))),
-            Machine(GeneralNameSpace.SpaceType.Lounger, 300, Vehicle<Lounger>("Lounger", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Guard, 200, VehiclePrefab<Guard>("Guard", (m, t) =>
+                VehicleWeapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; }))),
+            MachineEntry(GeneralNameSpace.SpaceType.Arachnid, 400, VehiclePrefab<Arachnid>("Arachnid", (m, t) => VehicleWeapon<LaserGun>(t, g => VehicleLaserGun(g, laser)))),
+            MachineEntry(GeneralNameSpace.SpaceType.Lounger, 300, VehiclePrefab<Lounger>("Lounger", (m, t) =>
             {
                 m.headPipe = Obj("HeadPipe", t).transform;
                 Child<Light2D>(m.headPipe, "Reflector");
@@ -63,51 +63,51 @@ public partial class SpaceScene
                 m.wheels = new[] { Obj("Wheel", t).transform };
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
-            Machine(GeneralNameSpace.SpaceType.ElectroTank, 500, Vehicle<ElectroTank>("ElectroTank", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.ElectroTank, 500, VehiclePrefab<ElectroTank>("ElectroTank", (m, t) =>
             {
                 GameObject magnet = Body<Magnet>("Magnet");
-                m.weaponTransform = Weapon<MagneticGun>(t, g => { g.prefab = magnet; g.settings = new MagneticGunSettings { startSpeed = 10, damage = 50, lifeTime = 30 }; });
+                m.weaponTransform = VehicleWeapon<MagneticGun>(t, g => { g.prefab = magnet; g.settings = new MagneticGunSettings { startSpeed = 10, damage = 50, lifeTime = 30 }; });
                 m.wheels = new[] { Obj("Wheel", t).transform };
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
-            Machine(GeneralNameSpace.SpaceType.Minelayer, 400, Vehicle<MineLayer>("MineLayer", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Minelayer, 400, VehiclePrefab<MineLayer>("MineLayer", (m, t) =>
             {
                 m.reflector = Obj("Reflector", t).transform;
                 m.reflectorLight2D = Child<Light2D>(m.reflector, "Light");
                 m.minaPos = Obj("MinaPos", t).transform;
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
-            Machine(GeneralNameSpace.SpaceType.Racer, 400, Vehicle<Racer>("Racer", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Racer, 400, VehiclePrefab<Racer>("Racer", (m, t) =>
             {
-                m.weaponTransform = Weapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; });
+                m.weaponTransform = VehicleWeapon<RocketGun>(t, g => { g.prefab = rocket; g.settings = rockets; });
                 m.wheels = new[] { Obj("Wheel", t).transform };
                 m.engineParticles = new[] { Child<ParticleSystem>(t, "Exhaust") };
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
-            Machine(GeneralNameSpace.SpaceType.Dragonfly, 500, Vehicle<Dragonfly>("Dragonfly", (m, t) =>
+            MachineEntry(GeneralNameSpace.SpaceType.Dragonfly, 500, VehiclePrefab<Dragonfly>("Dragonfly", (m, t) =>
             {
-                m.weaponTransform = Weapon<LaserGun>(t, g => LaserGun(g, laser));
+                m.weaponTransform = VehicleWeapon<LaserGun>(t, g => VehicleLaserGun(g, laser));
                 m.wings = new[] { Obj("WingL", t).transform, Obj("WingR", t).transform };
                 m.engineSound = Child<AudioSource>(t, "Engine");
             })),
         };
-        lime03 = Vehicle<Lime03>("Lime03", (m, t) =>
+        lime03 = VehiclePrefab<Lime03>("Lime03", (m, t) =>
         {
             m.engineParticles = new[] { Child<ParticleSystem>(t, "Engine") };
             m.thrusterParticle = Child<ParticleSystem>(t, "Thruster");
         });
-        spawner.buildingsPrefabs[2] = new BuildingPrefab { prefab = MachinePortPrefab(), menu = portMenu = PortMenu(ui.transform), cost = 100 };
+        spawner.buildingsPrefabs[2] = new BuildingPrefab { prefab = MachinePortPrefab(), menu = portMenu = MachinePortMenuPanel(ui.transform), cost = 100 };
         return this;
     }
 
-    static MachinePrefab Machine(GeneralNameSpace.SpaceType type, float cost, GameObject prefab) =>
+    static MachinePrefab MachineEntry(GeneralNameSpace.SpaceType type, float cost, GameObject prefab) =>
         new MachinePrefab { type = type, cost = cost, prefab = prefab, image = new Sprite(), thumbnailColor = new Sprite(), thumbnailWhite = new Sprite() };
 
     /// <summary>A vehicle: the script with a sprite, a body, a collider, an animator and a light on
     /// its root; child 0 the rig (Appearance/Body/Part0..5, Part0 the facing pivot, Part4 and Part5
     /// the mech's arms), child 1 the interaction trigger; then what the builder adds. Its animator
     /// starts in the Waiting state.</summary>
-    GameObject Vehicle<T>(string name, Action<T, Transform> build) where T : MonoBehaviour
+    GameObject VehiclePrefab<T>(string name, Action<T, Transform> build) where T : MonoBehaviour
     {
         GameObject go = Body<T>(name);
         Add<Light2D>(go);
@@ -120,7 +120,7 @@ public partial class SpaceScene
     }
 
     /// <summary>A weapon with its muzzle flash and laser sight under it.</summary>
-    static Transform Weapon<W>(Transform parent, Action<W> set) where W : Weapon
+    static Transform VehicleWeapon<W>(Transform parent, Action<W> set) where W : Weapon
     {
         W weapon = Child(parent, "Weapon", set);
         Child<ParticleSystem>(weapon.transform, "Flash");
@@ -128,14 +128,14 @@ public partial class SpaceScene
         return weapon.transform;
     }
 
-    static void LaserGun(LaserGun gun, GameObject missile)
+    static void VehicleLaserGun(LaserGun gun, GameObject missile)
     {
         gun.prefab = missile;
         gun.settings = new LaserGunSettings { speed = 40f, damage = 20f, lifeTime = 2f, mode = GeneralNameSpace.LaserGunMode.Pistol };
     }
 
     /// <summary>A rocket: child 0 its smoke, a box collider and a light.</summary>
-    GameObject Missile<B>(string name) where B : MonoBehaviour
+    GameObject VehicleMissile<B>(string name) where B : MonoBehaviour
     {
         GameObject go = Body<B>(name);
         Add<BoxCollider2D>(go);
@@ -144,7 +144,7 @@ public partial class SpaceScene
         return go;
     }
 
-    static MechStatusUI MechStatus(Transform parent) => Child<MechStatusUI>(parent, "MechStatus", m =>
+    static MechStatusUI MechStatusPanel(Transform parent) => Child<MechStatusUI>(parent, "MechStatus", m =>
     {
         Transform Bars(string name)
         {
@@ -185,7 +185,7 @@ public partial class SpaceScene
         return go;
     }
 
-    static MachinePortMenu PortMenu(Transform parent) => Child<MachinePortMenu>(parent, "MachinePortMenu", m =>
+    static MachinePortMenu MachinePortMenuPanel(Transform parent) => Child<MachinePortMenu>(parent, "MachinePortMenu", m =>
     {
         m.dialog = Child<RectTransform>(m.transform, "Dialog");
         m.dialogTitle = Child<TextMeshProUGUI>(m.dialog, "Title");
@@ -210,10 +210,10 @@ public partial class SpaceScene
         m.gameObject.SetActive(false);
     });
 
-    public Astronaut astronaut => sc.controledObject as Astronaut;
+    public Astronaut ControlledAstronaut => sc.controledObject as Astronaut;
 
     /// <summary>Holds the key down for one frame, then lets it go and runs the given frames.</summary>
-    public void Press(KeyCode key, int frames = 3)
+    public void KeyTap(KeyCode key, int frames = 3)
     {
         Input.SetKey(key, true);
         Frames(1);
@@ -223,11 +223,11 @@ public partial class SpaceScene
 
     /// <summary>The astronaut's interaction trigger meets the object, as the physics engine reports
     /// it each step while they overlap.</summary>
-    public void Touch(Component obj) => astronaut.transform.GetChild(1).gameObject.SendMessage("OnTriggerStay2D", obj.GetComponent<Collider2D>());
+    public void MeetAstronaut(Component obj) => ControlledAstronaut.transform.GetChild(1).gameObject.SendMessage("OnTriggerStay2D", obj.GetComponent<Collider2D>());
 
     /// <summary>Builds the machine port on slot 0, where the astronaut starts, as the slot menu
     /// does, and gives the colony the parts.</summary>
-    public BuildingSlot Port(int parts = 1000)
+    public BuildingSlot BuildMachinePort(int parts = 1000)
     {
         SystemStatus.status.parts = parts;
         BuildingSlot slot = sc.elysium.architecture.GetSlot(0);
@@ -237,7 +237,7 @@ public partial class SpaceScene
 
     /// <summary>The port menu's window, the machine's button, then build (or go when it was built
     /// before): the machine bought, or null.</summary>
-    public ControlableMachine Buy(int index)
+    public ControlableMachine BuyMachine(int index)
     {
         int before = sc.spaceT.GetComponentsInChildren<ControlableMachine>().Length;
         portMenu.MachineWindow();
@@ -248,6 +248,6 @@ public partial class SpaceScene
         return all.Length > before ? all[all.Length - 1] : null;
     }
 
-    public static void Ground(Component obj, bool touching = true) =>
+    public static void SetGrounded(Component obj, bool touching = true) =>
         obj.GetComponent<Collider2D>().touchingLayers = touching ? 1 << LayerMask.NameToLayer("Elysium") : 0;
 }

@@ -1,4 +1,3 @@
-using System.Linq;
 using GeneralNameSpace;
 using UnityEngine;
 using Xunit;
@@ -14,9 +13,9 @@ public class VehicleTests
     /// its start-up animation reach the clip the machine waits for.</summary>
     static void BoardAndWake(SpaceScene s, ControlableMachine m, string clip = "Idle")
     {
-        s.Touch(m);
-        s.Press(KeyCode.E);
-        s.Press(KeyCode.Alpha1);
+        s.MeetAstronaut(m);
+        s.KeyTap(KeyCode.E);
+        s.KeyTap(KeyCode.Alpha1);
         m.GetComponent<Animator>().Play(clip);
         s.Frames(3);
     }
@@ -35,16 +34,16 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Frames(5);
-        s.Port();
+        s.BuildMachinePort();
         SystemStatus.status.machinesUnlockStatus[index] = true;
-        ControlableMachine m = s.Buy(index);
+        ControlableMachine m = s.BuyMachine(index);
 
         Assert.Equal(s.spawner.machinesPrefabs[index].type, m.type);
         Assert.Equal(1000 - (int)s.spawner.machinesPrefabs[index].cost, SystemStatus.status.parts);
         Assert.True(SystemStatus.status.machinesData[index].isActive && SystemStatus.status.machinesData[index].isBuildedFirstTime);
 
         s.Seconds(6);
-        if (control != PlayerControl.Dragonfly) SpaceScene.Ground(m);
+        if (control != PlayerControl.Dragonfly) SpaceScene.SetGrounded(m);
         BoardAndWake(s, m, control == PlayerControl.Dragonfly ? "Landed" : "Idle");
         Assert.Same(m, s.sc.controledObject);
         Assert.Equal(control, s.sc.PlayerControl);
@@ -68,10 +67,10 @@ public class VehicleTests
         Input.SetMouseButton(1, false);
         Input.SetAxis("Horizontal", 0);
         Input.SetAxis("Vertical", 0);
-        SpaceScene.Ground(m);
+        SpaceScene.SetGrounded(m);
         s.Frames(30);
-        s.Press(KeyCode.E);
-        Assert.NotNull(s.astronaut);
+        s.KeyTap(KeyCode.E);
+        Assert.NotNull(s.ControlledAstronaut);
         Assert.Equal(PlayerControl.Astronaut, s.sc.PlayerControl);
         Assert.False(s.ui.mechStatus.gameObject.activeSelf);
         s.AssertNoExceptions();
@@ -82,35 +81,37 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Seconds(3.5f);
-        Lime03 craft = Object.Instantiate(s.lime03, s.astronaut.transform.position, Quaternion.identity, s.sc.spaceT).GetComponent<Lime03>();
+        // Lime03 is not sold at the port, whose lists hold the nine machines: it stands in the scene.
+        Lime03 craft = Object.Instantiate(s.lime03, s.ControlledAstronaut.transform.position, Quaternion.identity, s.sc.spaceT).GetComponent<Lime03>();
         SystemStatus.status.isShotgunUnlocked = true;
-        s.Press(KeyCode.Alpha3);
-        s.astronaut.GetComponentInChildren<SpaceBody>().GetDamage(new SpaceDamage(null, null, Vector2.zero, 30, 0, Vector2.zero));
+        s.KeyTap(KeyCode.Alpha3);
+        s.ControlledAstronaut.GetComponentInChildren<SpaceBody>().GetDamage(new SpaceDamage(null, null, Vector2.zero, 30, 0, Vector2.zero));
         s.Frames(1);
 
-        s.Touch(craft);
+        s.MeetAstronaut(craft);
         Assert.True(s.ui.machineDialog.gameObject.activeSelf);
-        s.Press(KeyCode.E);
+        s.KeyTap(KeyCode.E);
         Assert.Same(craft, s.sc.controledObject);
         Assert.Equal(PlayerControl.Lime03, s.sc.PlayerControl);
-        s.Press(KeyCode.Alpha1);
+        s.KeyTap(KeyCode.Alpha1);
         Assert.Equal(AnimState.Activating, craft.activeAnim);
         s.Seconds(2.1f);
         Assert.Equal(AnimState.Idle, craft.activeAnim);
 
-        s.Press(KeyCode.E);
+        s.KeyTap(KeyCode.E);
         Assert.Equal(PlayerControl.Astronaut, s.sc.PlayerControl);
-        Assert.Equal(AstronautMode.Shotgun, s.astronaut.mode);
-        Assert.InRange(s.astronaut.health, 69f, 72f);
+        Assert.Equal(AstronautMode.Shotgun, s.ControlledAstronaut.mode);
+        Assert.InRange(s.ControlledAstronaut.health, 69f, 72f);
 
-        s.Touch(craft);
-        s.Press(KeyCode.E);
-        s.Press(KeyCode.Alpha1);
+        s.MeetAstronaut(craft);
+        s.KeyTap(KeyCode.E);
+        s.KeyTap(KeyCode.Alpha1);
         s.Seconds(2.1f);
         Input.SetAxis("Vertical", 1);
         s.Seconds(3.5f);
         Assert.Equal(AnimState.Moving, craft.activeAnim);
         Assert.True(craft.GetComponent<Rigidbody2D>().velocity.y > 0 && !craft.affectedGravity, "launched");
+        Assert.Equal(11f, s.sc.mainCamera.orthographicSize, 1);
         s.AssertNoExceptions();
     }
 
@@ -119,29 +120,29 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Frames(5);
-        s.Port();
-        ControlableMachine m = s.Buy(1);
+        s.BuildMachinePort();
+        ControlableMachine m = s.BuyMachine(1);
         m.AddEnergy(-300);
         s.Seconds(1);
         ControlableMachineDialog dialog = s.ui.machineDialog;
 
-        s.Touch(m);
+        s.MeetAstronaut(m);
         Assert.True(dialog.gameObject.activeSelf);
         dialog.info.onClick.Invoke();
         Assert.True(s.ui.objectInfo.gameObject.activeSelf);
         Assert.Equal(0.5f, s.ui.objectInfo.energyImage.fillAmount, 2);
         dialog.enter.onClick.Invoke();
         Assert.Same(m, s.sc.controledObject);
-        s.Press(KeyCode.Alpha1);
+        s.KeyTap(KeyCode.Alpha1);
         m.GetComponent<Animator>().Play("Idle");
         s.Frames(3);
-        s.Press(KeyCode.E);
-        Assert.NotNull(s.astronaut);
+        s.KeyTap(KeyCode.E);
+        Assert.NotNull(s.ControlledAstronaut);
 
         SystemStatus.status.isHubBuilded = true;
         SystemStatus.SaveStatus();
         s.Seconds(2.1f);
-        s.Touch(m);
+        s.MeetAstronaut(m);
         dialog.remove.onClick.Invoke();
         s.Frames(1);
         Assert.False(m, "removed");
@@ -150,7 +151,7 @@ public class VehicleTests
         Assert.False(SystemStatus.status.machinesData[1].isActive);
 
         int parts = SystemStatus.status.parts;
-        ControlableMachine again = s.Buy(1);
+        ControlableMachine again = s.BuyMachine(1);
         Assert.Equal(parts - 100, SystemStatus.status.parts);
         Assert.Equal(0.5f, again.GetPercentEnergy(), 2);
         s.AssertNoExceptions();
@@ -161,14 +162,14 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Frames(5);
-        s.Port(100);
-        Assert.Null(s.Buy(0));
+        s.BuildMachinePort(100);
+        Assert.Null(s.BuyMachine(0));
         Assert.Equal(100, SystemStatus.status.parts);
         Assert.False(SystemStatus.status.machinesData[0].isActive);
 
         SystemStatus.status.parts = 1000;
-        Assert.NotNull(s.Buy(0));
-        Assert.Null(s.Buy(0));
+        Assert.NotNull(s.BuyMachine(0));
+        Assert.Null(s.BuyMachine(0));
         Assert.Equal(700, SystemStatus.status.parts);
         s.AssertNoExceptions();
     }
@@ -178,8 +179,8 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Frames(5);
-        MachinePort port = (MachinePort)s.Port().building;
-        ControlableMachine m = s.Buy(0);
+        MachinePort port = (MachinePort)s.BuildMachinePort().building;
+        ControlableMachine m = s.BuyMachine(0);
         m.AddEnergy(-200);
         SystemStatus.status.energy = 150;
         s.Frames(1);
@@ -203,8 +204,8 @@ public class VehicleTests
     {
         var s = new SpaceScene().Space().Vehicles();
         s.Frames(5);
-        s.Port();
-        ControlableMachine m = s.Buy(2);
+        s.BuildMachinePort();
+        ControlableMachine m = s.BuyMachine(2);
         SystemStatus.status.energy = 500;
         s.Seconds(1);
         BoardAndWake(s, m);
@@ -213,7 +214,7 @@ public class VehicleTests
         Input.SetAxis("Horizontal", 1);
         s.Frames(2);
         Input.SetAxis("Horizontal", 0);
-        Assert.NotNull(s.astronaut);
+        Assert.NotNull(s.ControlledAstronaut);
         Assert.Contains(s.sc.robotsAI.tasks, t => t is TankTask tank && tank.machine == m);
 
         m.GetDamage(new SpaceDamage(null, null, m.transform.position, m.fullHealth * 0.85f, 0, Vector2.zero), null);
