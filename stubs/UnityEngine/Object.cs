@@ -139,6 +139,12 @@ namespace UnityEngine
                 foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
+            if (value is IDictionary dictionary)
+            {
+                IDictionary copy = (IDictionary)Activator.CreateInstance(type);
+                foreach (DictionaryEntry entry in dictionary) copy[entry.Key] = CopyValue(entry.Value, map);
+                return copy;
+            }
             if (type.IsValueType) return value;
             if (type.IsSerializable && !(value is IEnumerable))
             {
