@@ -12,7 +12,7 @@ public abstract class BuildingMenu : MonoBehaviour
 	/// </summary>
 	public void Remove()
 	{
-		SC.System.uiController.prompt.ShowPrompt(GC.main.localization.GetText("REMOVE_BUILDING_PROMPT"), GC.main.localization.GetText("BUILDING_" + activeSlot.index), null, PromptRemove);
+		SC.System.uiController.prompt.ShowPrompt(GC.main.localization.GetText("REMOVE_BUILDING_PROMPT"), GC.main.localization.GetText("BUILDING_NAME_" + SystemStatus.status.buildingSlotData[activeSlot.index].buildingIndex), null, PromptRemove);
 	}
 
 	public void PromptRemove()

@@ -13,6 +13,7 @@ public class Hub : Building
     private void Awake()
     {
         type = GeneralNameSpace.SpaceType.Building;
+        animator = GetComponent<Animator>();
         diods = GetComponent<Diods>();
 
         // Set in Awake so it is already true before other objects run Start.

@@ -8,6 +8,7 @@ public class Laboratory : Building
     private void Awake()
     {
         type = GeneralNameSpace.SpaceType.Building;
+        animator = GetComponent<Animator>();
 
         diods = GetComponent<Diods>();
     }

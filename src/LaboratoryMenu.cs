@@ -167,6 +167,22 @@ public class LaboratoryMenu : BuildingMenu
     /// </summary>
     public void TryUnlock(int index)
     {
+        float price = Price(index);
+
+        if (SystemStatus.status.xp >= price)
+        {
+            SC.System.uiController.prompt.ShowPrompt(GC.main.localization.GetText("TECHNOLOGY_PROMPT"), price.ToString() + " XP", null, Unlock, index);
+        }
+        else
+        {
+            AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+            Notifications.Add(GC.main.localization.GetText("NO_RESOURCES"), true);
+
+        }
+    }
+
+    float Price(int index)
+    {
         float price = 0;
 
         switch (index)
@@ -181,24 +197,12 @@ public class LaboratoryMenu : BuildingMenu
                 price = technologyCosts[index];
                 break;
         }
-
-        if (SystemStatus.status.xp >= price)
-        {
-            // The prompt shows and Unlock removes the full technologyCosts[index], not the
-            // discounted price checked above.
-            SC.System.uiController.prompt.ShowPrompt(GC.main.localization.GetText("TECHNOLOGY_PROMPT"), technologyCosts[index].ToString() + " XP", null, Unlock, index);
-        }
-        else
-        {
-            AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
-            Notifications.Add(GC.main.localization.GetText("NO_RESOURCES"), true);
-
-        }
+        return price;
     }
 
     public void Unlock(int index)
     {
-        SystemStatus.RemoveXP(technologyCosts[index]);
+        if (!SystemStatus.RemoveXP((int)Price(index))) return;
         AC.sound.Play((Vector2)SC.System.mainCameraT.position, "TechnologyBuild", 1f);
         Technology.UnlockTechnology(index);
         // Rebuilds the window so the newly unlocked button is disabled and the resource labels

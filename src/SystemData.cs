@@ -140,10 +140,10 @@ public class SystemData
         }
 
         //Building save lists
-        buildingUnlockStatus = new bool[12];
-        // Only building 0 starts unlocked out of 12.
+        buildingUnlockStatus = new bool[13];
+        // Only building 0 starts unlocked out of 13.
         buildingUnlockStatus[0] = true;
-        for (int i = 1; i < 12; i++)
+        for (int i = 1; i < 13; i++)
         {
             buildingUnlockStatus[i] = false;
         }

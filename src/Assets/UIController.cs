@@ -109,7 +109,7 @@ namespace Assets
             go.transform.SetParent(SC.System.uiController.buildSlots);
             BuildingSlotUI bUI = go.AddComponent<BuildingSlotUI>();
 
-            bUI.SetSlot(id, unlocked, descriptionKey);
+            bUI.SetSlot(id, !unlocked, descriptionKey);
 
             bUI.rectTransform.position = position;
             bUI.rectTransform.rotation = Quaternion.Euler(0f, 0f, rotationZ);

@@ -103,6 +103,8 @@ namespace UnityEngine
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         public RuntimeAnimatorController runtimeAnimatorController;
         public int layerCount = 1;
+        /// <summary>Host API: the clip the current state plays, as the host gives it (none by default).</summary>
+        public AnimationClip currentClip;
 
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out object v) && (bool)v;
@@ -112,7 +114,7 @@ namespace UnityEngine
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
         public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => currentClip == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = currentClip } };
     }
 
     public class ParticleSystem : Component
