@@ -54,6 +54,10 @@ public class BuildingTests
         Assert.False(slotMenu.gameObject.activeSelf);
         Assert.False(slot.slotUI.gameObject.activeSelf);
         Assert.True(building.menu.gameObject.activeSelf && scene.buildingDialogs[index].gameObject.activeSelf);
+        slot.gameObject.SendMessage("OnTriggerExit2D", Astronaut(scene));
+        Assert.False(scene.buildingDialogs[index].gameObject.activeInHierarchy);
+        slot.gameObject.SendMessage("OnTriggerEnter2D", Astronaut(scene));
+        Assert.True(scene.buildingDialogs[index].gameObject.activeInHierarchy);
         scene.Seconds(1);
 
         scene.ClickBuildingDialog(index, 1);

@@ -82,7 +82,7 @@ public partial class SpaceScene
                 heap.boxTransform = Obj("Box", t).transform;
                 break;
             case Turret turret:
-                Child<LineRenderer>(t, "Laser");
+                Child<LineRenderer>(t, "Laser", l => l.positionCount = 2);
                 turret.gunTransform = Obj("Gun", t).transform;
                 Child<LaserGun>(turret.gunTransform, "Muzzle", g => g.settings = new LaserGunSettings { mode = GeneralNameSpace.LaserGunMode.Pistol });
                 Child<ParticleSystem>(turret.gunTransform.GetChild(0), "Flash");
@@ -235,6 +235,41 @@ public partial class SpaceScene
         GameObject alien = Object.Instantiate(prefab, sc.spaceT);
         alien.transform.position = position;
         return alien.GetComponent<SpaceObject>();
+    }
+
+    /// <summary>A robot with what its Awake and Start read: the appearance (child 0) with the
+    /// antenna light and the gun, the AI (child 1).</summary>
+    public Robot PortRobot(Vector3 position)
+    {
+        GameObject prefab = Prefab("Robot");
+        Add<Rigidbody2D>(prefab);
+        Add<CircleCollider2D>(prefab);
+        Transform look = Obj("Appearance", prefab.transform).transform;
+        Add<SpriteRenderer>(look.gameObject, r => r.sortingLayerName = "Space");
+        Child<Light2D>(look, "Antenna");
+        Child<LaserGun>(look, "Gun", g => g.settings = new LaserGunSettings());
+        Add<RobotAI>(Child<CircleCollider2D>(prefab.transform, "AI").gameObject);
+        Add<Robot>(prefab, r => r.settings = new RobotSettings { HEALTH = 300, VISION = 10 });
+        GameObject robot = Object.Instantiate(prefab, sc.spaceT);
+        robot.transform.position = position;
+        return robot.GetComponent<Robot>();
+    }
+
+    public GameObject HealthPlantPrefab()
+    {
+        GameObject plant = Body<HealthPlant>("HealthPlant", "Planet");
+        Add<ParticleSystem>(plant);
+        return plant;
+    }
+
+    /// <summary>A toxic plant: its damage trigger is child 1.</summary>
+    public GameObject ToxicPlantPrefab()
+    {
+        GameObject plant = Body<ToxicPlant>("ToxicPlant", "Planet");
+        Obj("Leaves", plant.transform);
+        Child<CircleCollider2D>(plant.transform, "Damage", c => c.isTrigger = true);
+        Child<ParticleSystem>(plant.transform, "Spores");
+        return plant;
     }
 
     /// <summary>Delivers a trigger stay each physics step, as the physics engine would.</summary>
