@@ -26,6 +26,8 @@ namespace UnityEngine
             timeSinceLevelLoad += deltaTime;
         }
         internal static void LevelLoaded() => timeSinceLevelLoad = 0f;
+        /// <summary>Inside FixedUpdate deltaTime reads the fixed step, as in Unity.</summary>
+        internal static void FixedStep(bool inside, float frameDelta) => deltaTime = inside ? fixedDeltaTime : frameDelta;
         internal static void Reset()
         {
             timeScale = 1f;

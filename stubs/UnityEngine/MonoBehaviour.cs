@@ -200,11 +200,14 @@ namespace UnityEngine
             for (List<MonoBehaviour> pending; (pending = AwakeBehaviours().FindAll(mb => !mb.started && mb.enabled)).Count > 0;)
                 foreach (MonoBehaviour mb in pending) if (mb.isActiveAndEnabled && !mb.started) mb.RunStart();
             List<MonoBehaviour> behaviours = AwakeBehaviours();
-            fixedAccumulator += Time.deltaTime;
+            float frameDelta = Time.deltaTime;
+            fixedAccumulator += frameDelta;
             while (Time.timeScale > 0f && fixedAccumulator >= Time.fixedDeltaTime)
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
+                Time.FixedStep(true, frameDelta);
                 Send(behaviours, "FixedUpdate");
+                Time.FixedStep(false, frameDelta);
             }
             Send(behaviours, "Update");
             foreach (MonoBehaviour mb in behaviours)
