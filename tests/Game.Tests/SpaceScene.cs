@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using Assets;
 using TMPro;
 using UnityEngine;
@@ -22,13 +23,18 @@ public partial class SpaceScene
     public Spawner spawner;
     readonly Transform prefabs;
 
-    public SpaceScene()
+    /// <summary>Pass the dataPath of an earlier scene to start again on its save and settings.</summary>
+    public SpaceScene(string earlierDataPath = null)
     {
         EngineLoop.Reset();
-        dataPath = Path.Combine(Path.GetTempPath(), "space-tests", Guid.NewGuid().ToString("N"));
+        dataPath = earlierDataPath ?? Path.Combine(Path.GetTempPath(), "space-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dataPath);
         Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
         Application.logMessageReceived += OnLog;
+        // A fresh player holds no handlers of scenes that are gone, and is not paused.
+        foreach (string e in new[] { "onSaved", "onUpdateResources" })
+            typeof(SystemStatus).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        GameMenu.isPause = false;
         prefabs = new GameObject("Prefabs").transform;
         prefabs.gameObject.SetActive(false);
     }
@@ -139,7 +145,7 @@ public partial class SpaceScene
             ui.slowMotionPanel = Child<Image>(go.transform, "SlowMotion");
             ui.gameOver = Child<TextMeshProUGUI>(go.transform, "GameOver");
             ui.saveAnimator = Child<Animator>(go.transform, "Save");
-            ui.cursor = Child<DynamicCursor>(go.transform, "Cursor", c => c.coursors = new Texture2D[6]);
+            ui.cursor = Child<DynamicCursor>(go.transform, "Cursor", c => c.coursors = Array.ConvertAll(new int[6], i => new Texture2D()));
             ui.unlockedSlot = new Sprite { name = "unlocked" };
             ui.lockedSlot = new Sprite { name = "locked" };
             ui.astronautStatus = StatusPanel<AstronautStatusUI>(go.transform, "AstronautStatus");
@@ -211,6 +217,7 @@ public partial class SpaceScene
             Obj("Frame", ui.slotPrefab.transform);
             Child<Image>(ui.slotPrefab.transform, "Icon");
             Child<TextMeshProUGUI>(ui.slotPrefab.transform, "Label");
+            Hud(go.transform);
         }).GetComponent<UIController>();
         Transform spaceT = Root("Space", go =>
         {
