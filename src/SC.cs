@@ -712,7 +712,7 @@ public class SC : MonoBehaviour
         // Stored so NextGame can respawn the astronaut near the place of death.
         deathAngle = controledObject.elysiumRotation.eulerAngles.z;
         // The penalty grows with days survived: 5% up to day 5, 10% up to day 10, 15% after that.
-        // For 200 parts on day 7 that removes 20. Parts and XP truncate toward zero.
+        // For 200 parts on day 7 UIController.GameOver removes 20. Parts and XP truncate toward zero.
         int percent = 0;
         if (SystemStatus.status.day <= 5)
         {
@@ -727,9 +727,6 @@ public class SC : MonoBehaviour
             percent = 15;
         }
         uiController.GameOver(percent);
-        SystemStatus.RemoveEnergy(SystemStatus.status.energy * (float)percent / 100f);
-        SystemStatus.RemoveParts((int)((float)SystemStatus.status.parts * (float)percent / 100f));
-        SystemStatus.RemoveXP((int)((float)SystemStatus.status.xp * (float)percent / 100f));
         SystemStatus.status.stats[1]++;
     }
 
