@@ -114,6 +114,8 @@ public class GameMenu : MonoBehaviour
     public void MainMenu()
     {
         Resume();
+        // The scene goes before HideMenu's wait ends, so the static pause flag is cleared here.
+        isPause = false;
         GC.main.MainMenu();
     }
     public void Exit()

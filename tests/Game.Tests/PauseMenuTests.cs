@@ -1,0 +1,88 @@
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>S13: Escape opens and closes the pause menu; what its controls set is saved to
+/// settings.set and comes back on the next start.</summary>
+public class PauseMenuTests
+{
+    [Fact]
+    public void SettingsSetInThePauseMenuComeBackOnTheNextStart()
+    {
+        SpaceScene scene = new SpaceScene().Space();
+        scene.Frames(2);
+        var input = scene.sc.transform.GetChild(0).GetComponent<AstronautInputPC>();
+        scene.Key(KeyCode.Escape);
+        GameMenu menu = scene.menu;
+        Assert.True(menu.gameObject.activeSelf && menu.aboutPanel.activeSelf && !menu.optionsPanel.activeSelf);
+        Assert.True(GameMenu.isPause && !input.enabled);
+        Assert.Equal((0f, 0f), (Time.timeScale, Time.fixedDeltaTime));
+
+        SpaceScene.Click(menu, "Options");
+        Assert.True(menu.gamePanel.activeSelf && menu.notificationsToggle.isOn && !menu.buildPauseToggle.isOn);
+        menu.languageDropdown.value = 1;
+        menu.notificationsToggle.isOn = false;
+        menu.damageInfoToggle.isOn = false;
+        menu.resourcesToggle.isOn = false;
+        menu.bloodToggle.isOn = false;
+        menu.slowMotionToggle.isOn = false;
+        menu.buildPauseToggle.isOn = true;
+        SpaceScene.Click(menu, "Graphics");
+        Assert.Equal(1, menu.frameRateDropdown.value);
+        menu.resolutionDropdown.value = 0;
+        menu.fullscreenToggle.isOn = false;
+        menu.frameRateDropdown.value = 2;
+        menu.vSyncToggle.isOn = true;
+        SpaceScene.Click(menu, "Sound");
+        Assert.Equal(-30f, menu.musicSlider.value);
+        menu.musicSlider.value = -12;
+        menu.effectSlider.value = -6;
+        Assert.False(File.Exists(PersistentData.GetGameDataPath()));
+
+        scene.Key(KeyCode.Escape);
+        Assert.True(File.Exists(Path.Combine(scene.dataPath, "settings.set")));
+        scene.Frames(5);
+        Assert.False(menu.gameObject.activeSelf || GameMenu.isPause);
+        Assert.True(input.enabled);
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
+        scene.AssertNoExceptions();
+
+        Screen.SetResolution(1920, 1080, true, 60);
+        Application.targetFrameRate = QualitySettings.vSyncCount = 0;
+        SpaceScene next = new SpaceScene(scene.dataPath).Space();
+        next.Frames(1);
+        GameData s = GameStatus.status;
+        Assert.Equal((1, false, false, false, false, false, true), (s.language, s.enableNotifications, s.enableDamageInfo, s.enableResourcesInfo, s.enableBlood, s.enableSlowMotion, s.enableBuildPause));
+        Assert.Equal((false, 1280, 720, 90, 1, -12f, -6f), (s.fullscreen, s.resolutionX, s.resolutionY, s.fpsLimit, s.vSyncCount, s.musicVolume, s.effectsVolume));
+        Assert.Equal((1280, 720, false, 90, 1), (Screen.width, Screen.height, Screen.fullScreen, Application.targetFrameRate, QualitySettings.vSyncCount));
+        Assert.Equal(Localization.LanguageMode.polish, GC.main.localization.currentLanguage);
+        AC.sound.masterMixer.GetFloat("MusicVolume", out float music);
+        AC.sound.masterMixer.GetFloat("EffectsVolume", out float effects);
+        Assert.Equal((-12f, -6f), (music, effects));
+    }
+
+    [Fact]
+    public void MainMenuAndExitResumeAndSave()
+    {
+        SpaceScene scene = new SpaceScene().Space();
+        scene.Frames(2);
+        bool quit = false;
+        System.Action onQuit = () => quit = true;
+        Application.quitting += onQuit;
+        scene.Key(KeyCode.Escape);
+        SpaceScene.Click(scene.menu, "Exit");
+        Application.quitting -= onQuit;
+        Assert.True(quit && File.Exists(PersistentData.GetGameDataPath()));
+
+        File.Delete(PersistentData.GetGameDataPath());
+        scene.Frames(5);
+        scene.Key(KeyCode.Escape);
+        SpaceScene.Click(scene.menu, "MainMenu");
+        scene.Frames(1);
+        Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.True(File.Exists(PersistentData.GetGameDataPath()));
+        Assert.True(GC.main != null && SC.System == null);
+        Assert.False(GameMenu.isPause);
+        Assert.Equal(1f, Time.timeScale);
+    }
+}
