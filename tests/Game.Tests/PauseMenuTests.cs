@@ -75,8 +75,9 @@ public class PauseMenuTests
         Assert.True(quit && File.Exists(PersistentData.GetGameDataPath()));
 
         File.Delete(PersistentData.GetGameDataPath());
-        scene.Frames(5);
+        scene.Frames(10);
         scene.Key(KeyCode.Escape);
+        Assert.True(scene.menu.gameObject.activeSelf && GameMenu.isPause);
         SpaceScene.Click(scene.menu, "MainMenu");
         scene.Frames(1);
         Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
