@@ -23,6 +23,8 @@ public class SceneStartTests
         Assert.IsType<Astronaut>(sc.controledObject);
         Assert.InRange(sc.spaceT.GetComponentsInChildren<EnergyBox>().Length, 15, 20);
         Assert.InRange(sc.spaceT.GetComponentsInChildren<PartsBox>().Length, 15, 20);
+        Assert.InRange(sc.spaceT.GetComponentsInChildren<Rock>().Length, 6, 12);
+        Assert.NotEmpty(sc.spaceT.GetComponentsInChildren<EnergyRock>().Concat<SpaceObject>(sc.spaceT.GetComponentsInChildren<TinyMonster>()));
 
         // The build menu builds the Hub; the robot and vehicle ports add their saved entries.
         sc.elysium.architecture.GetSlot(3).Build(0);
@@ -53,6 +55,7 @@ public class SceneStartTests
         Assert.True(sc.isDay);
         Assert.Equal(2, SystemStatus.status.day);
         Assert.True(File.Exists(Path.Combine(scene.dataPath, "save.ias")));
+        Assert.True(scene.ui.saveAnimator.GetBool("Save"));
         scene.AssertNoExceptions();
 
         SpaceScene next = new SpaceScene(scene.dataPath).Space().SaveObjects();
