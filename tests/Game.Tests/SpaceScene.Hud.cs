@@ -4,8 +4,9 @@ using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
-/// <summary>The rest of the HUD: the game-over tips, the pause menu, the prompt and the floating
-/// resource and damage texts, wired as the inspector would.</summary>
+/// <summary>The rest of the HUD: the game-over tips, the pause menu, the prompt, the machine and
+/// robot dialogs, the object info's name field and the floating resource and damage texts, wired
+/// as the inspector would.</summary>
 public partial class SpaceScene
 {
     public GameMenu menu;
@@ -73,7 +74,6 @@ public partial class SpaceScene
             Btn(o, "Sound", m.SoundOptions);
             Btn(o, "Control", m.ControlOptions);
             Btn(o, "Credits", m.Credits);
-            Btn(o, "Back", m.Resume);
             m.gamePanel = Obj("GamePanel", o);
             Transform g = m.gamePanel.transform;
             m.languageDropdown = Child<TMP_Dropdown>(g, "Language", d => d.onValueChanged.AddListener(m.Language));
