@@ -94,6 +94,12 @@ public class RobotDialog : MonoBehaviour
 
     private void Remove()
     {
+        DisableDialog();
+        // Frees the robot's save slot and UI, and hands its task back, as its death does.
+        SystemStatus.status.robotsData[robot.dataIndex].robotIndex = -1;
+        SC.System.uiController.RemoveObjectUI(robot);
+        robot.robotAI?.RemoveAI();
+        Destroy(robot.gameObject);
     }
 
     public void DefalultName()

@@ -112,7 +112,8 @@ namespace UnityEngine
         public void ResetTrigger(string name) => parameters.Remove(name);
         public void SetLayerWeight(int layerIndex, float weight) => layerWeights[layerIndex] = weight;
         public float GetLayerWeight(int layerIndex) => layerWeights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
-        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new AnimatorClipInfo[0];
+        /// <summary>A controller always plays a state; with no clips here it is a blank one.</summary>
+        public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) => new[] { new AnimatorClipInfo { clip = new AnimationClip() } };
     }
 
     public class ParticleSystem : Component
