@@ -126,7 +126,7 @@ public class AlienAI : AgentAI
     {
         switch (spaceObject.type)
         {
-            case SpaceType.Player:
+            case SpaceType.Astronaut:
             case SpaceType.Alien:
             case SpaceType.Trolley:
             case SpaceType.Mech:
