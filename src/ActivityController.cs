@@ -172,8 +172,8 @@ public class PortalAcitity : Activity
 
     public override bool CheckActivity()
     {
-        // At most two portals may exist under the space root.
-        return SC.System.spaceT.GetComponentsInChildren<Portal>().Length < 2;
+        // At most two portals may exist; each stands under its field on the planet.
+        return SC.System.elysiumT.GetComponentsInChildren<Portal>().Length < 2;
     }
 }
 public class CapsuleActivity : Activity
