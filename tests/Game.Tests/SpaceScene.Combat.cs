@@ -38,22 +38,34 @@ public partial class SpaceScene
         return go;
     }
 
-    /// <summary>A projectile: smoke on child 0 when it has some, a box collider and a light.</summary>
-    GameObject Shell<T>(string name, bool smoke = false) where T : MonoBehaviour
-    {
-        GameObject go = Body<T>(name);
-        if (smoke) Child<ParticleSystem>(go.transform, "Smoke");
-        Add<BoxCollider2D>(go);
-        Child<Light2D>(go.transform, "Light");
-        return go;
-    }
-
     public LaserGun Laser(Transform parent, GameObject missile, LaserGunMode mode = LaserGunMode.Pistol) => Child<LaserGun>(parent, "Gun", g =>
     {
         g.prefab = missile;
         g.settings = new LaserGunSettings { speed = 40f, damage = 10f, lifeTime = 2f, forcePower = 100, mode = mode };
         Child<ParticleSystem>(g.transform, "Flash");
     });
+
+    /// <summary>A weapon of the kind (Rocket, AutoRocket, Granate, LaserBomb, Magnet) with its
+    /// projectile prefab.</summary>
+    public Weapon Gun(string kind, Transform parent)
+    {
+        (Weapon gun, Type bullet) = kind switch
+        {
+            "Rocket" => (Child<RocketGun>(parent, kind, g => g.settings = new RocketGunSettings { speed = 20, damage = 70, lifeTime = 3, forcePower = 300 }), typeof(Rocket)),
+            "AutoRocket" => (Child<AutoRocketGun>(parent, kind, g => g.settings = new AutoRocketGunSettings { speed = 20, startSpeed = 5, rotationSpeed = 10, damage = 50, lifeTime = 4, forcePower = 300 }), typeof(AutoRocket)),
+            "Granate" => (Child<GranateGun>(parent, kind, g => g.settings = new GranateGunSettings { minStartSpeed = 10, maxStartSpeed = 20, damage = 80, lifeTime = 3, forcePower = 500 }), typeof(Granate)),
+            "LaserBomb" => (Child<LaserBombGun>(parent, kind, g => g.settings = new LaserBombGunSettings { speed = 20, damage = 60, lifeTime = 3, reflect = 1, forcePower = 200 }), typeof(LaserBombMissile)),
+            _ => ((Weapon)Child<MagneticGun>(parent, kind, g => g.settings = new MagneticGunSettings { startSpeed = 15, damage = 40, lifeTime = 3, forcePower = 100 }), typeof(Magnet)),
+        };
+        GameObject shell = gun.prefab = Prefab(kind + "Shell");
+        if (kind.EndsWith("Rocket")) Child<ParticleSystem>(shell.transform, "Smoke");
+        Add<SpriteRenderer>(shell);
+        Add<Rigidbody2D>(shell);
+        Add<BoxCollider2D>(shell);
+        Child<Light2D>(shell.transform, "Light");
+        shell.AddComponent(bullet);
+        return gun;
+    }
 
     /// <summary>The robots for sale (spawner.robotsPrefabs), the trolley they push, the robot port
     /// menu and the robot dialog.</summary>
@@ -124,7 +136,7 @@ public partial class SpaceScene
     public SpaceScene Enemies()
     {
         Effects();
-        GameObject missile = laserMissile = Body<LaserMissile>("AlienLaser");
+        GameObject missile = laserMissile = Body<LaserMissile>("Laser");
         GameObject Alien(AlienType kind) => Agent<Alien, AlienAI, CapsuleCollider2D>("Alien" + kind, (a, look) =>
         {
             a.alienType = kind;
@@ -143,11 +155,7 @@ public partial class SpaceScene
         spawner.droneRed = spawner.droneOrange = spawner.droneYellow = Agent<Drone, DroneAI, CapsuleCollider2D>("Drone", (d, look) => Laser(look, missile));
         spawner.weaver = Agent<Weaver, WeaverAI, CapsuleCollider2D>("Weaver", (w, look) =>
         {
-            Child<AutoRocketGun>(look, "Launcher", g =>
-            {
-                g.prefab = Shell<AutoRocket>("AutoRocket", true);
-                g.settings = new AutoRocketGunSettings { speed = 20, startSpeed = 5, rotationSpeed = 10, damage = 50, lifeTime = 4, forcePower = 300, boomType = ExplosionType.Normal };
-            });
+            Gun("AutoRocket", look);
             Child<ParticleSystem>(look, "Flash");
             Child<LineRenderer>(look, "Sight");
         });
@@ -156,17 +164,9 @@ public partial class SpaceScene
         {
             d.wheels = new[] { Obj("Wheel", look).transform };
             Child<ParticleSystem>(look, "Flash");
-            Child<GranateGun>(look, "Mortar", g =>
-            {
-                g.prefab = Shell<Granate>("Granate");
-                g.settings = new GranateGunSettings { minStartSpeed = 10, maxStartSpeed = 20, damage = 80, lifeTime = 3, forcePower = 500 };
-            });
+            Gun("Granate", look);
         });
-        spawner.plate = Agent<Plate, PlateAI, CapsuleCollider2D>("Plate", (p, look) => Child<LaserBombGun>(look, "Bomber", g =>
-        {
-            g.prefab = Shell<LaserBombMissile>("LaserBomb");
-            g.settings = new LaserBombGunSettings { speed = 20, damage = 60, lifeTime = 3, reflect = 1, forcePower = 200 };
-        }));
+        spawner.plate = Agent<Plate, PlateAI, CapsuleCollider2D>("Plate", (p, look) => Gun("LaserBomb", look));
         return this;
     }
 
@@ -225,8 +225,8 @@ public partial class SpaceScene
         return go;
     }
 
-    /// <summary>Explosions, parts, blood and their masks, the mine, and the damage and resource
-    /// popups.</summary>
+    /// <summary>Explosions, parts, blood and their masks, the mine, the damage and resource popups,
+    /// and the machine dialog that the astronaut's aim closes.</summary>
     public SpaceScene Effects()
     {
         GameObject Boom(string name)
@@ -260,6 +260,7 @@ public partial class SpaceScene
         Add<SpriteRenderer>(spawner.explosionMask);
         Add<ExplosionMask>(spawner.explosionMask);
         spawner.mina = Body<Mina>("Mina");
+        ui.machineDialog = UIPart<ControlableMachineDialog>("MachineDialog", null);
         ui.damageText = Prefab("DamageText");
         Add<RectTransform>(ui.damageText);
         Add<TextMeshProUGUI>(ui.damageText);

@@ -1,0 +1,180 @@
+using System.Linq;
+using Assets;
+using GeneralNameSpace;
+using UnityEngine;
+using Xunit;
+
+/// <summary>S11: weapons, hits on body parts, health bars, damage popups, explosions, blood, death
+/// and XP.</summary>
+public class CombatTests
+{
+    static SpaceScene Scene()
+    {
+        var scene = new SpaceScene().Space().Robots().Enemies();
+        scene.Frames(2);
+        return scene;
+    }
+
+    static Collision2D Hit(Component part) => new Collision2D
+    {
+        collider = part.GetComponent<Collider2D>(),
+        contacts = new[] { new ContactPoint2D { point = part.transform.position, normal = Vector2.up } },
+    };
+
+    static T[] All<T>() where T : Object => Object.FindObjectsOfType<T>();
+
+    [Fact]
+    public void AstronautShootsAnAlienDeadForXp()
+    {
+        SpaceScene scene = Scene();
+        Astronaut astronaut = (Astronaut)scene.sc.controledObject;
+        var alien = (Alien)scene.spawner.Create(SpaceType.AlienPistol, astronaut.transform.position + new Vector3(6, 0, 0));
+        AlienBody head = alien.GetComponentsInChildren<AlienBody>().First(b => b.weightDamage == 1f);
+        int xp = SystemStatus.status.xp;
+        float kills = SystemStatus.status.stats[2];
+        Input.mousePosition = scene.sc.mainCamera.WorldToScreenPoint(alien.transform.position);
+        Input.SetMouseButton(1, true);
+        scene.Seconds(3.5f);
+
+        for (int shot = 1; shot <= 10; shot++)
+        {
+            Input.SetMouseButton(0, true);
+            scene.Frames(2);
+            Input.SetMouseButton(0, false);
+            LaserMissile missile = scene.sc.spaceT.GetComponentInChildren<LaserMissile>();
+            missile.gameObject.SendMessage("OnCollisionEnter2D", Hit(head));
+            scene.Seconds(0.6f);
+            if (shot == 1)
+            {
+                Assert.Equal(90f, alien.health);
+                var bar = (HealthObjectUI)scene.ui.objectsUI[alien];
+                Assert.True(bar.gameObject.activeSelf);
+                Assert.Equal(0.9f, bar.healthImage.fillAmount, 3);
+                Assert.Contains(scene.ui.damageTexts_Transform.GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text == "Headshot");
+                Assert.Same(astronaut, (alien.alienAI.task as DestroyTask)?.target);
+            }
+        }
+
+        Assert.True(alien.isDead);
+        Assert.Equal((xp + 40, kills + 1), (SystemStatus.status.xp, SystemStatus.status.stats[2]));
+        Assert.False(scene.ui.objectsUI.ContainsKey(alien));
+        Assert.False(alien.alienAI);
+        Assert.NotEmpty(All<BloodBoom>());
+        Assert.Contains(scene.ui.damageTexts_Transform.GetComponentsInChildren<ResourceText>(), r => r.GetComponent<TMPro.TextMeshProUGUI>().text == "40");
+        Input.SetMouseButton(1, false);
+        scene.Seconds(25);
+        Assert.False(alien);
+        scene.AssertNoExceptions();
+    }
+
+    [Theory]
+    [InlineData("Rocket", 70f)]
+    [InlineData("AutoRocket", 50f)]
+    [InlineData("Granate", 80f)]
+    [InlineData("LaserBomb", 60f)]
+    [InlineData("Magnet", 40f)]
+    public void ProjectileDamagesTheBodyItHitsButNotItsOwner(string kind, float damage)
+    {
+        SpaceScene scene = Scene();
+        SpaceObject owner = scene.sc.controledObject;
+        var target = (Destroyer)scene.spawner.Create(SpaceType.Destroyer, owner.transform.position + new Vector3(5, 0, 0));
+        Weapon gun = scene.Gun(kind, owner.transform);
+        gun.SetWeapon(owner);
+        scene.Frames(1);
+        float health = owner.health;
+
+        WeaponBullet Fire()
+        {
+            if (gun is AutoRocketGun) gun.Shot((Transform)null); else gun.Shot();
+            scene.Frames(1);
+            return scene.sc.spaceT.GetComponentsInChildren<WeaponBullet>().Last();
+        }
+        Fire().gameObject.SendMessage("OnCollisionEnter2D", Hit(owner.GetComponentInChildren<SpaceBody>()));
+        scene.Frames(2);
+        Assert.Equal(health, owner.health);
+
+        int booms = All<Explosion>().Length;
+        WeaponBullet shell = Fire();
+        shell.gameObject.SendMessage("OnCollisionEnter2D", Hit(target.GetComponentInChildren<SpaceBody>()));
+        scene.Frames(2);
+
+        Assert.Equal(target.fullHealth - damage, target.health);
+        Assert.True(All<Explosion>().Length > booms);
+        scene.Seconds(1.5f);
+        Assert.False(shell);
+        scene.AssertNoExceptions();
+    }
+
+    [Fact]
+    public void MineGoesOffOnlyUnderAnEnemy()
+    {
+        SpaceScene scene = Scene();
+        SpaceObject astronaut = scene.sc.controledObject;
+        Mina mine = scene.spawner.CreateMina(astronaut.transform.position);
+        var drone = (Drone)scene.spawner.Create(SpaceType.Drone, astronaut.transform.position + new Vector3(2, 0, 0));
+        scene.Frames(1);
+        float health = astronaut.health;
+
+        mine.gameObject.SendMessage("OnCollisionEnter2D", Hit(astronaut.GetComponentInChildren<SpaceBody>()));
+        scene.Frames(1);
+        Assert.True(mine);
+        Assert.Equal(health, astronaut.health);
+
+        int xp = SystemStatus.status.xp;
+        mine.gameObject.SendMessage("OnCollisionEnter2D", Hit(drone.GetComponentInChildren<SpaceBody>()));
+        scene.Frames(1);
+        Assert.False(mine);
+        Assert.False(drone);
+        Assert.Equal(xp + 15, SystemStatus.status.xp);
+        scene.AssertNoExceptions();
+    }
+
+    [Theory]
+    [InlineData(SpaceType.AlienCarabine, 35)]
+    [InlineData(SpaceType.AlienShotgun, 50)]
+    [InlineData(SpaceType.Weaver, 150)]
+    [InlineData(SpaceType.Well, 80)]
+    [InlineData(SpaceType.Destroyer, 350)]
+    [InlineData(SpaceType.Plate, 100)]
+    public void EnemyKilledGivesItsXpAndLeavesItsHealthBar(SpaceType type, int xp)
+    {
+        SpaceScene scene = Scene();
+        SpaceObject astronaut = scene.sc.controledObject;
+        SpaceObject enemy = scene.spawner.Create(type, astronaut.transform.position + new Vector3(4, 0, 0));
+        scene.Seconds(5.5f);
+        int before = SystemStatus.status.xp;
+        Weapon gun = astronaut.GetComponentInChildren<LaserGun>(true);
+
+        enemy.GetComponentsInChildren<SpaceBody>().First(b => b.weightDamage == 1f).GetDamage(new SpaceDamage(astronaut, gun, enemy.transform.position, 10000, 0, Vector2.zero));
+        scene.Frames(1);
+
+        Assert.True(enemy.isDead);
+        Assert.Equal(before + xp, SystemStatus.status.xp);
+        Assert.False(scene.ui.objectsUI.TryGetValue(enemy, out ObjectUI bar) && bar && bar.gameObject.activeSelf);
+        Assert.Null(enemy.GetComponentInChildren<AgentAI>());
+        scene.AssertNoExceptions();
+    }
+
+    [Fact]
+    public void EffectsFarFromTheCameraOrBloodSwitchedOffAreNotMade()
+    {
+        SpaceScene scene = Scene();
+        Vector3 near = scene.sc.mainCameraT.position, far = near + new Vector3(500, 0, 0);
+        int booms = All<Explosion>().Length;
+
+        scene.spawner.CreateExplosion(ExplosionType.Huge, far);
+        scene.spawner.CreateGreenBlood(far, 10);
+        Assert.Equal(booms, All<Explosion>().Length);
+        Assert.Empty(All<BloodBoom>());
+
+        GameStatus.status.enableBlood = false;
+        scene.spawner.CreateRedBlood(near, 10);
+        Assert.Empty(All<BloodBoom>());
+        GameStatus.status.enableBlood = true;
+        scene.spawner.CreateRedBlood(near, 10);
+        scene.spawner.CreateExplosion(ExplosionType.Huge, near);
+        Assert.Single(All<BloodBoom>());
+        Assert.Equal(booms + 1, All<Explosion>().Length);
+        scene.AssertNoExceptions();
+    }
+}
