@@ -96,7 +96,7 @@ public class BloodMask : MonoBehaviour
             yield return null;
         }
 
-        if (parentRnd)
+        if (!parentRnd)
         {
             COUNTER_ON_PLANET--;
         }

@@ -177,4 +177,26 @@ public class CombatTests
         Assert.Equal(booms + 1, All<Explosion>().Length);
         scene.AssertNoExceptions();
     }
+
+    [Fact]
+    public void BloodMaskFadesAfterTwentySecondsAndOnlyPlanetMasksCountTowardTheCap()
+    {
+        SpaceScene scene = Scene();
+        Transform ground = scene.sc.elysiumT.GetChild(1), body = scene.sc.controledObject.GetComponentInChildren<SpaceBody>().transform;
+        int count = BloodMask.COUNTER_ON_PLANET;
+
+        scene.spawner.CreateGreenBloodMask(scene.sc.mainCameraT.position, ground);
+        scene.Frames(1);
+        Assert.Equal(count + 1, BloodMask.COUNTER_ON_PLANET);
+        scene.Seconds(10);
+        scene.spawner.CreateRedBloodMask(body.position, body, 0.5f);
+        scene.Seconds(13.5f);
+        Assert.Single(All<BloodMask>());
+        Assert.Equal(count, BloodMask.COUNTER_ON_PLANET);
+
+        scene.Seconds(10);
+        Assert.Empty(All<BloodMask>());
+        Assert.Equal(count, BloodMask.COUNTER_ON_PLANET);
+        scene.AssertNoExceptions();
+    }
 }
