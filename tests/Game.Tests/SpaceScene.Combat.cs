@@ -38,6 +38,7 @@ public partial class SpaceScene
         return go;
     }
 
+    /// <summary>A laser gun firing the missile prefab, with its muzzle flash.</summary>
     public LaserGun Laser(Transform parent, GameObject missile, LaserGunMode mode = LaserGunMode.Pistol) => Child<LaserGun>(parent, "Gun", g =>
     {
         g.prefab = missile;
@@ -176,9 +177,9 @@ public partial class SpaceScene
     {
         Enemies();
         sc.elysiumT.GetChild(1).gameObject.layer = LayerMask.NameToLayer("Elysium");
-        spawner.portal = Opened<Portal>("Portal", p => p.creationParticle = Child<ParticleSystem>(p.transform.GetChild(0), "Creation"));
-        spawner.capsule = Opened<Capsule>("Capsule", c => c.boxPos = Obj("BoxPos", c.transform.GetChild(0)).transform);
-        spawner.monolith = Opened<Monolith>("Monolith");
+        spawner.portal = Ground<Portal>("Portal", p => p.creationParticle = Child<ParticleSystem>(p.transform.GetChild(0), "Creation"));
+        spawner.capsule = Ground<Capsule>("Capsule", c => c.boxPos = Obj("BoxPos", c.transform.GetChild(0)).transform);
+        spawner.monolith = Ground<Monolith>("Monolith");
         spawner.garbage = Body<Garbage>("Garbage");
         Transform frame = Obj("Frame", spawner.garbage.transform).transform;
         Part<SpaceBody>(frame, "Hull");
@@ -212,9 +213,9 @@ public partial class SpaceScene
         return this;
     }
 
-    /// <summary>A find that opens on touch: its look and light on child 0, the trigger that
-    /// opens it on child 1.</summary>
-    GameObject Opened<T>(string name, Action<T> set = null) where T : SpaceObject
+    /// <summary>A ground object with its look, a body part and a light on child 0, and a trigger
+    /// on child 1 (the capsule and the monolith open when the astronaut touches it).</summary>
+    GameObject Ground<T>(string name, Action<T> set = null) where T : SpaceObject
     {
         GameObject go = Body<T>(name);
         Transform look = Obj("Appearance", go.transform).transform;
