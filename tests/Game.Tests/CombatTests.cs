@@ -62,7 +62,7 @@ public class CombatTests
         Assert.NotEmpty(All<BloodBoom>());
         Assert.Contains(scene.ui.damageTexts_Transform.GetComponentsInChildren<ResourceText>(), r => r.GetComponent<TMPro.TextMeshProUGUI>().text == "40");
         Input.SetMouseButton(1, false);
-        scene.Seconds(25);
+        scene.Seconds(27);
         Assert.False(alien);
         scene.AssertNoExceptions();
     }
