@@ -116,8 +116,9 @@ namespace UnityEngine
         /// <summary>Enters the named state on the layer (layer 0 when none is given); the layer then
         /// reports a clip of that name, as the state machine would.</summary>
         public void Play(string stateName, int layer = -1) => playing[Math.Max(layer, 0)] = stateName;
+        /// <summary>A controller always plays a state: a blank one until a state is played.</summary>
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) =>
-            playing[layerIndex] == null ? new AnimatorClipInfo[0] : new[] { new AnimatorClipInfo { clip = new AnimationClip { name = playing[layerIndex] } } };
+            new[] { new AnimatorClipInfo { clip = new AnimationClip { name = playing[layerIndex] ?? "" } } };
     }
 
     public class ParticleSystem : Component
