@@ -112,7 +112,7 @@ public class HudTests
         info.inputField.onEndEdit.Invoke("Rex");
         Assert.Equal(("Rex", "Rex", "Rex"), (robot.name, info.nameText.text, SystemStatus.status.robotsData[4].name));
 
-        ControlableMachine tank = scene.spawner.CreateMachine(0, at);
+        ControlableMachine tank = scene.spawner.CreateMachine(5, at);
         tank.AddEnergy(-300);
         scene.ui.EnableObjectInfo(tank);
         Assert.Equal((SC.AutoName(SpaceType.ElectroTank), 0.5f, false), (info.nameText.text, info.energyImage.fillAmount, info.inputField.interactable));

@@ -33,10 +33,10 @@ public class SceneStartTests
         robot.name = "Bob";
         robot.SetDataIndex(2);
         SystemStatus.status.robotsData[2] = new SystemData.RobotSaveData { robotIndex = 0, colorIndex = 0, name = "Bob" };
-        ControlableMachine tank = scene.spawner.CreateMachine(0, at);
-        tank.SetDataIndex(0);
+        ControlableMachine tank = scene.spawner.CreateMachine(5, at);
+        tank.SetDataIndex(5);
         tank.AddEnergy(-450);
-        SystemStatus.status.machinesData[0].isActive = true;
+        SystemStatus.status.machinesData[5].isActive = true;
         SystemStatus.AddXP(70);
         SystemStatus.AddParts(250);
         SystemStatus.AddEnergy(333);
@@ -69,7 +69,7 @@ public class SceneStartTests
         Assert.Equal(("Bob", 2, (Vector3)at), (loaded.name, loaded.dataIndex, loaded.transform.position));
         ControlableMachine machine = sc.spaceT.GetComponentsInChildren<ControlableMachine>().Single();
         Assert.Equal(0.25f, machine.GetPercentEnergy(), 3);
-        Assert.Equal(6f, Mathf.DeltaAngle(sc.elysium.architecture.GetSlot(3).building.elysiumRotation.eulerAngles.z, machine.elysiumRotation.eulerAngles.z), 2);
+        Assert.Equal(36f, Mathf.DeltaAngle(sc.elysium.architecture.GetSlot(3).building.elysiumRotation.eulerAngles.z, machine.elysiumRotation.eulerAngles.z), 2);
         Assert.Equal(boxes, Boxes(sc));
         Assert.Equal((333f, 250, 70, 2), (SystemStatus.status.energy, SystemStatus.status.parts, SystemStatus.status.xp, SystemStatus.status.day));
         next.AssertNoExceptions();

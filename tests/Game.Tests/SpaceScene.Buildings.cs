@@ -32,18 +32,6 @@ public partial class SpaceScene
             Child<Image>(slotMenu.buildButtons[i].transform, "Icon");
             Obj("Lock", slotMenu.buildButtons[i].transform);
         }
-        // Hammer mode closes the vehicle and robot dialogs.
-        if (ui.machineDialog == null) ui.machineDialog = Child<ControlableMachineDialog>(ui.transform, "MachineDialog", d => d.gameObject.SetActive(false));
-        if (ui.robotDialog == null) ui.robotDialog = Child<RobotDialog>(ui.transform, "RobotDialog", d => d.gameObject.SetActive(false));
-        if (ui.prompt == null)
-            ui.prompt = Child<Prompt>(ui.transform, "Prompt", p =>
-            {
-                Child<Button>(p.transform, "Yes");
-                Child<Button>(p.transform, "No");
-                Child<TextMeshProUGUI>(p.transform, "Title");
-                Child<TextMeshProUGUI>(p.transform, "Description");
-                p.gameObject.SetActive(false);
-            });
         spawner.buildingsPrefabs = new BuildingPrefab[13];
         for (int i = 0; i < 13; i++)
             spawner.buildingsPrefabs[i] = new BuildingPrefab

@@ -111,14 +111,6 @@ public partial class SpaceScene
             m.energy = Child<TextMeshProUGUI>(m.mainWindow, "Energy");
             m.parts = Child<TextMeshProUGUI>(m.mainWindow, "Parts");
         });
-        ui.robotDialog = UIPart<RobotDialog>("RobotDialog", d =>
-        {
-            d.title = Child<TextMeshProUGUI>(d.transform, "Title");
-            d.info = Child<Button>(d.transform, "Info");
-            Add<EventTrigger>(d.info.gameObject);
-            d.remove = Child<Button>(d.transform, "Remove");
-            Add<EventTrigger>(d.remove.gameObject);
-        });
         return this;
     }
 
@@ -226,8 +218,7 @@ public partial class SpaceScene
         return go;
     }
 
-    /// <summary>Explosions, parts, blood and their masks, the mine, the damage and resource popups,
-    /// and the machine dialog that the astronaut's aim closes.</summary>
+    /// <summary>Explosions, parts, blood and their masks, and the mine.</summary>
     public SpaceScene Effects()
     {
         GameObject Boom(string name)
@@ -261,16 +252,6 @@ public partial class SpaceScene
         Add<SpriteRenderer>(spawner.explosionMask);
         Add<ExplosionMask>(spawner.explosionMask);
         spawner.mina = Body<Mina>("Mina");
-        ui.machineDialog = UIPart<ControlableMachineDialog>("MachineDialog", null);
-        ui.damageText = Prefab("DamageText");
-        Add<RectTransform>(ui.damageText);
-        Add<TextMeshProUGUI>(ui.damageText);
-        Add<TextDamage>(ui.damageText);
-        ui.resourceText = Prefab("ResourceText");
-        Add<RectTransform>(ui.resourceText);
-        Add<TextMeshProUGUI>(ui.resourceText);
-        Add<ResourceText>(ui.resourceText);
-        Child<Image>(ui.resourceText.transform, "Symbol");
         return this;
     }
 }

@@ -19,15 +19,6 @@ public partial class SpaceScene
     public SpaceScene Vehicles()
     {
         ui.mechStatus = MechStatusPanel(ui.transform);
-        ui.machineDialog = Child<ControlableMachineDialog>(ui.transform, "MachineDialog", d =>
-        {
-            d.title = Child<TextMeshProUGUI>(d.transform, "Title");
-            d.info = Child<Button>(d.transform, "Info", b => Add<EventTrigger>(b.gameObject));
-            d.enter = Child<Button>(d.transform, "Enter", b => Add<EventTrigger>(b.gameObject));
-            d.remove = Child<Button>(d.transform, "Remove", b => Add<EventTrigger>(b.gameObject));
-            d.gameObject.SetActive(false);
-        });
-        ui.robotDialog = ui.robotDialog ?? Child<RobotDialog>(ui.transform, "RobotDialog", d => d.gameObject.SetActive(false));
         spawner.hugeBoom = spawner.sparksBoom = spawner.partsExplosion = Prefab("Boom");
         spawner.mina = Body<Mina>("Mina");
         spawner.dustEffect = Prefab("Dust");

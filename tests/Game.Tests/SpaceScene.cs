@@ -356,6 +356,10 @@ public partial class SpaceScene
         return gun;
     }
 
+    /// <summary>What a save holds besides boxes: the buildings, the robot kinds and the vehicles, as
+    /// the inspector registers them.</summary>
+    public SpaceScene SaveObjects() => Buildings().Robots().Vehicles();
+
     static T StatusPanel<T>(Transform parent, string name) where T : FadeStatusUI => Child<T>(parent, name, p =>
     {
         p.healthValue = Child<Image>(p.transform, "Health");
