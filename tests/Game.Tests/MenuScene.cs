@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -39,19 +38,7 @@ static class MenuScene
 
     static void Build()
     {
-        var persistent = new GameObject("GC");
-        persistent.SetActive(false);
-        persistent.AddComponent<GC>();
-        persistent.AddComponent<Localization>().languages = Array.ConvertAll(Enum.GetNames(typeof(Localization.LanguageMode)),
-            n => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Languages", n + ".xml"))));
-        persistent.AddComponent<AudioSource>();
-        AC ac = persistent.AddComponent<AC>();
-        ac.masterMixer = new AudioMixer();
-        ac.effectsSounds = new AudioClip[0];
-        ac.ambientSounds = new[] { new AudioClip("Ambient", 60f) };
-        ac.soundEffectsPrefab = new GameObject("SoundEffect", typeof(AudioSource));
-        ac.soundEffectsPrefab.transform.SetParent(persistent.transform);
-
+        SpaceScene.Persistent();
         var menuObject = new GameObject("Menu");
         menuObject.SetActive(false);
         Menu menu = menuObject.AddComponent<Menu>();
@@ -63,7 +50,6 @@ static class MenuScene
         menu.menuBackground = new GameObject("MenuBackground");
         menu.menuBackground.transform.SetParent(menuObject.transform);
 
-        persistent.SetActive(true);
         menuObject.SetActive(true);
     }
 

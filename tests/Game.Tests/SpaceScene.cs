@@ -85,34 +85,23 @@ public partial class SpaceScene
     public void Seconds(float seconds, float step = 0.1f) => Frames((int)Math.Ceiling(seconds / step), step);
 
     /// <summary>The persistent object of the Menu scene: GC with Localization, and AC.</summary>
-    public void Persistent()
+    public static void Persistent() => Root("GC", go =>
     {
-        Root("GC", go =>
+        Add<Localization>(go, l => l.languages = Array.ConvertAll(Enum.GetNames(typeof(Localization.LanguageMode)),
+            n => new TextAsset(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Languages", n + ".xml")))));
+        Add<GC>(go);
+        Add<AudioSource>(go);
+        Add<AC>(go, ac =>
         {
-            Add<Localization>(go, l => l.languages = Languages());
-            Add<GC>(go);
-            Add<AudioSource>(go);
-            Add<AC>(go, ac =>
-            {
-                ac.masterMixer = new AudioMixer();
-                ac.ambientSounds = new[] { new AudioClip("Ambient", 60f) };
-                ac.effectsSounds = new AudioClip[0];
-                ac.soundEffectsPrefab = Prefab("Sound effect");
-                Add<AudioSource>(ac.soundEffectsPrefab);
-            });
+            ac.masterMixer = new AudioMixer();
+            ac.ambientSounds = new[] { new AudioClip("Ambient", 60f) };
+            ac.effectsSounds = new AudioClip[0];
+            GameObject holder = Obj("Prefabs", go.transform);
+            holder.SetActive(false);
+            ac.soundEffectsPrefab = Obj("Sound effect", holder.transform);
+            Add<AudioSource>(ac.soundEffectsPrefab);
         });
-    }
-
-    static TextAsset[] Languages()
-    {
-        for (var dir = new DirectoryInfo(AppContext.BaseDirectory); dir != null; dir = dir.Parent)
-        {
-            string folder = Path.Combine(dir.FullName, "src", "Languages");
-            if (Directory.Exists(folder))
-                return new[] { new TextAsset(File.ReadAllText(Path.Combine(folder, "english.xml"))), new TextAsset(File.ReadAllText(Path.Combine(folder, "polish.xml"))) };
-        }
-        return new[] { new TextAsset("<language/>"), new TextAsset("<language/>") };
-    }
+    });
 
     /// <summary>
     /// The base of the Space scene: the persistent object, the camera, the planet with its seven
