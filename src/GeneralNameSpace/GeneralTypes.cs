@@ -121,7 +121,6 @@ namespace GeneralNameSpace
 		Astronaut,
 		Robot,
 		Robot_Death,
-		Player,
 		Mech,
 		Transporter,
 		Arachnid,
