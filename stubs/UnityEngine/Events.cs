@@ -32,7 +32,7 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData { }
 
-    public enum EventTriggerType { PointerEnter, PointerExit, PointerDown, PointerUp, PointerClick }
+    public enum EventTriggerType { PointerEnter, PointerExit }
 
     public class EventTrigger : MonoBehaviour
     {
@@ -40,16 +40,11 @@ namespace UnityEngine.EventSystems
 
         public class Entry
         {
-            public EventTriggerType eventID = EventTriggerType.PointerClick;
+            public EventTriggerType eventID;
             public TriggerEvent callback = new TriggerEvent();
         }
 
         public List<Entry> triggers = new List<Entry>();
 
-        /// <summary>Raises the entries of one event type, as a pointer would.</summary>
-        public void Raise(EventTriggerType type, BaseEventData data)
-        {
-            foreach (Entry e in triggers.ToArray()) if (e.eventID == type) e.callback.Invoke(data);
-        }
     }
 }

@@ -13,7 +13,6 @@ namespace UnityEngine
         bool activeSelfValue = true;
 
         public int layer;
-        public string tag = "Untagged";
 
         public GameObject() : this("New Game Object") { }
         public GameObject(string name)
@@ -85,7 +84,7 @@ namespace UnityEngine
 
         internal GameObject CopyTree(Dictionary<Object, Object> map)
         {
-            var copy = new GameObject(name) { layer = layer, tag = tag, activeSelfValue = activeSelfValue };
+            var copy = new GameObject(name) { layer = layer, activeSelfValue = activeSelfValue };
             map[this] = copy;
             Transform from = transform, to;
             if (from is RectTransform) copy.SwapTransform(new RectTransform());
@@ -190,7 +189,6 @@ namespace UnityEngine
             return default;
         }
 
-        public bool CompareTag(string value) => tag == value;
 
         /// <summary>Calls the named method, taking the one value, on every MonoBehaviour of this
         /// object: how a host or a test delivers what the physics engine would.</summary>
@@ -219,7 +217,6 @@ namespace UnityEngine
         public GameObject gameObject { get; internal set; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 
         public T GetComponent<T>() => gameObject.GetComponent<T>();
         public Component GetComponent(Type type) => gameObject.GetComponent(type);
@@ -227,7 +224,6 @@ namespace UnityEngine
         public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
         public T GetComponentInParent<T>() => gameObject.GetComponentInParent<T>();
-        public bool CompareTag(string value) => gameObject.CompareTag(value);
 
         internal override void DestroyNow()
         {

@@ -64,7 +64,6 @@ namespace UnityEngine
             if (!Alive(obj)) return;
             EngineLoop.ScheduleDestroy(obj, t);
         }
-        public static void DestroyImmediate(Object obj) { if (Alive(obj)) obj.DestroyNow(); }
 
         internal virtual void DestroyNow() { destroyed = true; }
 

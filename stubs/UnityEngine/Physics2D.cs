@@ -30,7 +30,6 @@ namespace UnityEngine
     public class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         /// <summary>The layers the collider touches, as the physics engine would find them: set by the
         /// host program or a test.</summary>
         public int touchingLayers;
@@ -39,8 +38,8 @@ namespace UnityEngine
         public int OverlapCollider(ContactFilter2D contactFilter, List<Collider2D> results) { results.Clear(); return 0; }
     }
     public class CircleCollider2D : Collider2D { public float radius = 0.5f; }
-    public class BoxCollider2D : Collider2D { public Vector2 size = Vector2.one; }
-    public class CapsuleCollider2D : Collider2D { public Vector2 size = Vector2.one; }
+    public class BoxCollider2D : Collider2D { }
+    public class CapsuleCollider2D : Collider2D { }
 
     public struct ContactFilter2D { }
 
@@ -58,10 +57,7 @@ namespace UnityEngine
         public ContactPoint2D GetContact(int index) => contacts[index];
     }
 
-    public class Joint2D : Behaviour
-    {
-        public Rigidbody2D connectedBody;
-    }
+    public class Joint2D : Behaviour { }
 
     public struct RaycastHit2D
     {

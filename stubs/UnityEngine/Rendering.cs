@@ -55,7 +55,6 @@ namespace UnityEngine
         public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
         public void SetPosition(int index, Vector3 position) => positions[index] = position;
         public void SetPositions(Vector3[] newPositions) { positionCount = newPositions.Length; newPositions.CopyTo(positions, 0); }
-        public Vector3 GetPosition(int index) => positions[index];
     }
 
     public class TrailRenderer : Renderer

@@ -9,7 +9,6 @@ namespace UnityEngine
     {
         public bool allowSceneActivation = true;
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0.9f;
     }
 }
 
@@ -20,7 +19,7 @@ namespace UnityEngine.SceneManagement
         public string name { get; internal set; }
     }
 
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public static class SceneManager
     {

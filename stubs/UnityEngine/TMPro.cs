@@ -9,8 +9,8 @@ namespace TMPro
 {
     public class TMP_FontAsset : Object { }
 
-    public enum TextAlignmentOptions { Left, Center, Right }
-    public enum FontStyles { Normal = 0, Bold = 1, Italic = 2, UpperCase = 16 }
+    public enum TextAlignmentOptions { Center }
+    public enum FontStyles { Normal = 0, UpperCase = 16 }
 
     public class TMP_Text : Graphic
     {
