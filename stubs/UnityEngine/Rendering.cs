@@ -73,10 +73,10 @@ namespace UnityEngine
         float HalfWidth => orthographicSize * Screen.width / Screen.height;
 
         public Vector3 ViewportToWorldPoint(Vector3 p) =>
-            transform.position + new Vector3((p.x - 0.5f) * 2f * HalfWidth, (p.y - 0.5f) * 2f * orthographicSize, p.z);
+            transform.position + transform.rotation * new Vector3((p.x - 0.5f) * 2f * HalfWidth, (p.y - 0.5f) * 2f * orthographicSize, p.z);
         public Vector3 WorldToViewportPoint(Vector3 p)
         {
-            Vector3 d = p - transform.position;
+            Vector3 d = Quaternion.Inverse(transform.rotation) * (p - transform.position);
             return new Vector3(d.x / (2f * HalfWidth) + 0.5f, d.y / (2f * orthographicSize) + 0.5f, d.z);
         }
         public Vector3 ViewportToScreenPoint(Vector3 p) => new Vector3(p.x * Screen.width, p.y * Screen.height, p.z);
