@@ -7,7 +7,7 @@ public class RobotTests
 {
     static SpaceScene Scene()
     {
-        var scene = new SpaceScene().Space().Robots();
+        var scene = new SpaceScene().Space().Buildings().Robots();
         scene.Frames(2);
         return scene;
     }

@@ -138,6 +138,21 @@ public partial class SpaceScene
                     m.dialog = dialog;
                     m.dialogTitle = title;
                     m.mainWindow = window;
+                    m.robotsButtons = new[] { Child<Button>(window, "Robot0") };
+                    Child<Image>(m.robotsButtons[0].transform, "Thumbnail");
+                    Obj("New", m.robotsButtons[0].transform);
+                    m.stats = Child<RectTransform>(window, "Stats");
+                    for (int s = 0; s < 10; s++)
+                    {
+                        Transform row = Obj("Stat" + s, m.stats).transform;
+                        Child<Image>(row, "Bar");
+                        Child<TextMeshProUGUI>(row, "Label");
+                    }
+                    m.buildButton = Child<Button>(window, "Build");
+                    m.thumbnail = Child<Image>(window, "Thumbnail");
+                    m.title = Child<TextMeshProUGUI>(window, "Title");
+                    m.colorText = Child<TextMeshProUGUI>(window, "Color");
+                    m.cost = Child<TextMeshProUGUI>(window, "Cost");
                     m.xp = Child<TextMeshProUGUI>(window, "XP");
                     m.energy = Child<TextMeshProUGUI>(window, "Energy");
                     m.parts = Child<TextMeshProUGUI>(window, "Parts");
@@ -153,6 +168,19 @@ public partial class SpaceScene
                     m.xp = Child<TextMeshProUGUI>(window, "XP");
                     m.energy = Child<TextMeshProUGUI>(window, "Energy");
                     m.parts = Child<TextMeshProUGUI>(window, "Parts");
+                    m.machineButtons = new Button[9];
+                    for (int b = 0; b < 9; b++)
+                    {
+                        m.machineButtons[b] = Child<Button>(window, "Machine" + b);
+                        Child<Image>(m.machineButtons[b].transform, "Thumbnail");
+                        Obj("Lock", m.machineButtons[b].transform);
+                    }
+                    m.buildButton = Child<Button>(window, "Build");
+                    m.goButton = Child<Button>(window, "Go");
+                    m.thumbnail = Child<Image>(window, "Image");
+                    m.title = Child<TextMeshProUGUI>(window, "Title");
+                    m.cost = Child<TextMeshProUGUI>(window, "Cost");
+                    m.description = Child<TextMeshProUGUI>(window, "Description");
                 });
                 break;
             case 3:

@@ -8,12 +8,13 @@ using UnityEngine.Experimental.Rendering.Universal;
 using UnityEngine.UI;
 
 /// <summary>
-/// Prefabs of robots, enemies, activities, weapons and effects (S8-S11), with the robot port menu
-/// and the robot dialog under the UI. Each object keeps the child order its script reads.
+/// Prefabs of robots, enemies, activities, weapons and effects (S8-S11). Each object keeps the
+/// child order its script reads; the robot port and its menu come from Buildings().
 /// </summary>
 public partial class SpaceScene
 {
-    public RobotsPortMenu robotsPortMenu;
+    /// <summary>The robot port's menu, from Buildings().</summary>
+    public RobotsPortMenu robotsPortMenu => (RobotsPortMenu)spawner.buildingsPrefabs[1].menu;
     GameObject laserMissile;
 
     /// <summary>A body part on a trigger-less collider, forwarding hits to its owner.</summary>
@@ -87,42 +88,9 @@ public partial class SpaceScene
         Child<SpriteRenderer>(cart, "Box").gameObject.SetActive(false);
         Add<CircleCollider2D>(Obj("Interactions", spawner.trolley.transform), c => c.isTrigger = true);
 
-        robotsPortMenu = UIPart<RobotsPortMenu>("RobotsPortMenu", m =>
-        {
-            m.dialog = Child<RectTransform>(m.transform, "Dialog");
-            m.dialogTitle = Child<TextMeshProUGUI>(m.dialog, "Title");
-            m.mainWindow = Child<RectTransform>(m.transform, "Window");
-            m.robotsButtons = new[] { Child<Button>(m.mainWindow, "Robot0") };
-            Child<Image>(m.robotsButtons[0].transform, "Thumbnail");
-            Obj("New", m.robotsButtons[0].transform);
-            m.stats = Child<RectTransform>(m.mainWindow, "Stats");
-            for (int i = 0; i < 10; i++)
-            {
-                Transform row = Obj("Stat" + i, m.stats).transform;
-                Child<Image>(row, "Bar");
-                Child<TextMeshProUGUI>(row, "Label");
-            }
-            m.buildButton = Child<Button>(m.mainWindow, "Build");
-            m.thumbnail = Child<Image>(m.mainWindow, "Thumbnail");
-            m.title = Child<TextMeshProUGUI>(m.mainWindow, "Title");
-            m.colorText = Child<TextMeshProUGUI>(m.mainWindow, "Color");
-            m.cost = Child<TextMeshProUGUI>(m.mainWindow, "Cost");
-            m.xp = Child<TextMeshProUGUI>(m.mainWindow, "XP");
-            m.energy = Child<TextMeshProUGUI>(m.mainWindow, "Energy");
-            m.parts = Child<TextMeshProUGUI>(m.mainWindow, "Parts");
-        });
         return this;
     }
 
-    /// <summary>A panel under the UI, built inactive as the scene keeps it until it is opened.</summary>
-    T UIPart<T>(string name, Action<T> set) where T : MonoBehaviour
-    {
-        GameObject go = Obj(name);
-        go.SetActive(false);
-        T part = Add(go, set);
-        go.transform.SetParent(ui.transform, false);
-        return part;
-    }
 
     /// <summary>The enemies a wave buys (aliens with three guns, drones, weaver, well, destroyer,
     /// plate) and the weapons they fire.</summary>

@@ -8,12 +8,13 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The vehicles of the Space scene: the nine machine prefabs of the machine port (in the order of
-/// its buttons and of SystemData.machinesData), the machine port building with its menu, the
-/// Lime03 craft, the vehicle dialog and the mech HUD.
+/// its buttons and of SystemData.machinesData), the Lime03 craft and the mech HUD. The machine port
+/// and its menu come from Buildings().
 /// </summary>
 public partial class SpaceScene
 {
-    public MachinePortMenu portMenu;
+    /// <summary>The machine port's menu, from Buildings().</summary>
+    public MachinePortMenu portMenu => (MachinePortMenu)spawner.buildingsPrefabs[2].menu;
     public GameObject lime03;
 
     public SpaceScene Vehicles()
@@ -87,7 +88,6 @@ public partial class SpaceScene
             m.engineParticles = new[] { Child<ParticleSystem>(t, "Engine") };
             m.thrusterParticle = Child<ParticleSystem>(t, "Thruster");
         });
-        spawner.buildingsPrefabs[2] = new BuildingPrefab { prefab = MachinePortPrefab(), menu = portMenu = MachinePortMenuPanel(ui.transform), cost = 100 };
         return this;
     }
 
@@ -162,44 +162,6 @@ public partial class SpaceScene
         m.gameObject.SetActive(false);
     });
 
-    /// <summary>The machine port: its animator and diods; it fuels machines in its trigger.</summary>
-    GameObject MachinePortPrefab()
-    {
-        GameObject go = Prefab("MachinePort");
-        Add<SpriteRenderer>(go, r => r.sortingLayerName = "Planet");
-        Add<Animator>(go);
-        Add<BoxCollider2D>(go, c => c.isTrigger = true);
-        Diods diods = Add<Diods>(go);
-        foreach (string lamp in new[] { "red", "green" })
-            typeof(Diods).GetField(lamp, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(diods, Child<SpriteRenderer>(go.transform, lamp));
-        Add<MachinePort>(go);
-        return go;
-    }
-
-    static MachinePortMenu MachinePortMenuPanel(Transform parent) => Child<MachinePortMenu>(parent, "MachinePortMenu", m =>
-    {
-        m.dialog = Child<RectTransform>(m.transform, "Dialog");
-        m.dialogTitle = Child<TextMeshProUGUI>(m.dialog, "Title");
-        m.tankButton = Child<Button>(m.dialog, "Tank");
-        m.machineWindow = Child<RectTransform>(m.transform, "Window");
-        m.xp = Child<TextMeshProUGUI>(m.machineWindow, "XP");
-        m.energy = Child<TextMeshProUGUI>(m.machineWindow, "Energy");
-        m.parts = Child<TextMeshProUGUI>(m.machineWindow, "Parts");
-        m.machineButtons = new Button[9];
-        for (int i = 0; i < 9; i++)
-        {
-            m.machineButtons[i] = Child<Button>(m.machineWindow, "Machine" + i);
-            Child<Image>(m.machineButtons[i].transform, "Thumbnail");
-            Obj("Lock", m.machineButtons[i].transform);
-        }
-        m.buildButton = Child<Button>(m.machineWindow, "Build");
-        m.goButton = Child<Button>(m.machineWindow, "Go");
-        m.thumbnail = Child<Image>(m.machineWindow, "Image");
-        m.title = Child<TextMeshProUGUI>(m.machineWindow, "Title");
-        m.cost = Child<TextMeshProUGUI>(m.machineWindow, "Cost");
-        m.description = Child<TextMeshProUGUI>(m.machineWindow, "Description");
-        m.gameObject.SetActive(false);
-    });
 
     public Astronaut ControlledAstronaut => sc.controledObject as Astronaut;
 

@@ -32,7 +32,7 @@ public class VehicleTests
     [InlineData(8, PlayerControl.Dragonfly, true)]
     public void EachVehicleIsBoughtBoardedDrivenFiredAndLeft(int index, PlayerControl control, bool fires)
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Frames(5);
         s.BuildMachinePort();
         SystemStatus.status.machinesUnlockStatus[index] = true;
@@ -79,7 +79,7 @@ public class VehicleTests
     [Fact]
     public void Lime03IsBoardedLeftWithTheAstronautKeptAndLaunched()
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Seconds(3.5f);
         // Lime03 is not sold at the port, whose lists hold the nine machines: it stands in the scene.
         Lime03 craft = Object.Instantiate(s.lime03, s.ControlledAstronaut.transform.position, Quaternion.identity, s.sc.spaceT).GetComponent<Lime03>();
@@ -118,7 +118,7 @@ public class VehicleTests
     [Fact]
     public void VehicleDialogShowsInfoEntersAndRemovesSoThePortRebuildsIt()
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Frames(5);
         s.BuildMachinePort();
         ControlableMachine m = s.BuyMachine(1);
@@ -160,7 +160,7 @@ public class VehicleTests
     [Fact]
     public void PortSellsNothingWithoutPartsOrWhileTheVehicleIsOut()
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Frames(5);
         s.BuildMachinePort(100);
         Assert.Null(s.BuyMachine(0));
@@ -177,7 +177,7 @@ public class VehicleTests
     [Fact]
     public void PortFuelsTheDockedVehicleFromColonyEnergy()
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Frames(5);
         MachinePort port = (MachinePort)s.BuildMachinePort().building;
         ControlableMachine m = s.BuyMachine(0);
@@ -202,7 +202,7 @@ public class VehicleTests
     [Fact]
     public void EmptyVehicleEjectsItsDriverAndAsksRobotsForFuelAndADamagedOneForRepair()
     {
-        var s = new SpaceScene().Space().Vehicles();
+        var s = new SpaceScene().Space().Buildings().Vehicles();
         s.Frames(5);
         s.BuildMachinePort();
         ControlableMachine m = s.BuyMachine(2);
