@@ -304,8 +304,7 @@ public class SC : MonoBehaviour
     {
         if (type <= GeneralNameSpace.SpaceType.Robot_Death
             || (type >= GeneralNameSpace.SpaceType.Astronaut && type <= GeneralNameSpace.SpaceType.Dragonfly)
-            || (type >= GeneralNameSpace.SpaceType.Mech && type <= GeneralNameSpace.SpaceType.SuperMech)
-            || type == GeneralNameSpace.SpaceType.Lime03)
+            || (type >= GeneralNameSpace.SpaceType.Mech && type <= GeneralNameSpace.SpaceType.SuperMech))
         {
             return true;
         }

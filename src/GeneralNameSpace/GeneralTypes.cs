@@ -130,6 +130,7 @@ namespace GeneralNameSpace
 		Minelayer,
 		Racer,
 		Dragonfly,
+		Lime03,
 		SuperMech,
 		Alien,
 		AlienPistol,
@@ -162,7 +163,6 @@ namespace GeneralNameSpace
 		Elysium,
 		Barrel,
 		MicroMisteryObject,
-		MediumMisteryObject,
-		Lime03
+		MediumMisteryObject
 	}
 }

@@ -20,8 +20,7 @@ public partial class SpaceScene
     public SpaceScene Vehicles()
     {
         ui.mechStatus = MechStatusPanel(ui.transform);
-        spawner.hugeBoom = spawner.sparksBoom = spawner.partsExplosion = Prefab("Boom");
-        spawner.mina = Body<Mina>("Mina");
+        Effects();
         spawner.dustEffect = Prefab("Dust");
         Add<ParticleSystem>(spawner.dustEffect);
         GameObject laser = Body<LaserMissile>("VehicleLaser"), rocket = VehicleMissile<Rocket>("Rocket");
