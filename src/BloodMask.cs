@@ -56,9 +56,14 @@ public class BloodMask : MonoBehaviour
             {
                 if (!rnd.isVisible)
                 {
-                    COUNTER_ON_PLANET--;
+                    if (!parentRnd)
+                    {
+                        COUNTER_ON_PLANET--;
+                    }
                     StopAllCoroutines();
                     Destroy(gameObject);
+                    // Further fixed steps before the end of the frame must not count it again.
+                    enabled = false;
                 }
             }
         }

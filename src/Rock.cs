@@ -83,18 +83,19 @@ public class Rock : SpaceObject
     private void OnDamageEnter(Collision2D collision)
     {
         // Only an airborne rock does damage, so a rock resting on the ground is harmless.
-        if(!collider.IsTouchingLayers(SC.System.groundLayer))
+        if(!isDead && !collider.IsTouchingLayers(SC.System.groundLayer))
         {
             SpaceBody body = collision.gameObject.GetComponent<SpaceBody>();
 
             // Skips its own body and other rocks, so rocks do not chain-shatter each other.
             if (body != null && body != GetComponentInChildren<SpaceBody>() && !(body.orginal is Rock))
             {
+                isDead = true;
                 RockCrack();
 
-                // Damage scales with speed and is capped at 10, so it ranges from 0 to 1000;
-                // velocity is read after RockCrack has turned off simulation.
-                body.GetDamage(new SpaceDamage(this, null, collision.GetContact(0).point, DAMAGE * Mathf.Clamp(rb2.velocity.magnitude, 0, 10), FORCE_POWER, (body.transform.position - transform.position).normalized));
+                // Damage scales with the impact speed and is capped at 10, so it ranges from 0 to
+                // 1000.
+                body.GetDamage(new SpaceDamage(this, null, collision.GetContact(0).point, DAMAGE * Mathf.Clamp(collision.relativeVelocity.magnitude, 0, 10), FORCE_POWER, (body.transform.position - transform.position).normalized));
             }
         }
     }

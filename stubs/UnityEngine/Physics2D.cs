@@ -52,6 +52,7 @@ namespace UnityEngine
     public class Collision2D
     {
         public Collider2D collider;
+        public Vector2 relativeVelocity;
         public GameObject gameObject => collider.gameObject;
         public ContactPoint2D[] contacts = new ContactPoint2D[0];
         public ContactPoint2D GetContact(int index) => contacts[index];

@@ -199,4 +199,45 @@ public class CombatTests
         Assert.Equal(count, BloodMask.COUNTER_ON_PLANET);
         scene.AssertNoExceptions();
     }
+
+    [Fact]
+    public void BloodMasksGoingOffScreenFreeOnlyTheirOwnPlanetCount()
+    {
+        SpaceScene scene = Scene();
+        Transform ground = scene.sc.elysiumT.GetChild(1), body = scene.sc.controledObject.GetComponentInChildren<SpaceBody>().transform;
+        int count = BloodMask.COUNTER_ON_PLANET;
+
+        scene.spawner.CreateGreenBloodMask(scene.sc.mainCameraT.position, ground);
+        scene.spawner.CreateRedBloodMask(body.position, body, 0.5f);
+        scene.Frames(1);
+        Assert.Equal(count + 1, BloodMask.COUNTER_ON_PLANET);
+        // The stand-in reports a disabled renderer as not visible, as an off-screen one is.
+        foreach (BloodMask mask in All<BloodMask>()) mask.GetComponent<SpriteRenderer>().enabled = false;
+        scene.Seconds(2.5f);
+        Assert.Empty(All<BloodMask>());
+        Assert.Equal(count, BloodMask.COUNTER_ON_PLANET);
+        scene.AssertNoExceptions();
+    }
+
+    [Fact]
+    public void FallingRockHurtsByItsImpactSpeedAndShatters()
+    {
+        SpaceScene scene = Scene();
+        Vector3 at = scene.sc.controledObject.transform.position + new Vector3(6, 0, 0);
+        SpaceObject alien = scene.spawner.Create(SpaceType.AlienPistol, at);
+        SpaceBody body = alien.GetComponentsInChildren<AlienBody>().First(b => b.weightDamage == 1f);
+        SpaceObject rock = scene.spawner.Create(SpaceType.Rock, at + new Vector3(0, 3, 0));
+        scene.Frames(1);
+
+        // The solver has already stopped the rock when the contact is reported.
+        rock.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+        Collision2D hit = Hit(body);
+        hit.relativeVelocity = new Vector2(0, -0.5f);
+        rock.transform.GetChild(0).gameObject.SendMessage("OnCollisionEnter2D", hit);
+        scene.Frames(1);
+
+        Assert.Equal(50f, alien.health, 1);
+        Assert.False(rock);
+        scene.AssertNoExceptions();
+    }
 }
