@@ -620,8 +620,12 @@ public class SC : MonoBehaviour
             Time.timeScale = 0.1f;
             Time.fixedDeltaTime = Time.timeScale * 0.02f;
             yield return new WaitForSecondsRealtime(time);
-            Time.timeScale = 1;
-            Time.fixedDeltaTime = 0.02f;
+            // A pause or build pause opened meanwhile keeps time stopped; closing it restores it.
+            if (!GameMenu.isPause && !isBuildPause)
+            {
+                Time.timeScale = 1;
+                Time.fixedDeltaTime = 0.02f;
+            }
             isSlowMotion = false;
         }
     }

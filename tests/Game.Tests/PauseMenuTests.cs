@@ -86,4 +86,37 @@ public class PauseMenuTests
         Assert.False(GameMenu.isPause);
         Assert.Equal(1f, Time.timeScale);
     }
+
+    [Fact]
+    public void SlowMotionEndingLeavesThePauseAndTheBuildPauseStopped()
+    {
+        var scene = new SpaceScene().Space().Buildings();
+        scene.Seconds(2.5f);
+        scene.BuildAt(10, 0);
+        LaboratoryMenu laboratory = (LaboratoryMenu)scene.BuildAt(12, 3).menu;
+        GameStatus.status.enableSlowMotion = GameStatus.status.enableBuildPause = true;
+
+        // An alien killed by the player slows time for 1.5 s; the pause menu opens meanwhile.
+        scene.sc.SlowDown(1.5f, 0.03f, 0.1f);
+        scene.Seconds(0.5f);
+        Assert.Equal(0.1f, Time.timeScale);
+        scene.Key(KeyCode.Escape);
+        scene.Seconds(2f);
+        Assert.True(GameMenu.isPause && scene.menu.gameObject.activeSelf);
+        Assert.Equal((0f, 0f), (Time.timeScale, Time.fixedDeltaTime));
+        scene.Key(KeyCode.Escape);
+        scene.Frames(10);
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
+
+        // The same with the laboratory's build pause.
+        scene.sc.SlowDown(1.5f, 0.03f, 0.1f);
+        scene.Seconds(0.5f);
+        scene.ClickBuildingDialog(3, 2);
+        Assert.True(laboratory.mainWindow.gameObject.activeSelf && scene.sc.isBuildPause);
+        scene.Seconds(2f);
+        Assert.Equal((0f, 0f), (Time.timeScale, Time.fixedDeltaTime));
+        laboratory.OnPlayerExited();
+        Assert.Equal((1f, 0.02f), (Time.timeScale, Time.fixedDeltaTime));
+        scene.AssertNoExceptions();
+    }
 }
