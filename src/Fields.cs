@@ -28,19 +28,17 @@ public class Fields {
         return fields[i % fieldsAmount];
     }
     public Field GetField(float angle) {
-        // 360 / fieldsAmount is integer division, so a count that does not divide 360 gives a
-        // rounded-down sector width; a count above 360 makes it zero and throws
-        // DivideByZeroException, which the catch below does not handle. Example: 7 fields gives
-        // width 51, angle 100 gives 100 / 51 = 1.96, rounded to 2.
-        int i = Mathf.RoundToInt(angle / (360 / fieldsAmount));
+        // The field whose sector holds the angle. Example: 7 fields give a width of 51.43, so
+        // angle 100 is in sector 1.
+        int i = (int)(angle / (360f / fieldsAmount));
         try
         {
             return fields[i % fieldsAmount];
         }
         catch (System.IndexOutOfRangeException)
         {
-            // A negative angle gives a negative index that the modulo keeps negative; it is logged
-            // and field 0 is used instead.
+            // An angle a sector or more below zero gives a negative index that the modulo keeps
+            // negative; it is logged and field 0 is used instead.
             Debug.Log(i);
         }
        

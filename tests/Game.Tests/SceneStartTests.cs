@@ -83,4 +83,21 @@ public class SceneStartTests
         SystemStatus.SaveStatus();
         Assert.False(File.Exists(PersistentData.GetSystemDataPath()));
     }
+
+    [Fact]
+    public void AnAngleGivesTheFieldWhoseSectorHoldsIt()
+    {
+        SpaceScene scene = new SpaceScene().Space();
+        scene.Frames(2);
+        SC sc = scene.sc;
+        // Angles count from the planet's up, as SC counts them when it picks a field for rocks or
+        // boxes; each of the 40 fields covers 9 degrees.
+        for (float angle = 0.5f; angle < 360f; angle += 1f)
+        {
+            Field field = sc.elysium.fields.GetField(angle);
+            Vector3 up = Quaternion.Euler(0, 0, angle + 90) * Vector3.right;
+            Vector3 toField = (field.transform.position - sc.elysiumT.position).normalized;
+            Assert.True(Vector3.Dot(toField, up) > System.Math.Cos(4.5 * System.Math.PI / 180), angle + " gives field " + field.index);
+        }
+    }
 }
