@@ -167,6 +167,7 @@ public class Capsule : SpaceObject
             yield return null;
         }
 
+        SC.System.uiController.RemoveObjectUI(this);
         Destroy(gameObject);
     }
 }

@@ -35,7 +35,7 @@ public class EnergyRock : SpaceObject
     }
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if(collision.gameObject.layer == LayerMask.NameToLayer("Elysium"))
+        if(!isDead && collision.gameObject.layer == LayerMask.NameToLayer("Elysium"))
         {
             // Sets isDead so any later damage cannot call RockCrack a second time.
             isDead = true;

@@ -11,6 +11,7 @@ using Assets;
 public class Monolith : SpaceObject 
 {
 	private TriggerHandler interactions;
+	private Coroutine experiencePoints;
 	private bool opened;
 	private float timerCounter;
 	private Vector2 spawnPos;
@@ -74,7 +75,7 @@ public class Monolith : SpaceObject
 			opened = true; 
 			animator.SetTrigger("Active"); 
 			Notifications.Add(GC.main.localization.GetText("MONOLITH_FOUND"), true); 
-			StartCoroutine(ExperiencePoints());
+			experiencePoints = StartCoroutine(ExperiencePoints());
 		}
 	}
 
@@ -105,7 +106,7 @@ public class Monolith : SpaceObject
 
 	private IEnumerator FadeOut()
 	{ 
-		StopCoroutine(ExperiencePoints());
+		if (experiencePoints != null) StopCoroutine(experiencePoints);
 		float timer = 0;
 		float duration = 5;
 		UnityEngine.Experimental.Rendering.Universal.Light2D light2D = GetComponentInChildren<UnityEngine.Experimental.Rendering.Universal.Light2D>();
@@ -122,6 +123,7 @@ public class Monolith : SpaceObject
 			yield return null;
 		}
 
+		SC.System.uiController.RemoveObjectUI(this);
 		Destroy(gameObject);
 	} 
 }

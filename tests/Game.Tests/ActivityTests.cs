@@ -68,6 +68,7 @@ public class ActivityTests
         Assert.True(capsule.isDead);
         scene.Seconds(16);
         Assert.False(capsule);
+        Assert.False(scene.ui.objectsUI.ContainsKey(capsule));
         scene.AssertNoExceptions();
     }
 
