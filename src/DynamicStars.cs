@@ -18,9 +18,7 @@ public class DynamicStars
 
         public int Compare(DynamicStar x, DynamicStar y)
         {
-            // The float difference is cast to int, so stars less than one unit apart in distance
-            // compare as equal.
-            return (int)(Vector2.Distance(startStar, x.transform.position) - Vector2.Distance(startStar, y.transform.position));
+            return Vector2.Distance(startStar, x.transform.position).CompareTo(Vector2.Distance(startStar, y.transform.position));
         }
     }
 
@@ -75,12 +73,11 @@ public class DynamicStars
     {
         List<DynamicStar> freePool = new List<DynamicStar>(stars);
         int starIndex = 0;
-        // Loops until a visible star is found, so it never ends if no star is visible.
+        // No sign while no star is visible; otherwise loops until a visible star is drawn.
+        if (!freePool.Exists(item => item.rnd.isVisible)) return;
         do
         {
-            // The int Range upper bound is exclusive, so the last star in the pool is never
-            // chosen.
-            starIndex = Random.Range(0, freePool.Count - 1);
+            starIndex = Random.Range(0, freePool.Count);
         } while (!freePool[starIndex].rnd.isVisible);
         int signA = Random.Range(6, 9);
         freePool.Sort(new DynamicStarDistanceComparer(freePool[starIndex].transform.position));

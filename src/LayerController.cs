@@ -59,13 +59,13 @@ public class LayerController {
         if (layers.ContainsKey(layer)) {
             spaceObjToFind = spaceObj;
             LayerElement currentLayerE = layers[layer].elements.FindLast(item => { return item.element == spaceObj; });
-            // Throws if the object was never added to its layer.
-            currentLayerE.SetControlledObject();
             // The controlled object gets its priority raised by one, so it draws above others of
             // the same kind; the previous one is reset first.
             if (controlledElement != null) {
                 controlledElement.SetNormalObject();
             }
+            // Throws if the object was never added to its layer.
+            currentLayerE.SetControlledObject();
             controlledElement = currentLayerE;
             Sort(layer);
         }
@@ -113,8 +113,9 @@ public class LayerController {
             // Fix blood mask layer
             BloodMask[] bloodMasks = layers[layerName].elements[i].element.GetComponentsInChildren<BloodMask>(true);
             foreach (BloodMask bloodMask in bloodMasks) {
-                // Blood sprites take the parent sprite's order so they stay in the same block.
-                bloodMask.GetComponent<SpriteRenderer>().sortingOrder = bloodMask.gameObject.GetComponentInParent<SpriteRenderer>().sortingOrder;
+                // Blood sprites sit one order above the parent sprite, as BloodMask places them, so
+                // they stay in the same block and inside its sprite mask's range.
+                bloodMask.GetComponent<SpriteRenderer>().sortingOrder = bloodMask.transform.parent.GetComponentInParent<SpriteRenderer>().sortingOrder + 1;
             }
         }
     }

@@ -63,9 +63,8 @@ public class MainCamera
             // reach zero.
             shakeIntensity -= shakeDecay * Time.deltaTime;
             shakeIntensity = (Mathf.Clamp(shakeIntensity, 0f, 1f));
-            // This copies the position intensity, so after the first frame any separate rotation
-            // shake from the two-argument overload is lost.
-            shakeRotIntenisty = (Mathf.Clamp(shakeIntensity, 0f, 1f));
+            shakeRotIntenisty -= shakeDecay * Time.deltaTime;
+            shakeRotIntenisty = (Mathf.Clamp(shakeRotIntenisty, 0f, 1f));
 
             // The shot kick fades from 1 to 0 over one second.
             shotIntenisity = Mathf.Clamp(shotIntenisity - (1f * Time.deltaTime), 0f, 1f);

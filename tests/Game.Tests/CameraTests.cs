@@ -70,4 +70,18 @@ public class CameraTests
         Assert.True(astronaut > Order(box) && Order(box) > Order(rock), astronaut + " " + Order(box) + " " + Order(rock));
         Assert.True(sc.spaceT.GetComponentsInChildren<Box>().All(b => Order(b) < astronaut));
     }
+
+    [Fact]
+    public async System.Threading.Tasks.Task NoStarSignWhileNoStarIsVisible()
+    {
+        SpaceScene scene = new SpaceScene().Space();
+        scene.Frames(2);
+        DynamicStars stars = scene.sc.background.dynamicStarsController;
+        foreach (DynamicStar star in scene.sc.background.dynamicStars.GetComponentsInChildren<DynamicStar>()) star.rnd.enabled = false;
+
+        // Run aside, so a search that never ends fails the test instead of stopping the run.
+        var sign = System.Threading.Tasks.Task.Run(stars.StarSign);
+        Assert.Same(sign, await System.Threading.Tasks.Task.WhenAny(sign, System.Threading.Tasks.Task.Delay(5000)));
+        scene.AssertNoExceptions();
+    }
 }
