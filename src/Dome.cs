@@ -104,6 +104,7 @@ public class Dome : Building
 
         if (ProductionCheck())
         {
+            isProduction = true;
             animator.SetBool("Open", true);
             yield return new WaitForSeconds(3);
 
@@ -115,6 +116,7 @@ public class Dome : Building
             yield return new WaitForSeconds(4);
 
             animator.SetBool("Open", false);
+            isProduction = false;
         }
         StartCoroutine(Production());
     }

@@ -96,10 +96,15 @@ public class Scrapheap : Building
                     energybox_count++;
             }
 
-            // Production stops while three or more energy boxes sit on the collider, which keeps
-            // output from piling up.
+            // Production waits while three or more energy boxes sit on the collider, which keeps
+            // output from piling up; the check runs again 3 s later.
             if (energybox_count < 3)
                 StartCoroutine(Production());
+            else
+            {
+                CancelInvoke(nameof(ProductionCheck));
+                Invoke(nameof(ProductionCheck), 3f);
+            }
         }
     }
 
