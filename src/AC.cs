@@ -33,12 +33,10 @@ public class AC : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
-        // Runs for the duplicate too, but its Destroy still takes effect at the end of the frame.
         DontDestroyOnLoad(gameObject);
 
-        // A duplicate still runs AwakeAC before being destroyed, so it briefly starts an ambient
-        // track of its own.
         AwakeAC();
     }
     private void AwakeAC()
@@ -80,6 +78,7 @@ public class AC : MonoBehaviour
         else
         {
             Debug.Log("No " + name + " sound");
+            Destroy(cell);
         }
     }
 
@@ -97,13 +96,13 @@ public class AC : MonoBehaviour
             cellAudio.volume = volume;
             cellAudio.pitch = pitch;
 
-            // At a pitch below 1 the clip plays longer than its length, so it is cut off early;
-            // above 1 the object outlives the sound.
-            Destroy(cell, sound.clip.length);
+            // The clip lasts its length divided by the pitch, e.g. twice as long at pitch 0.5.
+            Destroy(cell, sound.clip.length / pitch);
         }
         else
         {
             Debug.Log("No " + name + " sound");
+            Destroy(cell);
         }
     }
 

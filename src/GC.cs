@@ -23,9 +23,8 @@ public class GC : MonoBehaviour
         else
         {
             Destroy(gameObject);
+            return;
         }
-        // As in AC, the duplicate still runs AwakeGC, which subscribes a second sceneLoaded
-        // handler before it is destroyed.
         DontDestroyOnLoad(gameObject);
 
         AwakeGC();        
