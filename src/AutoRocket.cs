@@ -98,10 +98,6 @@ public class AutoRocket : WeaponBullet
             // Parts of the shooter are not damaged.
             if (body != null && body.orginal != settings.owner)
             {
-                CancelInvoke();
-                Boom();
-                isBoomed = true;
-                
                 body.GetDamage(
                     new SpaceDamage(settings.owner, settings.weapon, collision.GetContact(0).point, settings.damage, settings.forcePower, (body.transform.position - transform.position).normalized));   
             }

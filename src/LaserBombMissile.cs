@@ -63,8 +63,7 @@ public class LaserBombMissile : WeaponBullet
             CancelInvoke();
             Boom();
         }
-        
-        if (body == null && reflectCounter < settings.reflect)
+        else if (body == null && reflectCounter < settings.reflect)
         {
             reflectCounter++;
             // New heading is the mirror of the current nose across the surface normal.

@@ -99,7 +99,7 @@ public class CombatTests
         scene.Frames(2);
 
         Assert.Equal(target.fullHealth - damage, target.health);
-        Assert.True(All<Explosion>().Length > booms);
+        Assert.Equal(booms + 1, All<Explosion>().Length);
         scene.Seconds(1.5f);
         Assert.False(shell);
         scene.AssertNoExceptions();
