@@ -21,10 +21,11 @@ public class LaserGunSettings
     [HideInInspector] public Weapon weapon;
 
     /// <summary>
-    /// Mutates and returns the same instance, so the gun's own settings change too.
+    /// Returns a changed copy; the settings passed in stay as they are.
     /// </summary>
     public static LaserGunSettings operator *(LaserGunSettings settings, float damage)
     {
+        settings = (LaserGunSettings)settings.MemberwiseClone();
         settings.damage *= damage;
         // Force stays an integer; 3 times 7 becomes 21, and 0.5 times 5 rounds to 2.
         settings.forcePower = Mathf.RoundToInt(settings.forcePower * damage);
@@ -32,10 +33,11 @@ public class LaserGunSettings
     }
 
     /// <summary>
-    /// Also mutates in place; repeated use keeps lowering speed.
+    /// Also returns a changed copy; the settings passed in keep their speed.
     /// </summary>
     public static LaserGunSettings operator -(LaserGunSettings settings, float speed)
     {
+        settings = (LaserGunSettings)settings.MemberwiseClone();
         settings.speed -= speed;
         return settings;
     }

@@ -199,4 +199,30 @@ public class CombatTests
         Assert.Equal(count, BloodMask.COUNTER_ON_PLANET);
         scene.AssertNoExceptions();
     }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TripleReflectLaserSplitsIntoThreeEqualCopies(bool offABody)
+    {
+        SpaceScene scene = Scene();
+        SpaceObject astronaut = scene.sc.controledObject;
+        var target = (Destroyer)scene.spawner.Create(SpaceType.Destroyer, astronaut.transform.position + new Vector3(5, 0, 0));
+        SpaceBody hull = target.GetComponentInChildren<SpaceBody>();
+        hull.reflectable = true;
+        LaserGun gun = astronaut.GetComponentInChildren<LaserGun>(true);
+        gun.settings.reflect = 1;
+        scene.Frames(1);
+
+        gun.Shot(LaserGunSpecial.TripleReflect);
+        scene.Frames(1);
+        scene.sc.spaceT.GetComponentInChildren<LaserMissile>().gameObject.SendMessage("OnCollisionEnter2D", offABody ? Hit(hull) : Hit(scene.sc.elysiumT.GetChild(1)));
+        scene.Frames(1);
+        LaserMissile[] copies = scene.sc.spaceT.GetComponentsInChildren<LaserMissile>();
+        Assert.Equal(3, copies.Length);
+        foreach (LaserMissile copy in copies) copy.gameObject.SendMessage("OnCollisionEnter2D", Hit(hull));
+
+        Assert.Equal(target.fullHealth - (offABody ? 10f : 0f) - 3 * 8f, target.health, 3);
+        scene.AssertNoExceptions();
+    }
 }
