@@ -35,9 +35,8 @@ public class BattleTrainGun : Enemy {
     }
 
     void Start() {
-        // Takes the first BattleTrain under the space root as the weapon owner, which may not be
-        // this gun's own train.
-        weapon.SetWeapon(SC.System.spaceT.GetComponentInChildren<BattleTrain>());
+        // The train this gun is mounted on owns its weapon.
+        weapon.SetWeapon(GetComponentInParent<BattleTrain>());
     }
 
     private void FixedUpdate() {

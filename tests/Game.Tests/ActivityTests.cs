@@ -175,4 +175,22 @@ public class ActivityTests
         Assert.Equal((xp + 350, boxes + 9), (SystemStatus.status.xp, Count<EnergyBox>(scene)));
         scene.AssertNoExceptions();
     }
+
+    [Fact]
+    public void TurretsOfTwoBattleTrainsSpareEachOwnTrain()
+    {
+        SpaceScene scene = Scene();
+        Vector3 at = scene.sc.controledObject.transform.position;
+        foreach (int side in new[] { -1, 1 })
+        {
+            SpaceObject train = scene.spawner.Create(SpaceType.BattleTrain, at + new Vector3(10 * side, 0, 0));
+            scene.Frames(1);
+            train.GetComponentInChildren<LaserGun>().Shot();
+            scene.Frames(1);
+            scene.sc.spaceT.GetComponentInChildren<LaserMissile>().gameObject.SendMessage("OnCollisionEnter2D", Hit(train.GetComponentInChildren<SpaceBody>()));
+            scene.Frames(1);
+            Assert.Equal(train.fullHealth, train.health);
+        }
+        scene.AssertNoExceptions();
+    }
 }
