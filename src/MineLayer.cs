@@ -298,7 +298,7 @@ public class MineLayer : ControlableMachine
 		// A mine needs the cooldown to be over and at least SHOT_COST energy.
 		if (minaTimer > MINA_FREQUENCY && energy >= SHOT_COST)
 		{
-			energy -= SHOT_COST * Time.deltaTime;
+			energy -= SHOT_COST;
 			if (SC.System.controledObject == this)
 			{ (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy()); }
 

@@ -221,4 +221,26 @@ public class VehicleTests
         Assert.Contains(s.sc.robotsAI.tasks, t => t is RepairTask repair && repair.machine == m);
         s.AssertNoExceptions();
     }
+
+    [Fact]
+    public void MineLayerPaysTheWholeShotCostForAMine()
+    {
+        var s = new SpaceScene().Space().Buildings().Vehicles();
+        s.Frames(5);
+        s.BuildMachinePort();
+        var m = (MineLayer)s.BuyMachine(6);
+        s.Seconds(6);
+        SpaceScene.SetGrounded(m);
+        BoardAndWake(s, m);
+        float energy = m.energy;
+
+        Input.SetMouseButton(0, true);
+        s.Frames(1);
+        Input.SetMouseButton(0, false);
+        s.Seconds(1.2f, 0.02f);
+
+        Assert.Equal(energy - 30f, m.energy, 3);
+        Assert.Single(Object.FindObjectsOfType<Mina>());
+        s.AssertNoExceptions();
+    }
 }
