@@ -575,6 +575,7 @@ public class Alien : Enemy
     public bool AimLaserTarget(SpaceObject target)
     {
         laser.enabled = true;
+        laser.colorGradient = laserNormalColor;
         bool isAiming = false;
         // The laser points along local -right, so the end point is stored as a negative local X
         // distance up to the 20 unit range.
@@ -604,6 +605,7 @@ public class Alien : Enemy
     public bool AimLaser(SpaceObject target, out bool isTarget)
     {
         laser.enabled = true;
+        laser.colorGradient = laserNormalColor;
         bool isAiming = false;
         isTarget = false;
         RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, -laser.transform.right, 20f, SC.System.laserLayer);
@@ -635,6 +637,7 @@ public class Alien : Enemy
     public bool AimLaserAll()
     {
         laser.enabled = true;
+        laser.colorGradient = laserNormalColor;
         bool isAiming = false;
         RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, -laser.transform.right, 20f, SC.System.laserLayer);
         if (hit.collider != null)
@@ -677,6 +680,9 @@ public class Alien : Enemy
             }
             else
             {
+                laser.colorGradient = laserNormalColor;
+                laser.SetPosition(0, Vector2.zero);
+                laser.SetPosition(1, laserEnd);
                 return null;
             }
         }
