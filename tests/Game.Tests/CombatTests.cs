@@ -99,7 +99,7 @@ public class CombatTests
         scene.Frames(2);
 
         Assert.Equal(target.fullHealth - damage, target.health);
-        Assert.True(All<Explosion>().Length > booms);
+        Assert.Equal(booms + 1, All<Explosion>().Length);
         scene.Seconds(1.5f);
         Assert.False(shell);
         scene.AssertNoExceptions();
@@ -238,6 +238,32 @@ public class CombatTests
 
         Assert.Equal(50f, alien.health, 1);
         Assert.False(rock);
+        scene.AssertNoExceptions();
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void TripleReflectLaserSplitsIntoThreeEqualCopies(bool offABody)
+    {
+        SpaceScene scene = Scene();
+        SpaceObject astronaut = scene.sc.controledObject;
+        var target = (Destroyer)scene.spawner.Create(SpaceType.Destroyer, astronaut.transform.position + new Vector3(5, 0, 0));
+        SpaceBody hull = target.GetComponentInChildren<SpaceBody>();
+        hull.reflectable = true;
+        LaserGun gun = astronaut.GetComponentInChildren<LaserGun>(true);
+        gun.settings.reflect = 1;
+        scene.Frames(1);
+
+        gun.Shot(LaserGunSpecial.TripleReflect);
+        scene.Frames(1);
+        scene.sc.spaceT.GetComponentInChildren<LaserMissile>().gameObject.SendMessage("OnCollisionEnter2D", offABody ? Hit(hull) : Hit(scene.sc.elysiumT.GetChild(1)));
+        scene.Frames(1);
+        LaserMissile[] copies = scene.sc.spaceT.GetComponentsInChildren<LaserMissile>();
+        Assert.Equal(3, copies.Length);
+        foreach (LaserMissile copy in copies) copy.gameObject.SendMessage("OnCollisionEnter2D", Hit(hull));
+
+        Assert.Equal(target.fullHealth - (offABody ? 10f : 0f) - 3 * 8f, target.health, 3);
         scene.AssertNoExceptions();
     }
 }
