@@ -22,8 +22,13 @@ public class BuildingSlotMenu : MonoBehaviour
 
 	private void Start()
 	{
-		// The subscription is never removed, so a destroyed menu stays in the event's list.
 		SystemStatus.onUpdateResources += OnResourceUpdate;
+	}
+
+	private void OnDestroy()
+	{
+		// The event is static, so a destroyed menu would otherwise stay in its list.
+		SystemStatus.onUpdateResources -= OnResourceUpdate;
 	}
 
 	/// <summary>

@@ -24,9 +24,14 @@ public class LaboratoryMenu : BuildingMenu
 
     void Start()
     {
-    // Subscribed once and never removed, so the resource labels keep updating while the menu
-    // object is inactive.
+    // Subscribed once and removed only at destroy, so the resource labels keep updating while the
+    // menu object is inactive.
     SystemStatus.onUpdateResources += OnResourceUpdate;
+    }
+
+    void OnDestroy()
+    {
+        SystemStatus.onUpdateResources -= OnResourceUpdate;
     }
 
     public override void OnPlayerEntered(BuildingSlot slot)

@@ -46,6 +46,11 @@ public class MachinePortMenu : BuildingMenu
         SystemStatus.onUpdateResources += OnResourceUpdate;
     }
 
+    private void OnDestroy()
+    {
+        SystemStatus.onUpdateResources -= OnResourceUpdate;
+    }
+
     public override void OnPlayerEntered(BuildingSlot slot)
     {
         SC.System.elysium.architecture?.SetAcitveSlot(slot);

@@ -38,9 +38,14 @@ public class RobotsPortMenu : BuildingMenu
 
     private void Start()
     {
-        // Subscribed once in Start and never removed in the shown code, so the texts keep
-        // refreshing on every resource change, even while the menu is hidden.
+        // Subscribed once in Start and removed only at destroy, so the texts keep refreshing on
+        // every resource change, even while the menu is hidden.
         SystemStatus.onUpdateResources += OnResourceUpdate;
+    }
+
+    private void OnDestroy()
+    {
+        SystemStatus.onUpdateResources -= OnResourceUpdate;
     }
 
     /// <summary>

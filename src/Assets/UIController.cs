@@ -67,6 +67,11 @@ namespace Assets
             StartCoroutine(FadeOut());
         }
 
+        private void OnDestroy()
+        {
+            SystemStatus.onSaved -= OnSaved;
+        }
+
         public void AddHealthObject(SpaceObject spaceObject, float verticalOffset)
         {
             if(objectsUI.ContainsKey(spaceObject))

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -85,5 +86,26 @@ public class PauseMenuTests
         Assert.True(GC.main != null && SC.System == null);
         Assert.False(GameMenu.isPause);
         Assert.Equal(1f, Time.timeScale);
+    }
+
+    [Fact]
+    public void MainMenuLeavesNoHandlerOfTheClosedSceneOnTheStaticEvents()
+    {
+        SpaceScene scene = new SpaceScene().Space().Buildings();
+        scene.Seconds(2.5f);
+        scene.ui.buildingSlotMenu.OnPlayerEntered(scene.sc.elysium.architecture.GetSlot(11));
+        scene.Frames(1);
+        scene.BuildAt(10, 0);
+        for (int b = 1; b <= 3; b++) scene.BuildAt(10 + b, b);
+        scene.Frames(2);
+        scene.Key(KeyCode.Escape);
+        SpaceScene.Click(scene.menu, "MainMenu");
+        scene.Frames(1);
+        Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        // The menus and the UI controller are gone with the scene; a handler left on a static event
+        // would call into them on every later resource change or save.
+        foreach (string e in new[] { "onSaved", "onUpdateResources" })
+            Assert.Null(typeof(SystemStatus).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+        scene.AssertNoExceptions();
     }
 }
