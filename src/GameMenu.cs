@@ -250,6 +250,7 @@ public class GameMenu : MonoBehaviour
         Resolution resolution = resolutions[resolutionIndex];
         GameStatus.status.resolutionX = resolution.width;
         GameStatus.status.resolutionY = resolution.height;
+        GameStatus.status.resolutionRefreshRate = resolution.refreshRate;
         Screen.SetResolution(resolution.width, resolution.height, Screen.fullScreen, resolutions[resolutionIndex].refreshRate);
     }
     /// <summary>

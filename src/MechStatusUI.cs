@@ -81,9 +81,9 @@ public class MechStatusUI : StatusUI
                 for (int i = 0; i < n; i++)
                 {
                     // Destroy is deferred to frame end, so childCount does not drop inside this
-                    // loop and GetChild(childCount - 1) names the same child on every pass.
-                    Destroy(contentRadar.GetChild(contentRadar.childCount - 1).GetComponent<Image>());
-                    Destroy(contentRadar.GetChild(contentRadar.childCount - 1).gameObject);
+                    // loop; counting i back from the last child removes a different one each pass.
+                    Destroy(contentRadar.GetChild(contentRadar.childCount - 1 - i).GetComponent<Image>());
+                    Destroy(contentRadar.GetChild(contentRadar.childCount - 1 - i).gameObject);
                 }
             }
 

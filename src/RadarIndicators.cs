@@ -33,9 +33,9 @@ public class RadarIndicators : MonoBehaviour
         if (difference > 0)
         {
             // Destroy is deferred to frame end, so the surplus indicators still count as children
-            // this frame and the loop below still reaches the right indices.
+            // this frame; the last ones go, so the loop below places the ones that stay.
             for (int j = 0; j < difference; j++)
-                Destroy(transform.GetChild(5).GetChild(j).gameObject);
+                Destroy(transform.GetChild(5).GetChild(transform.GetChild(5).childCount - 1 - j).gameObject);
         }
         else if (difference < 0)
         {

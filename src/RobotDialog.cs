@@ -36,8 +36,8 @@ public class RobotDialog : MonoBehaviour
 
             title.text = robot.gameObject.name;
 
-            // onClick is cleared first, but the EventTrigger lists are only appended to, so each
-            // new robot adds another pair of hover entries.
+            // onClick and the EventTrigger lists are cleared first, so hover entries do not build
+            // up across robots.
             info.onClick.RemoveAllListeners();
             info.onClick.AddListener(() => Info());
 
@@ -45,6 +45,7 @@ public class RobotDialog : MonoBehaviour
             EventTrigger.Entry entry1 = new EventTrigger.Entry();
             entry1.eventID = EventTriggerType.PointerEnter;
             entry1.callback.AddListener((UnityAction<BaseEventData>)((item) => this.InfoDialog()));
+            trigger.triggers.Clear();
             trigger.triggers.Add(entry1);
             EventTrigger.Entry entry2 = new EventTrigger.Entry();
             entry2.eventID = EventTriggerType.PointerExit;
@@ -58,6 +59,7 @@ public class RobotDialog : MonoBehaviour
             EventTrigger.Entry entry3 = new EventTrigger.Entry();
             entry3.eventID = EventTriggerType.PointerEnter;
             entry3.callback.AddListener((UnityAction<BaseEventData>)((item) => this.RemoveDialog()));
+            trigger2.triggers.Clear();
             trigger2.triggers.Add(entry3);
             // The same PointerExit entry is shared by both buttons, so leaving either restores the
             // robot name.
