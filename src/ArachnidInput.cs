@@ -19,7 +19,7 @@ public class ArachnidInput : InputPC {
     }
 
     private void Update() {
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         if (Input.GetKeyDown(KeyCode.E)) {
             getout = true;
@@ -45,10 +45,12 @@ public class ArachnidInput : InputPC {
                 break;
             case AnimState.Activating:
                 getout = false;
+                activated = false;
                 arachnid.Activating();
                 break;
             case AnimState.Idle:
             case AnimState.Moving:
+                activated = false;
                 // Exit is honoured only when Idle; while Moving the request stays pending.
                 if (getout) {
                     if (arachnid.activeAnim == AnimState.Idle) {

@@ -18,9 +18,9 @@ public class DragonflyInput : InputPC
 
     void Update()
     {
-        // Overwritten every frame, so a key press only wakes the craft if a physics step runs
-        // before the next Update.
-        activated = Input.anyKeyDown;
+        // Latched until a physics step uses or drops it, so a wake press is not lost between
+        // physics steps.
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         if (Input.GetKeyDown(KeyCode.E))
         {

@@ -15,8 +15,9 @@ public class ElectroTankInput : InputPC
     }
     void Update()
     {
-        // Any key pressed this frame; only used to start the tank while it is Waiting.
-        activated = Input.anyKeyDown;
+        // Any key press, latched like the flags below; only used to start the tank while it is
+        // Waiting.
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         if (Input.GetKeyDown(KeyCode.E))
         {
@@ -54,12 +55,14 @@ public class ElectroTankInput : InputPC
                 {
                     getout = false;
                     shot = false;
+                    activated = false;
                     tank.Activating();
                     break;
                 }
             case GeneralNameSpace.AnimState.Idle:
             case GeneralNameSpace.AnimState.Moving:
                 {
+                    activated = false;
                     // Leaving the tank is only possible when it is idle, not while moving.
                     if (getout && tank.activeAnim == GeneralNameSpace.AnimState.Idle)
                     {

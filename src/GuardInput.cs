@@ -22,7 +22,7 @@ public class GuardInput : InputPC
     private void Update()
     {
         // Any key wakes the machine, including E.
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         // Latched here and cleared in FixedUpdate, so a press is not lost between physics steps.
         if (Input.GetKeyDown(KeyCode.E))
@@ -58,11 +58,12 @@ public class GuardInput : InputPC
             case GeneralNameSpace.AnimState.Activating:
                 
                 getout = false;
+                activated = false;
                 guard.Activating();
                 break;
             case GeneralNameSpace.AnimState.Idle:
             case GeneralNameSpace.AnimState.Moving:
-               
+                activated = false;
                 // Getting out is allowed only while Idle, not while Moving; the latch stays set
                 // until then.
                 if (getout && guard.activeAnim == GeneralNameSpace.AnimState.Idle)

@@ -13,7 +13,7 @@ public class Lime03Input : InputPC {
 
     void Update() {
         // Any key, including E or movement keys, counts as the activation request.
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         if(Input.GetKeyDown(KeyCode.E)) {
             getout = true;
         }

@@ -21,7 +21,7 @@ public class LoungerInput : InputPC
 
     private void Update()
     {
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         if (Input.GetKeyDown(KeyCode.E))
         {
@@ -50,12 +50,14 @@ public class LoungerInput : InputPC
             case GeneralNameSpace.AnimState.Activating:
                
                 getout = false;
+                activated = false;
                 lounger.Activating();
                 break;
             case GeneralNameSpace.AnimState.Idle:
             case GeneralNameSpace.AnimState.Moving:
                
               
+                activated = false;
                 SC.System.uiController.cursor.UpdateMode(0);
                 // As with the guard, getting out works only while Idle, but here getout is cleared
                 // on every step, so a press made while Moving is lost.

@@ -26,9 +26,9 @@ public class MechInput : InputPC {
     }
     // выявляем нажатия клавиш для переключения между режимами аимминга и стрельбы
     private void Update() {
-        // Refreshed every frame, so a press can be lost if no physics step falls before the next
-        // frame.
-        activated = Input.anyKeyDown; // пользователь нажал на любую клавишу
+        // Latched until a physics step uses or drops it, so a press between physics steps is not
+        // lost.
+        if (Input.anyKeyDown) activated = true; // пользователь нажал на любую клавишу
         aiming = Input.GetMouseButton(1); // пользователь нажал на правую кнопку мыши
         // выход из меха
         if (Input.GetKeyDown(KeyCode.E)) getout = true;
@@ -54,11 +54,13 @@ public class MechInput : InputPC {
                 shot = false;
                 getout = false;
                 fury = false;
+                activated = false;
                 mech.Activating();
                 break;
             case AnimState.Idle:
             case AnimState.Moving:
             case AnimState.Aiming:
+                activated = false;
                 // Exiting is allowed only from Idle; a press while moving or aiming is kept until
                 // the mech idles.
                 if (getout && mech.activeAnim == AnimState.Idle) {

@@ -24,7 +24,7 @@ public class MineLayerInput : InputPC
 	/// </summary>
 	private void Update() 
 	{
-		activated = Input.anyKeyDown;
+		if (Input.anyKeyDown) { activated = true; }
 		SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
 
 		// Getout and mine requests stay latched until FixedUpdate uses them, so a press between
@@ -55,10 +55,12 @@ public class MineLayerInput : InputPC
 			case AnimState.Activating:
 				getout = false;
 				mina = false;
+				activated = false;
 				mine.Activating();
 				break;
 			case AnimState.Idle:
 			case AnimState.Moving: 
+				activated = false;
 				// The driver can get out only while the machine is idle, not while moving.
 				if (getout && mine.activeAnim == AnimState.Idle) { mine.Disable(); mina = false; }
 				getout = false;

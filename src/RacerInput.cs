@@ -16,7 +16,7 @@ public class RacerInput: InputPC {
     }
 
     void Update() {
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
         // Edge-triggered flags stay set until FixedUpdate consumes them, since one Update press
         // may span several physics steps.
@@ -47,10 +47,12 @@ public class RacerInput: InputPC {
             case AnimState.Activating:
                 getout = false;
                 shot = false;
+                activated = false;
                 racer.Activating();
                 break;
             case AnimState.Idle:
             case AnimState.Moving:
+                activated = false;
                 // Exiting is allowed only while Idle; a request made while Moving is discarded
                 // rather than kept.
                 if(getout && racer.activeAnim == AnimState.Idle) {

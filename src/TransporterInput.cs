@@ -14,7 +14,7 @@ public class TransporterInput : InputPC
     private void Update()
     {
         // INPUT
-        activated = Input.anyKeyDown;
+        if (Input.anyKeyDown) activated = true;
         SC.System.uiController.TurnQuickInfo(Input.GetKey(KeyCode.Tab));
 
         if (Input.GetKeyDown(KeyCode.E))
@@ -50,12 +50,14 @@ public class TransporterInput : InputPC
 
             case AnimState.Activating:
                 getout = false;
+                activated = false;
 
                 transporter.Activating();
                 break;
 
             case AnimState.Idle:
             case AnimState.Moving:
+                activated = false;
                 SC.System.uiController.cursor.UpdateMode(0);
 
                 // Getting out works only when idle, not while moving.

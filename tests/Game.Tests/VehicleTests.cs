@@ -221,4 +221,49 @@ public class VehicleTests
         Assert.Contains(s.sc.robotsAI.tasks, t => t is RepairTask repair && repair.machine == m);
         s.AssertNoExceptions();
     }
+
+    /// <summary>The waking key is pressed in a frame and let go in the next, both before the
+    /// physics step: the input keeps the press, so the step wakes the machine.</summary>
+    [Theory]
+    [InlineData(0)]
+    [InlineData(1)]
+    [InlineData(2)]
+    [InlineData(3)]
+    [InlineData(4)]
+    [InlineData(5)]
+    [InlineData(6)]
+    [InlineData(7)]
+    [InlineData(8)]
+    [InlineData(9)]
+    public void KeyPressedBetweenPhysicsStepsWakesTheBoardedMachine(int index)
+    {
+        var s = new SpaceScene().Space().Buildings().Vehicles();
+        s.Frames(5);
+        ControlableMachine m;
+        if (index < 9)
+        {
+            s.BuildMachinePort();
+            SystemStatus.status.machinesUnlockStatus[index] = true;
+            m = s.BuyMachine(index);
+            s.Seconds(6);
+        }
+        else
+        {
+            s.Seconds(3.5f);
+            m = Object.Instantiate(s.lime03, s.ControlledAstronaut.transform.position, Quaternion.identity, s.sc.spaceT).GetComponent<Lime03>();
+            s.Frames(1);
+        }
+        s.MeetAstronaut(m);
+        s.KeyTap(KeyCode.E);
+        Assert.Same(m, s.sc.controledObject);
+
+        Input.SetKey(KeyCode.Alpha1, true);
+        s.Frames(1, 0.001f);
+        Input.SetKey(KeyCode.Alpha1, false);
+        s.Frames(1, 0.001f);
+        Assert.Equal(AnimState.Waiting, Anim(m));
+        s.Frames(1);
+        Assert.Equal(AnimState.Activating, Anim(m));
+        s.AssertNoExceptions();
+    }
 }
