@@ -93,7 +93,8 @@ public class AstronautInputPC : InputPC
         }
 
         // The scroll direction is sampled per frame like the equipment keys, so it can also be
-        // missed between physics steps.
+        // missed between physics steps; each is cleared once used, so one press or notch acts
+        // once even when a frame holds several physics steps.
         nextMode = Input.GetAxis("Mouse ScrollWheel") > 0f;
         prevMode = Input.GetAxis("Mouse ScrollWheel") < 0f;
     }
@@ -109,15 +110,18 @@ public class AstronautInputPC : InputPC
                     if (equipment != 0)
                     {
                         astronaut.SelectMode((GeneralNameSpace.AstronautMode)(equipment - 1));
+                        equipment = 0;
                     }
 
                     if (nextMode)
                     {
                         astronaut.NextMode();
+                        nextMode = false;
                     }
                     if (prevMode)
                     {
                         astronaut.PrevMode();
+                        prevMode = false;
                     }
                 }
 
@@ -207,15 +211,18 @@ public class AstronautInputPC : InputPC
                     if (equipment != 0)
                     {
                         astronaut.SelectMode((GeneralNameSpace.AstronautMode)(equipment - 1));
+                        equipment = 0;
                     }
 
                     if (nextMode)
                     {
                         astronaut.NextMode();
+                        nextMode = false;
                     }
                     if (prevMode)
                     {
                         astronaut.PrevMode();
+                        prevMode = false;
                     }
                 }
 

@@ -175,4 +175,21 @@ public class AstronautTests
         Assert.Equal(1f, s.ui.gameOver.color.a);
         s.AssertNoExceptions();
     }
+
+    /// <summary>At a frame rate below the physics rate one wheel notch is followed by several
+    /// physics steps in one frame; it still turns one mode on.</summary>
+    [Fact]
+    public void OneWheelNotchTurnsOneModeWhenAFrameHoldsSeveralPhysicsSteps()
+    {
+        var s = Begin(out Astronaut a);
+        SystemStatus.status.isCarabineUnlocked = true;
+        Assert.Equal(AstronautMode.Pistol, a.mode);
+
+        Input.SetAxis("Mouse ScrollWheel", 1);
+        s.Frames(1);
+        Input.SetAxis("Mouse ScrollWheel", 0);
+        s.Frames(1, 0.04f);
+        Assert.Equal(AstronautMode.Carabine, a.mode);
+        s.AssertNoExceptions();
+    }
 }
