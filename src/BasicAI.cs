@@ -165,15 +165,14 @@ public class RobotAIController : AIController {
         // sort them by priority
         tasks.Sort(new PriorityComparer());
         for (int i = 0; i < tasks.Count; i++) {
-            // Destroy tasks take up to 5 robots; every other task is taken only by a task with no
-            // agents.
+            // Destroy tasks take up to 5 robots; every other task is taken only when it has no
+            // agents. A task the robot broke off is not given back to it.
             if(tasks[i] is DestroyTask && tasks[i].intrested.Count < 5 && !tasks[i].nonIntrested.Contains(agent)) {
                 tasks[i].AddIntrested(agent);
                 agent.SetTask(tasks[i]);
                 return;
             }
-            // This branch ignores nonIntrested, so a robot can be given back a task it broke off.
-            if (tasks[i].intrested.Count == 0) {
+            if (tasks[i].intrested.Count == 0 && !tasks[i].nonIntrested.Contains(agent)) {
                 tasks[i].AddIntrested(agent);
                 agent.SetTask(tasks[i]);
                 return;

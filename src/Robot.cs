@@ -50,8 +50,7 @@ public class Robot : SpaceObject
 
         new List<AutoWheel>(GetComponentsInChildren<AutoWheel>(true)).ForEach(item => item.Init(rb2));
 
-        // The handler is subscribed here and never removed in this class, so OnSaved can still run
-        // after the robot is destroyed.
+        // The handler is subscribed here and removed in OnDestroy.
         SystemStatus.onSaved += OnSaved;
 
         health = settings.HEALTH;
@@ -149,6 +148,8 @@ public class Robot : SpaceObject
             //ignore
         }
     }
+
+    private void OnDestroy() => SystemStatus.onSaved -= OnSaved;
 
     public void SetDataIndex(int value) => dataIndex = value;
     /// <summary>
@@ -420,15 +421,17 @@ public class Robot : SpaceObject
     }
 
     /// <summary>
-    /// Destroys the robot without the loot roll, without freeing the save slot and without a
-    /// notification, unlike death in GetDamage.
+    /// Destroys the robot without the loot roll and without a notification, unlike death in
+    /// GetDamage; like it, it frees the save slot and removes the UI entry.
     /// </summary>
     public void Detonate()
     {
         isDead = true;
         SC.System.spawner.CreateExplosion(GeneralNameSpace.ExplosionType.Normal, transform.position);
         SC.System.spawner.CreatePartsExplosion(transform.position, 50, 0.15f);
+        SystemStatus.status.robotsData[dataIndex].robotIndex = -1;
         SC.System.uiController.objectsUI[this].DisableObjectUI();
+        SC.System.uiController.RemoveObjectUI(this);
 
         robotAI?.RemoveAI();
         Destroy(gameObject);

@@ -129,4 +129,44 @@ public class RobotTests
         scene.Seconds(2);
         scene.AssertNoExceptions();
     }
+
+    /// <summary>A robot that drops its trolley to fight is not handed the trolley back once the
+    /// fight is won; one that detonates frees its save slot, as death does.</summary>
+    [Fact]
+    public void RobotKeepsOffTheTaskItDroppedAndItsDetonationFreesItsSlot()
+    {
+        SpaceScene scene = Scene().Enemies();
+        SystemStatus.AddParts(150);
+        Robot robot = Buy(scene);
+        scene.Seconds(3.5f);
+        scene.sc.controledObject.AddHealth(-20);
+        var box = (Box)scene.spawner.Create(GeneralNameSpace.SpaceType.HealthBox, robot.transform.position);
+        scene.sc.robotsAI.RegisterNewTask(box, GeneralNameSpace.AITaskType.Load);
+        scene.Seconds(1.2f);
+        Trolley trolley = scene.sc.spaceT.GetComponentInChildren<Trolley>();
+        trolley.transform.GetChild(1).gameObject.SendMessage("OnTriggerStay2D", box.GetComponent<Collider2D>());
+        var collect = (CollectTask)robot.robotAI.task;
+        SpaceBody part = robot.GetComponentInChildren<SpaceBody>();
+
+        var alien = (Alien)scene.spawner.Create(GeneralNameSpace.SpaceType.AlienPistol, robot.transform.position + new Vector3(4, 0, 0));
+        scene.Frames(2);
+        part.GetDamage(new SpaceDamage(alien, alien.GetComponentInChildren<LaserGun>(), robot.transform.position, 20, 0, Vector2.zero));
+        Assert.IsType<DestroyTask>(robot.robotAI.task);
+        alien.GetComponentInChildren<SpaceBody>().GetDamage(new SpaceDamage(robot, robot.GetComponentInChildren<LaserGun>(true), alien.transform.position, 1000, 0, Vector2.zero));
+        scene.Frames(2);
+        Assert.NotSame(collect, robot.robotAI.task);
+        Assert.Contains(collect, scene.sc.robotsAI.tasks);
+
+        int index = robot.dataIndex;
+        alien = (Alien)scene.spawner.Create(GeneralNameSpace.SpaceType.AlienPistol, robot.transform.position);
+        scene.Frames(2);
+        LaserGun gun = alien.GetComponentInChildren<LaserGun>();
+        part.GetDamage(new SpaceDamage(alien, gun, robot.transform.position, 20, 0, Vector2.zero));
+        part.GetDamage(new SpaceDamage(alien, gun, robot.transform.position, 250, 0, Vector2.zero));
+        Assert.IsType<RobotDetonateState>(robot.robotAI.activeState.activeState);
+        scene.Frames(2);
+        Assert.False(robot, "detonated");
+        Assert.Equal(-1, SystemStatus.status.robotsData[index].robotIndex);
+        scene.AssertNoExceptions();
+    }
 }
