@@ -90,7 +90,9 @@ public class DestroyTask : TaskAI {
         try {
             return target.gameObject.GetInstanceID();
         }
-        catch (System.NullReferenceException) {
+        catch (System.SystemException) {
+            // A null target throws NullReferenceException, a destroyed one the engine's
+            // MissingReferenceException; both derive from SystemException.
             Debug.Log("Get ID of null");
             return -1;
         }

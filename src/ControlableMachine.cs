@@ -30,6 +30,9 @@ public abstract class ControlableMachine : Machine {
         SC.System.uiController.RemoveObjectUI(this);
         Destroy(gameObject);
     }
+    private void OnDestroy() {
+        SystemStatus.onSaved -= OnSaved;
+    }
     public void RecreateEnergyLevel() {
         // Restores the absolute level from the saved fraction, e.g. 0.4 of a 700 tank gives 280.
         energy = SystemStatus.status.machinesData[dataIndex].energyPercent * fullEnergy;
