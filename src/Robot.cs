@@ -121,10 +121,10 @@ public class Robot : SpaceObject
             SC.System.spawner.CreateExplosion(GeneralNameSpace.ExplosionType.Sparks, dmg.damagePoint);
 
             // Only hits from a non-anonymous weapon with a known sender reach the AI state, so the
-            // state can react to its attacker.
+            // state can react to its attacker; a rock or a toxic plant hits with no weapon.
             SC.System.uiController.objectsUI[this]?.UpdateObjectUI();
 
-            if (dmg.sender != null && !dmg.weapon.isAnonymous)
+            if (dmg.sender != null && dmg.weapon != null && !dmg.weapon.isAnonymous)
                 robotAI?.activeState?.GetDamage(dmg);
         }
     }

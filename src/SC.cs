@@ -515,7 +515,7 @@ public class SC : MonoBehaviour
                 // Picks a field 45 to 314 degrees away from the player's angle (shifted by -90),
                 // so rocks do not appear right on top of the player. The inner % 360 can go
                 // negative, so 360 is added before taking it again; for a z of 30 the base is 300,
-                // and an offset of 100 gives field 40.
+                // and an offset of 100 gives angle 40.
                 Field spawnField = elysium.fields.GetField(((360 + (controledObject.elysiumRotation.eulerAngles.z - 90) % 360) % 360 + Random.Range(45, 315)) % 360);
                 int spawnCount = Random.Range(2, 4);
                 for (int i = 0; i < spawnCount; i++)

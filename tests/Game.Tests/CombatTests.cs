@@ -238,6 +238,16 @@ public class CombatTests
 
         Assert.Equal(50f, alien.health, 1);
         Assert.False(rock);
+
+        // A rock has no weapon: a robot it hits takes the damage without passing it to its AI.
+        Robot robot = scene.spawner.CreateRobot(0, 0, at);
+        rock = scene.spawner.Create(SpaceType.Rock, at + new Vector3(0, 3, 0));
+        scene.Frames(1);
+        hit = Hit(robot.GetComponentInChildren<SpaceBody>());
+        hit.relativeVelocity = new Vector2(0, -0.5f);
+        rock.transform.GetChild(0).gameObject.SendMessage("OnCollisionEnter2D", hit);
+        scene.Frames(1);
+        Assert.Equal(robot.settings.HEALTH - 50f, robot.health, 1);
         scene.AssertNoExceptions();
     }
 
