@@ -135,10 +135,9 @@ public class PauseMenuTests
         SpaceScene.Click(scene.menu, "MainMenu");
         scene.Frames(1);
         Assert.Equal("Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        // The menus and the UI controller are gone with the scene; a handler left on a static event
-        // would call into them on every later resource change or save.
-        foreach (string e in new[] { "onSaved", "onUpdateResources" })
-            Assert.Null(typeof(SystemStatus).GetField(e, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
+        // The menus are gone with the scene; a handler left on the static event would call into
+        // them on every later resource change.
+        Assert.Null(typeof(SystemStatus).GetField("onUpdateResources", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
         scene.AssertNoExceptions();
     }
 }

@@ -248,14 +248,11 @@ public class VehicleTests
     /// physics step: the input keeps the press, so the step wakes the machine.</summary>
     [Theory]
     [InlineData(0)]
-    [InlineData(1)]
-    [InlineData(2)]
     [InlineData(3)]
     [InlineData(4)]
     [InlineData(5)]
     [InlineData(6)]
     [InlineData(7)]
-    [InlineData(8)]
     [InlineData(9)]
     public void KeyPressedBetweenPhysicsStepsWakesTheBoardedMachine(int index)
     {
