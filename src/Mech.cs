@@ -185,7 +185,7 @@ public class Mech : ControlableMachine {
 		}
 	}
 	public override void Enable() {
-		SC.System.RunMoonLight(this);
+		SC.System.RunMech(this);
 		activeAnim = AnimState.Waiting;
 	}
 	public void Disable() {

@@ -18,7 +18,7 @@ public class SC : MonoBehaviour
     public static SC System;
 
     private AstronautInputPC astronautInputPC;
-    private MechInput moonlightInput;
+    private MechInput mechInput;
     private TransporterInput transporterInput;
     private ArachnidInput arachnidInput;
     private GuardInput guardInput;
@@ -143,7 +143,7 @@ public class SC : MonoBehaviour
         // Every input component sits on child 0 and starts disabled; a Run method turns on exactly
         // one of them.
         astronautInputPC = transform.GetChild(0).GetComponent<AstronautInputPC>(); astronautInputPC.enabled = false;
-        moonlightInput = transform.GetChild(0).GetComponent<MechInput>(); moonlightInput.enabled = false;
+        mechInput = transform.GetChild(0).GetComponent<MechInput>(); mechInput.enabled = false;
         transporterInput = transform.GetChild(0).GetComponent<TransporterInput>(); transporterInput.enabled = false;
         arachnidInput = transform.GetChild(0).GetComponent<ArachnidInput>(); arachnidInput.enabled = false;
         guardInput = transform.GetChild(0).GetComponent<GuardInput>(); guardInput.enabled = false;
@@ -363,19 +363,19 @@ public class SC : MonoBehaviour
         uiController.SetStatusUI(uiController.astronautStatus);
     }
 
-    public void RunMoonLight(Mech moonlight)
+    public void RunMech(Mech mech)
     {
-        controledObject = moonlight;
+        controledObject = mech;
         DisableAllInput();
-        moonlightInput.enabled = true;
-        activeInput = moonlightInput;
-        moonlightInput.EnableInput(moonlight);
+        mechInput.enabled = true;
+        activeInput = mechInput;
+        mechInput.EnableInput(mech);
         PlayerControl = GeneralNameSpace.PlayerControl.Mech;
         mainCameraControl = new MainCamera(PlayerControl);
         // Closes any open building menu, because the player is no longer the astronaut standing at
         // that slot.
         elysium.architecture.activeSlot?.building?.menu.OnPlayerExited();
-        layerController.UpdateControlledElement(moonlight);
+        layerController.UpdateControlledElement(mech);
     }
 
     public void RunTransporter(Transporter transporter)
@@ -509,8 +509,8 @@ public class SC : MonoBehaviour
         // rocks each, since Random.Range with ints excludes the upper bound.
         if (spaceT.GetComponentsInChildren<Rock>().Length < 10)
         {
-            int rockVorSpawn = Random.Range(3, 5);
-            for (int j = 0; j < rockVorSpawn; j++)
+            int clusterCount = Random.Range(3, 5);
+            for (int j = 0; j < clusterCount; j++)
             {
                 // Picks a field 45 to 314 degrees away from the player's angle (shifted by -90),
                 // so rocks do not appear right on top of the player. The inner % 360 can go
@@ -540,7 +540,7 @@ public class SC : MonoBehaviour
     public void DisableAllInput()
     {
         astronautInputPC.enabled = false;
-        moonlightInput.enabled = false;
+        mechInput.enabled = false;
         transporterInput.enabled = false;
         guardInput.enabled = false;
         arachnidInput.enabled = false;
