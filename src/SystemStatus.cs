@@ -172,13 +172,13 @@ public class SystemStatus
         {
             status.boxData = new System.Collections.Generic.List<SystemData.BoxSaveData>();
             status.boxData.Clear();
-            System.Collections.Generic.List<Box> listaliens = new System.Collections.Generic.List<Box>(SC.System.spaceT.GetComponentsInChildren<Box>());
-            for (int i = 0; i < listaliens.Count; i++)
+            System.Collections.Generic.List<Box> boxes = new System.Collections.Generic.List<Box>(SC.System.spaceT.GetComponentsInChildren<Box>());
+            for (int i = 0; i < boxes.Count; i++)
             {
                 SystemData.BoxSaveData boxdata = new SystemData.BoxSaveData(
-                    listaliens[i].type,
-                    listaliens[i].transform.position.x,
-                    listaliens[i].transform.position.y);
+                    boxes[i].type,
+                    boxes[i].transform.position.x,
+                    boxes[i].transform.position.y);
                 status.boxData.Add(boxdata);
             }
             onSaved?.Invoke();
