@@ -61,7 +61,7 @@ public class AC : MonoBehaviour
     /// </summary>
     public void Play(Vector2 targetPos, string name, float volume = 1f)
     {
-        GameObject cell = Instantiate(soundEffectsPrefab) as GameObject;
+        GameObject cell = Instantiate(soundEffectsPrefab);
         cell.transform.position = targetPos;
         AudioSource cellAudio = cell.GetComponent<AudioSource>();
 
@@ -84,7 +84,7 @@ public class AC : MonoBehaviour
 
     public void AdvancedPlay(Vector2 targetPos, string name, float volume, float pitch)
     {
-        GameObject cell = Instantiate(soundEffectsPrefab) as GameObject;
+        GameObject cell = Instantiate(soundEffectsPrefab);
         cell.transform.position = targetPos;
         AudioSource cellAudio = cell.GetComponent<AudioSource>();
 

@@ -139,7 +139,7 @@ public class Capsule : SpaceObject
         Notifications.Add(GC.main.localization.GetText("CAPSULE_TIME") + " " + time, true);
 
         animator.enabled = false;
-        ((EnergyBox)SC.System.spawner.Create(SpaceType.EnergyBox, boxPos.position)).transform.rotation = boxPos.rotation;
+        SC.System.spawner.Create(SpaceType.EnergyBox, boxPos.position).transform.rotation = boxPos.rotation;
         boxPos.gameObject.SetActive(false);
 
         yield return new WaitForSeconds(10);

@@ -66,7 +66,7 @@ public class EnergyRock : SpaceObject
             parts[i].gameObject.GetComponent<RockPart>().PushRock(parts[i].transform.position - transform.position, 800);
         }
 
-        ((EnergyBox)SC.System.spawner.Create(GeneralNameSpace.SpaceType.EnergyBox, box.transform.position)).transform.rotation = box.rotation;
+        SC.System.spawner.Create(GeneralNameSpace.SpaceType.EnergyBox, box.transform.position).transform.rotation = box.rotation;
         // The embedded box is replaced by a real EnergyBox at the same pose.
         Destroy(box.gameObject);
 

@@ -80,8 +80,7 @@ public class GC : MonoBehaviour
 
     public GameObject CreatePrefab(GameObject prefab)
     {
-        GameObject cell = Instantiate(prefab) as GameObject;
-        return cell;
+        return Instantiate(prefab);
     }
     public void DestroyObject(GameObject obj, float time = 1f)
     {

@@ -98,8 +98,7 @@ public class MainCamera
 
     private float CameraSpeedZoom()
     {
-        float camDistance = ((Vector2)SC.System.mainCameraT.transform.position + cameraOffset - (Vector2)positionTarget.position).magnitude;
-        return camDistance;
+        return ((Vector2)SC.System.mainCameraT.transform.position + cameraOffset - (Vector2)positionTarget.position).magnitude;
     }
     private void CameraSmoothZooming(float velocityZoom)
     {

@@ -13,8 +13,7 @@ public class Plants {
         for (int i = 0; i < plantsAmount; i++) {
             // Roughly a quarter of positions get a slot (value above 0.75), so the list count is
             // random and can be zero.
-            float r = Random.value;
-            if (r > 0.75f) {
+            if (Random.value > 0.75f) {
                 // Slot i is placed at radius 44 and angle i * 360 / plantsAmount + 90, relative to
                 // the parent.
                 PlantSlot plantSlot = new GameObject("Plant slot" + i.ToString()) { transform = { parent = plantsTransform, localPosition = Quaternion.Euler(0, 0, i * 360f / plantsAmount + 90f) * new Vector3(44, 0, 0), rotation = Quaternion.Euler(0, 0, i * 360f / plantsAmount % 360f) } }.AddComponent<PlantSlot>();
