@@ -13,8 +13,8 @@ public class MainCamera
     private float smoothSpeed;
     private float shakeDecay;
     private float shakeIntensity;
-    private float shakeRotIntenisty;
-    private float shotIntenisity;
+    private float shakeRotIntensity;
+    private float shotIntensity;
     private float distance;
 
     private Vector2 cameraOffset;
@@ -63,11 +63,11 @@ public class MainCamera
             // reach zero.
             shakeIntensity -= shakeDecay * Time.deltaTime;
             shakeIntensity = (Mathf.Clamp(shakeIntensity, 0f, 1f));
-            shakeRotIntenisty -= shakeDecay * Time.deltaTime;
-            shakeRotIntenisty = (Mathf.Clamp(shakeRotIntenisty, 0f, 1f));
+            shakeRotIntensity -= shakeDecay * Time.deltaTime;
+            shakeRotIntensity = (Mathf.Clamp(shakeRotIntensity, 0f, 1f));
 
             // The shot kick fades from 1 to 0 over one second.
-            shotIntenisity = Mathf.Clamp(shotIntenisity - (1f * Time.deltaTime), 0f, 1f);
+            shotIntensity = Mathf.Clamp(shotIntensity - (1f * Time.deltaTime), 0f, 1f);
         }
     }
 
@@ -76,7 +76,7 @@ public class MainCamera
         cameraOffset = Vector2.MoveTowards(cameraOffset, cameraDynamicOffset, 5f * Time.deltaTime);
         // Lerping from zero scales the stored vector down each frame, so the kick also shrinks
         // geometrically.
-        shotVector = Vector2.Lerp(Vector2.zero, shotVector, shotIntenisity);
+        shotVector = Vector2.Lerp(Vector2.zero, shotVector, shotIntensity);
 
         // dampTime is in hundredths of a second, so 30 gives a smooth time of 0.3 s. The offset is
         // rotated into camera space.
@@ -88,12 +88,12 @@ public class MainCamera
     private void CameraRotation()
     {
         Vector2 dir = rotationTarget.transform.position - SC.System.mainCameraT.transform.position;
-        float angl = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
+        float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
         // Adds up to ±2 degrees of jitter at full rotation shake.
-        angl += Random.Range(-shakeRotIntenisty, shakeRotIntenisty) * 2f;
+        angle += Random.Range(-shakeRotIntensity, shakeRotIntensity) * 2f;
         // Atan2 points toward the station; adding 90 degrees puts the station below the view,
         // making screen-down the station's center.
-        SC.System.mainCameraT.transform.rotation = Quaternion.Euler(0f, 0f, angl + 90);
+        SC.System.mainCameraT.transform.rotation = Quaternion.Euler(0f, 0f, angle + 90);
     }
 
     private float CameraSpeedZoom()
@@ -115,19 +115,19 @@ public class MainCamera
     public void SetCameraShake(float shake)
     {
         shakeIntensity = shake;
-        shakeRotIntenisty = shake;
+        shakeRotIntensity = shake;
         // Setting a shake always resets the decay to one unit per second.
         shakeDecay = 1f;
     }
     public void SetCameraShake(float shakePos, float shakeRot)
     {
         shakeIntensity = shakePos;
-        shakeRotIntenisty = shakeRot;
+        shakeRotIntensity = shakeRot;
         shakeDecay = 1f;
     }
     public void SetShakeVector(Vector2 vector)
     {
-        shotIntenisity = 1f;
+        shotIntensity = 1f;
         shotVector = vector;
     }
 
