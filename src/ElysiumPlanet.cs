@@ -80,7 +80,7 @@ public class ElysiumPlanet : MonoBehaviour
         if (dustCount < 3)
         {
             SpaceObject obj = collision.gameObject.GetComponent<SpaceObject>();
-            if (obj != null && obj.isMakeDust && obj.isVisable)
+            if (obj != null && obj.isMakeDust && obj.isVisible)
             {
                 Vector3 position = collision.GetContact(0).point;
                 // Points the dust away from the planet's center: the angle from the contact to the

@@ -22,7 +22,7 @@ public class SpaceObject : GravityObject
 
     public bool isDead { get; protected set; }
 
-    public bool isVisable => GetComponentInChildren<SpriteRenderer>().isVisible;
+    public bool isVisible => GetComponentInChildren<SpriteRenderer>().isVisible;
 
     public Quaternion elysiumRotation
     {
