@@ -23,7 +23,7 @@ public class HealthPlant : Plant {
             // The collider is disabled so no further trigger can fire while the plant fades.
             GetComponent<Collider2D>().enabled = false;
             GetComponent<ParticleSystem>().Play();
-            StartCoroutine(Dissapear());
+            StartCoroutine(Disappear());
         }
     }
 
@@ -31,7 +31,7 @@ public class HealthPlant : Plant {
     /// Fades alpha over 5 seconds, then waits 5 more seconds before destroying, so the particles
     /// can finish.
     /// </summary>
-    IEnumerator Dissapear() {
+    IEnumerator Disappear() {
         SpriteRenderer rnd = GetComponent<SpriteRenderer>();
         float counter = 0;
         float duration = 5f;
