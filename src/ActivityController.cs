@@ -223,12 +223,12 @@ public class EnergyRockActivity : Activity
         if (CheckActivity())
         {
             int rockNumber = Random.Range(1, 3);
-            float elyzRot = SC.System.controledObject.elysiumRotation.eulerAngles.z;
+            float elysiumAngle = SC.System.controledObject.elysiumRotation.eulerAngles.z;
             for (int i = 0; i < rockNumber; i++)
             {
                 // Places each rock within about ±15 degrees of the station's current rotation, 67
                 // to 73 units from its center, since 44 plus 23..29.
-                Vector2 position = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (elyzRot + UnityEngine.Random.Range(-15, 15)) % 360) * new Vector2(44f + Random.Range(23f, 29f), 0f);
+                Vector2 position = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (elysiumAngle + UnityEngine.Random.Range(-15, 15)) % 360) * new Vector2(44f + Random.Range(23f, 29f), 0f);
                 SC.System.spawner.Create(GeneralNameSpace.SpaceType.EnergyRock, position);
             }
         }
@@ -309,8 +309,8 @@ public class MonolithActivity : Activity
         {
             // Opposite the current rotation with a random offset of -10 to 9 degrees, at a radius
             // of 47.
-            Vector2 iPosition = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (SC.System.controledObject.elysiumRotation.eulerAngles.z + 180 + Random.Range(-10, 10)) % 360) * new Vector2(47f, 0f);
-            SC.System.spawner.Create(GeneralNameSpace.SpaceType.Monolith, iPosition);
+            Vector2 position = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (SC.System.controledObject.elysiumRotation.eulerAngles.z + 180 + Random.Range(-10, 10)) % 360) * new Vector2(47f, 0f);
+            SC.System.spawner.Create(GeneralNameSpace.SpaceType.Monolith, position);
         }
     }
 

@@ -20,8 +20,8 @@ public class BG_Freighter : MonoBehaviour {
         // at a random angle.
         transform.position = new Vector3(GC.main.mainCamera.transform.position.x, GC.main.mainCamera.transform.position.y, 0) +
             Quaternion.Euler(0, 0, Random.Range(0f, 360f)) * new Vector3(GC.main.AspectDistance() * 1.3f, 0, 0);
-        Vector2 dirToStar = transform.position - GC.main.mainCamera.transform.position;
-        var angle = (Mathf.Atan2(dirToStar.y, dirToStar.x)) * Mathf.Rad2Deg;
+        Vector2 dir = transform.position - GC.main.mainCamera.transform.position;
+        var angle = (Mathf.Atan2(dir.y, dir.x)) * Mathf.Rad2Deg;
         transform.localRotation = Quaternion.Euler(0, 0, angle);
         speed = Random.Range(0.25f, 0.4f);
     }

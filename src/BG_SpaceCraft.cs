@@ -24,8 +24,8 @@ public class BG_SpaceCraft : MonoBehaviour {
         // so the craft starts off screen.
         transform.position = new Vector3(GC.main.mainCamera.transform.position.x, GC.main.mainCamera.transform.position.y, 0) +
             Quaternion.Euler(0, 0, Random.Range(0f, 360f)) * new Vector3(GC.main.AspectDistance() * 1.1f, 0, 0);
-        Vector2 dirToStar = transform.position - GC.main.mainCamera.transform.position;
-        var angle = (Mathf.Atan2(dirToStar.y, dirToStar.x)) * Mathf.Rad2Deg;
+        Vector2 dir = transform.position - GC.main.mainCamera.transform.position;
+        var angle = (Mathf.Atan2(dir.y, dir.x)) * Mathf.Rad2Deg;
         // Points the sprite's up axis 90 degrees past the outward direction, so the craft moves
         // along a tangent rather than straight in.
         transform.localRotation = Quaternion.Euler(0, 0, angle + 90f);

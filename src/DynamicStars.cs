@@ -79,23 +79,23 @@ public class DynamicStars
         {
             starIndex = Random.Range(0, freePool.Count);
         } while (!freePool[starIndex].rnd.isVisible);
-        int signA = Random.Range(6, 9);
+        int nearestCount = Random.Range(6, 9);
         freePool.Sort(new DynamicStarDistanceComparer(freePool[starIndex].transform.position));
 
-        // Path length is signA or signA + 1 points.
-        int starsLenght = Random.Range(signA, signA + 2);
+        // Path length is nearestCount or nearestCount + 1 points.
+        int starsLength = Random.Range(nearestCount, nearestCount + 2);
         List<Vector3> starsPositions = new List<Vector3>();
-        int lastBigStar = 0;
-        for (int j = 0; j < starsLenght; j++)
+        int previousIndex = 0;
+        for (int j = 0; j < starsLength; j++)
         {
             int val;
             // Only forbids repeating the previous index, so a star can appear several times in one
             // path.
             do
             {
-                val = Random.Range(0, signA);
-            } while (val == lastBigStar);
-            lastBigStar = val;
+                val = Random.Range(0, nearestCount);
+            } while (val == previousIndex);
+            previousIndex = val;
             starsPositions.Add(freePool[val].transform.position);
         }
         SC.System.spawner.CreateStarSign(starsPositions.ToArray());

@@ -8,8 +8,8 @@ public class Gravity
 {
     public Gravity(Transform gravity)
     {
-        TriggerHandler TH = gravity.gameObject.AddComponent<TriggerHandler>();
-        TH.TriggerStayed += OnInteract;
+        TriggerHandler triggerHandler = gravity.gameObject.AddComponent<TriggerHandler>();
+        triggerHandler.TriggerStayed += OnInteract;
     }
 
     public void OnInteract(Collider2D collision)

@@ -11,9 +11,9 @@ public class SpaceCrafts
     {
         // Ship is parented under the background's spaceCrafts so the freighter check there can see
         // it.
-        GameObject space = SC.System.CreatePrefab(bgSpaceCraft);
-        space.transform.SetParent(SC.System.background.spaceCrafts);
+        GameObject spaceCraft = SC.System.CreatePrefab(bgSpaceCraft);
+        spaceCraft.transform.SetParent(SC.System.background.spaceCrafts);
         // Picks one sprite at random; an empty array makes Range return 0 and the index fails.
-        space.AddComponent<SpaceCraft>().Init(spaceCraftsSprites[UnityEngine.Random.Range(0, spaceCraftsSprites.Length)]);
+        spaceCraft.AddComponent<SpaceCraft>().Init(spaceCraftsSprites[UnityEngine.Random.Range(0, spaceCraftsSprites.Length)]);
     }
 }
