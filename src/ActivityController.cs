@@ -228,7 +228,7 @@ public class EnergyRockActivity : Activity
             {
                 // Places each rock within about ±15 degrees of the station's current rotation, 67
                 // to 73 units from its center, since 44 plus 23..29.
-                Vector2 position = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (elysiumAngle + UnityEngine.Random.Range(-15, 15)) % 360) * new Vector2(44f + Random.Range(23f, 29f), 0f);
+                Vector2 position = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, (elysiumAngle + UnityEngine.Random.Range(-15, 15)) % 360) * new Vector2(SC.ELYSIUM_RADIUS + Random.Range(23f, 29f), 0f);
                 SC.System.spawner.Create(GeneralNameSpace.SpaceType.EnergyRock, position);
             }
         }

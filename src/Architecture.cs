@@ -18,7 +18,7 @@ public class Architecture
             slot.transform.SetParent(architecture);
             // Spaces the slots evenly on a circle of radius 44. With 40 slots they are 9 degrees
             // apart; slot 0 is at the top.
-            slot.transform.localPosition = Quaternion.Euler(new Vector3(0, 0, (float)i * 360 / slotNumber + 90f)) * new Vector3(44f, 0, 0);
+            slot.transform.localPosition = Quaternion.Euler(new Vector3(0, 0, (float)i * 360 / slotNumber + 90f)) * new Vector3(SC.ELYSIUM_RADIUS, 0, 0);
             slot.transform.rotation = Quaternion.Euler(0, 0, (float)i * 360 / slotNumber % 360);
 
             slots[i] = slot.GetComponent<BuildingSlot>();

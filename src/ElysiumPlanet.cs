@@ -129,7 +129,7 @@ public class ElysiumPlanet : MonoBehaviour
     public float DistanceToSurface(Transform t)
     {
         // 44 is the surface radius, so a negative result means the point is below the surface.
-        return (t.position - transform.position).magnitude - 44f;
+        return (t.position - transform.position).magnitude - SC.ELYSIUM_RADIUS;
     }
 
     public void RotateLight()

@@ -16,7 +16,7 @@ public class Fields {
             Field fieldScript = field.AddComponent<Field>();
             // Each field sits at radius 44, rotated to the middle of its sector (plus 90 so angle
             // 0 points up). With 8 fields, field 0 is at 22.5 + 90 degrees.
-            Vector3 pos = Quaternion.Euler(0, 0, i * 360f / fieldsNumber + 90f + 180f / fieldsNumber) * new Vector3(44, 0, 0) ;
+            Vector3 pos = Quaternion.Euler(0, 0, i * 360f / fieldsNumber + 90f + 180f / fieldsNumber) * new Vector3(SC.ELYSIUM_RADIUS, 0, 0) ;
             fieldScript.transform.position = pos + SC.System.elysiumT.transform.position;
             fieldScript.transform.rotation = Quaternion.Euler(0, 0, i * 360f / fieldsNumber + 180f / fieldsNumber);
             fields[i] = fieldScript;

@@ -10,7 +10,7 @@ public class GravityObject : MonoBehaviour {
             // Pulls toward the planet centre with a force of 550 times the mass, scaled by the
             // fixed step, so the acceleration does not depend on mass. rb2 must be set by the
             // subclass.
-            rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * 550f * rb2.mass * Time.fixedDeltaTime);
+            rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY * rb2.mass * Time.fixedDeltaTime);
         }
 
     }

@@ -95,7 +95,7 @@ public class Monolith : SpaceObject
 			{
 				// Drones appear 59 to 63 units from the planet centre, within 10 degrees of the
 				// monolith's rotation.
-				spawnPos = SC.System.elysiumT.position + Quaternion.Euler(0, 0, elysiumRotation.eulerAngles.z + Random.Range(-10f, 10f)) * (Vector3)new Vector2(44 + Random.Range(15, 20), 0);
+				spawnPos = SC.System.elysiumT.position + Quaternion.Euler(0, 0, elysiumRotation.eulerAngles.z + Random.Range(-10f, 10f)) * (Vector3)new Vector2(SC.ELYSIUM_RADIUS + Random.Range(15, 20), 0);
 				SC.System.spawner.Create(SpaceType.Drone, spawnPos);
 			}
 			yield return new WaitForSeconds(Random.Range(1f, 2f));

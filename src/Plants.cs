@@ -16,7 +16,7 @@ public class Plants {
             if (Random.value > 0.75f) {
                 // Slot i is placed at radius 44 and angle i * 360 / plantsAmount + 90, relative to
                 // the parent.
-                PlantSlot plantSlot = new GameObject("Plant slot" + i.ToString()) { transform = { parent = plantsTransform, localPosition = Quaternion.Euler(0, 0, i * 360f / plantsAmount + 90f) * new Vector3(44, 0, 0), rotation = Quaternion.Euler(0, 0, i * 360f / plantsAmount % 360f) } }.AddComponent<PlantSlot>();
+                PlantSlot plantSlot = new GameObject("Plant slot" + i.ToString()) { transform = { parent = plantsTransform, localPosition = Quaternion.Euler(0, 0, i * 360f / plantsAmount + 90f) * new Vector3(SC.ELYSIUM_RADIUS, 0, 0), rotation = Quaternion.Euler(0, 0, i * 360f / plantsAmount % 360f) } }.AddComponent<PlantSlot>();
                 // Each new slot takes its factor from the previous created slot, so neighbouring
                 // plants have similar factors; the first one starts from a random factor.
                 if (slots.Count > 0) {
