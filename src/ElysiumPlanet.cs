@@ -80,7 +80,7 @@ public class ElysiumPlanet : MonoBehaviour
         if (dustCount < 3)
         {
             SpaceObject obj = collision.gameObject.GetComponent<SpaceObject>();
-            if (obj != null && obj.isMakeDust && obj.isVisable)
+            if (obj != null && obj.isMakeDust && obj.isVisible)
             {
                 Vector3 position = collision.GetContact(0).point;
                 // Points the dust away from the planet's center: the angle from the contact to the
@@ -129,7 +129,7 @@ public class ElysiumPlanet : MonoBehaviour
     public float DistanceToSurface(Transform t)
     {
         // 44 is the surface radius, so a negative result means the point is below the surface.
-        return (t.position - transform.position).magnitude - 44f;
+        return (t.position - transform.position).magnitude - SC.ELYSIUM_RADIUS;
     }
 
     public void RotateLight()
