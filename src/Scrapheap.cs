@@ -32,10 +32,10 @@ public class Scrapheap : Building
         // Cancels any robot Destroy task on junk boxes in the scene, so the robots leave them for
         // the scrapheap.
         new List<JunkBox>(SC.System.spaceT.GetComponentsInChildren<JunkBox>()).ForEach(item => {
-            TaskAI toryaTask = SC.System.robotsAI.GetTask(item, AITaskType.Destroy);
-            if (toryaTask != null)
+            TaskAI destroyTask = SC.System.robotsAI.GetTask(item, AITaskType.Destroy);
+            if (destroyTask != null)
             {
-                SC.System.robotsAI.RemoveTask(toryaTask);
+                SC.System.robotsAI.RemoveTask(destroyTask);
             }
         });
     }
