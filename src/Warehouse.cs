@@ -78,13 +78,13 @@ public class Warehouse : Building
 
     public void EnergyDiodsUpdate()
     {
-        float enegryLevel = SystemStatus.GetEnergyPercent();
+        float energyLevel = SystemStatus.GetEnergyPercent();
         // Diodes light in even steps. With 5 diodes, 50% energy lights the first two, because a
         // diode lights only when the level is strictly above its step.
         float step = 1f / energyDiods.childCount;
         for (int i = 0; i < energyDiods.childCount; i++)
         {
-            energyDiods.GetChild(i).gameObject.SetActive(enegryLevel > step * (i + 1));
+            energyDiods.GetChild(i).gameObject.SetActive(energyLevel > step * (i + 1));
         }
     }
     void OnDestroy()
