@@ -141,7 +141,7 @@ public class Turret : Building
 
         // Casts up to 20 units along the laser's facing on the laser layer. The end point is in
         // the laser's local space.
-        RaycastHit2D hit = Physics2D.Raycast(laserRenderer.gameObject.transform.position, laserRenderer.gameObject.transform.right, 20f, (int)SC.System.laserLayer);
+        RaycastHit2D hit = Physics2D.Raycast(laserRenderer.gameObject.transform.position, laserRenderer.gameObject.transform.right, 20f, SC.System.laserLayer);
         if (hit.collider != null)
         {
             // Colliders belong to a SpaceBody child, and the game object sits in its orginal
