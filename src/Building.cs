@@ -29,8 +29,7 @@ public class Building : SpaceObject
     /// </summary>
     public virtual void Remove()
     {
-        List<Light2D> componentsIn = new List<Light2D>(GetComponentsInChildren<Light2D>(true));
-        componentsIn.ForEach(delegate (Light2D item)
+        new List<Light2D>(GetComponentsInChildren<Light2D>(true)).ForEach(delegate (Light2D item)
         {
             item.enabled = false;
         });
