@@ -2,11 +2,11 @@ using System;
 using UnityEngine;
 
 // класс содержащий данные об объекте
+/// <summary>
+/// Describes one summonable object for menus and spawning; cost is what calling it in charges.
+/// </summary>
 [Serializable]
 public class MachinePrefab {
-    /// <summary>
-    /// Describes one summonable object for menus and spawning; cost is what calling it in charges.
-    /// </summary>
     public GeneralNameSpace.SpaceType type; // тип объекта
     public GameObject prefab; // префаб объекта
     public Sprite image; // большая картинка объекта

@@ -1,5 +1,8 @@
 using UnityEngine;
 
+/// <summary>
+/// Holds the costs and visuals for one robot kind.
+/// </summary>
 [System.Serializable]
 public class RobotPrefab
 {
@@ -7,8 +10,5 @@ public class RobotPrefab
     public Sprite[] images;
     public Sprite thumbnailColor;
     public Sprite thumbnailWhite;
-    /// <summary>
-    /// Holds the costs and visuals for one robot kind.
-    /// </summary>
     public float cost;
 }
