@@ -9,10 +9,3 @@ namespace UnityEngine.Experimental.Rendering.Universal
         public float pointLightOuterRadius = 1f, pointLightInnerRadius, pointLightOuterAngle = 360f, pointLightInnerAngle = 360f;
     }
 }
-
-namespace UnityEngine.Rendering.Universal
-{
-    /// <summary>The newer home of the render pipeline's types; the scripts import it beside the
-    /// experimental one.</summary>
-    internal static class RenderPipelineNamespace { }
-}
