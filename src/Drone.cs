@@ -67,7 +67,7 @@ public class Drone : Enemy
                     SC.System.spawner.Create(GeneralNameSpace.SpaceType.PartsBox, transform.position);
                 }
 
-                SC.System.uiController.objectsUI[(SpaceObject)this].DisableObjectUI();
+                SC.System.uiController.objectsUI[this].DisableObjectUI();
                 SC.System.uiController.RemoveObjectUI(this);
 
                 // Releases the task before destruction so the controller does not keep a task for
@@ -80,7 +80,7 @@ public class Drone : Enemy
             {
                 DamageInfo.Add(part.transform.position, dmg.damage.ToString());
 
-                SC.System.uiController.objectsUI[(SpaceObject)this]?.UpdateObjectUI();
+                SC.System.uiController.objectsUI[this]?.UpdateObjectUI();
                 SC.System.spawner.CreateExplosion(GeneralNameSpace.ExplosionType.Sparks, dmg.damagePoint);
                 droneAI.activeState?.GetDamage(dmg);
             }

@@ -52,7 +52,7 @@ public class Garbage : Enemy
                 }
                 for (int i = 0; i < 5; i++)
                 {
-                    SC.System.spawner.Create(GeneralNameSpace.SpaceType.PartsBox, (Vector3)((Vector2)transform.position + Random.insideUnitCircle * 2));
+                    SC.System.spawner.Create(GeneralNameSpace.SpaceType.PartsBox, (Vector2)transform.position + Random.insideUnitCircle * 2);
                 }
                 SC.System.spawner.CreatePartsExplosion(transform.position, 40, 0.5f);
                 SC.System.uiController.objectsUI[this].DisableObjectUI();
@@ -66,7 +66,7 @@ public class Garbage : Enemy
             }
             else
             {
-                DamageInfo.Add((Vector2)part.transform.position, dmg.damage.ToString());
+                DamageInfo.Add(part.transform.position, dmg.damage.ToString());
                 SC.System.uiController.objectsUI[this]?.UpdateObjectUI();
                 SC.System.spawner.CreatePartsExplosion(dmg.damagePoint, Random.Range(2, 5), 0.1f);
                 SC.System.spawner.CreateExplosion(GeneralNameSpace.ExplosionType.Sparks, dmg.damagePoint);

@@ -74,7 +74,7 @@ public class Rocket : WeaponBullet
 					// The 0.3 offset pushes the mask slightly inward from the contact point.
 					var newAngle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90;
 
-					SC.System.spawner.CreateExplosionMask((Vector2)collision.contacts[0].point +
+					SC.System.spawner.CreateExplosionMask(collision.contacts[0].point +
 					(Vector2)(Quaternion.Euler(0f, 0f, newAngle) * new Vector2(0f, -0.3f)), Quaternion.Euler(0, 0, newAngle), collision.gameObject.transform);
 					SC.System.spawner.CreateExplosion(ExplosionType.Rock, transform.position);
 				}

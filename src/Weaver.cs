@@ -185,7 +185,7 @@ public class Weaver : Enemy
         laser.enabled = true;
         bool shot = false;
         // Raycasts 20 units along the laser's -right on the laser layer only.
-        RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, -laser.transform.right, 20f, (int)SC.System.laserLayer);
+        RaycastHit2D hit = Physics2D.Raycast(laser.transform.position, -laser.transform.right, 20f, SC.System.laserLayer);
         if (hit.collider != null)
         {
             // The end point is local on -x, so the beam stops where it hits.
