@@ -91,7 +91,7 @@ public class DronePatrolState : DroneState
     /// Point 52 to 55 units from the planet centre, within 15 degrees of the drone's current angle,
     /// so patrol stays near the orbit.
     /// </summary>
-    private Vector2 GetPatrolTarget() => SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, droneAI.drone.transform.eulerAngles.z + 90f + Random.Range(-15, 15)) * new Vector3(44f + Random.Range(8, 12), 0f, 0f);
+    private Vector2 GetPatrolTarget() => SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, droneAI.drone.transform.eulerAngles.z + 90f + Random.Range(-15, 15)) * new Vector3(SC.ELYSIUM_RADIUS + Random.Range(8, 12), 0f, 0f);
 }
 
 /*********************************** ATTACK STATE ***********************************/
@@ -146,7 +146,7 @@ public class DroneAttackState : DroneState
 
         // Fires at most about once per second and only within aspect distance plus 1 of its target
         // point.
-        if (deltaDistanceTarget < SC.System.AspectDistance() + 1f && shotCounter > 1f)
+        if (deltaDistanceTarget < SC.System.AspectDistance() + 1f && shotCounter > Drone.SHOT_FREQUENCY)
         {
             bool aiming = droneAI.drone.Aim(localTask.target.transform.position);
             if (aiming && droneAI.drone.AimLaser())
@@ -206,5 +206,5 @@ public class DroneAttackState : DroneState
     /// <summary>
     /// Point near the target's angle around the planet, 51 to 54 units from the centre.
     /// </summary>
-    private Vector2 GetTargetPosition() => SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, localTask.target.transform.eulerAngles.z + 90f + Random.Range(-10, 10)) * new Vector3(44f + Random.Range(7, 11), 0f, 0f);
+    private Vector2 GetTargetPosition() => SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, localTask.target.transform.eulerAngles.z + 90f + Random.Range(-10, 10)) * new Vector3(SC.ELYSIUM_RADIUS + Random.Range(7, 11), 0f, 0f);
 }

@@ -27,7 +27,7 @@ public class LaserBombMissile : WeaponBullet
         // Only split fragments feel the pull toward elysium.
         if (reflectCounter > 0)
         {
-            var angle = (SC.System.elysiumT.position - transform.position).normalized * 550;
+            var angle = (SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY;
             rb2.AddForce(angle * (1.5f) * rb2.mass * Time.fixedDeltaTime);
         }
     }

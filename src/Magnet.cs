@@ -40,7 +40,7 @@ public class Magnet : WeaponBullet
 	private void FixedUpdate()
 	{
 		// Pulls the magnet toward elysiumT every physics step, scaled by its mass.
-		rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * 550 * 1.5f * rb2.mass * Time.fixedDeltaTime);
+		rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY * 1.5f * rb2.mass * Time.fixedDeltaTime);
 		rb2.rotation += 100 * Time.fixedDeltaTime;
 	}
 

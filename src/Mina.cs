@@ -24,7 +24,7 @@ public class Mina : WeaponBullet
 	{
 		if (!isSet)
 		{
-			rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * 550 * 1.5f * rb2.mass * Time.fixedDeltaTime);
+			rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY * 1.5f * rb2.mass * Time.fixedDeltaTime);
 		}
 		counter += Time.fixedDeltaTime;
 		if(counter > 300)

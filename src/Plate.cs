@@ -112,10 +112,10 @@ public class Plate : Enemy
 	public void MoveToAngle(Vector2 target, float speed = 1)
 	{
 		Vector2 vectorToTarget = target - (Vector2)SC.System.elysium.transform.position;
-		float targetangle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x) * 180 / Mathf.PI;
+		float targetangle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x) * Mathf.Rad2Deg;
 
 		Vector2 vecToMe = transform.position - SC.System.elysium.transform.position;
-		float myangle = Mathf.Atan2(vecToMe.y, vecToMe.x) * 180 / Mathf.PI;
+		float myangle = Mathf.Atan2(vecToMe.y, vecToMe.x) * Mathf.Rad2Deg;
 
 		// Signed difference in degrees between this saucer's and the target's angles around the
 		// planet centre.
@@ -139,7 +139,7 @@ public class Plate : Enemy
 	public float DeltaAngle(Vector3 target, bool abs = false)
 	{
 		Vector2 vectorToTarget = target - SC.System.elysium.transform.position;
-		float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x) * 180 / Mathf.PI;
+		float angle = Mathf.Atan2(vectorToTarget.y, vectorToTarget.x) * Mathf.Rad2Deg;
 		float delta = Mathf.DeltaAngle(transform.rotation.eulerAngles.z + 90, angle);
 		return abs ? Mathf.Abs(delta) : delta;
 	}

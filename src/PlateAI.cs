@@ -266,7 +266,7 @@ public class PlatePatrolState : PlateState
     /// </summary>
     Vector2 GetPatrolTarget()
     {
-        return SC.System.elysiumT.position + Quaternion.Euler(0.0f, 0.0f, plateAI.plate.transform.eulerAngles.z + 90 + Random.Range(-15, 15)) * new Vector3(44 + Random.Range(8, 12), 0.0f, 0.0f);
+        return SC.System.elysiumT.position + Quaternion.Euler(0.0f, 0.0f, plateAI.plate.transform.eulerAngles.z + 90 + Random.Range(-15, 15)) * new Vector3(SC.ELYSIUM_RADIUS + Random.Range(8, 12), 0.0f, 0.0f);
     }
 }
 
@@ -345,7 +345,7 @@ public class PlateAttackState : PlateState
 
 
                 // Rotate to target and attack
-                if (deltaDistanceTarget < SC.System.AspectDistance() + 1.0f && shotCounter > 2.0f &&
+                if (deltaDistanceTarget < SC.System.AspectDistance() + 1.0f && shotCounter > Plate.SHOT_FREQUENCY &&
                     plateAI.plate.Aim(localTask.target.transform.position))
                 {
                     plateAI.plate.Shot();
@@ -418,7 +418,7 @@ public class PlateAttackState : PlateState
     Vector2 GetTargetPosition()
     {
         return SC.System.elysiumT.position + Quaternion.Euler(0.0f, 0.0f, localTask.target.transform.eulerAngles.z + 90 + Random.Range(-10, 10)) * 
-               new Vector3(44 + Random.Range(11, 12), 0.0f, 0.0f);
+               new Vector3(SC.ELYSIUM_RADIUS + Random.Range(11, 12), 0.0f, 0.0f);
     }
     // -----------------------------------------------------------------------
 }

@@ -107,7 +107,7 @@ public class Portal : Enemy
     {
         yield return new WaitForSeconds(Random.Range(15, 25));
 
-        if (SC.System.GetAliens(true).Length < 25)
+        if (SC.System.GetAliens(true).Length < SC.OBJECTS_LIMIT)
         {
             animator.SetTrigger("Create");
             creationParticle.Play();

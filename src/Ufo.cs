@@ -96,7 +96,7 @@ public class Ufo : Enemy
     private void FixedRotateToElysium()
     {
         Vector2 upDirection = SC.System.elysiumT.transform.position - transform.position;
-        float angleOfRotation = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+        float angleOfRotation = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         rb2.SetRotation(angleOfRotation + 90);
     }
@@ -131,7 +131,7 @@ public class Ufo : Enemy
     public void MoveToAngle(SpaceObject target, float speed = 1)
     {
         Vector2 upDirection = target.transform.position - SC.System.elysium.transform.position;
-        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         float deltaAngle = DeltaAngle(angle, false);
 
@@ -141,10 +141,10 @@ public class Ufo : Enemy
     public void MoveToAngle(Vector2 target, float speed = 1)
     {
         Vector2 upDirection = target - (Vector2)SC.System.elysium.transform.position;
-        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         Vector2 vector = transform.position - SC.System.elysium.transform.position;
-        float currectAngle = Mathf.Atan2(vector.y, vector.x) * (180 / Mathf.PI);
+        float currectAngle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
 
         float deltaAngle = Mathf.DeltaAngle(currectAngle, angle);
 
@@ -166,7 +166,7 @@ public class Ufo : Enemy
     public float DeltaAngle(SpaceObject target, bool abs = false)
     {
         Vector2 upDirection = target.transform.position - SC.System.elysium.transform.position;
-        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+        float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         float deltaAngle = Mathf.DeltaAngle(transform.rotation.eulerAngles.z + 90, angle);
 
