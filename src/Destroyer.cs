@@ -10,7 +10,7 @@ using Assets;
 public class Destroyer : Enemy
 {
 
-    public DestroyerAI truckAI { get; private set; }
+    public DestroyerAI destroyerAI { get; private set; }
     private ParticleSystem weaponParticle;
     private GranateGun weapon;
 
@@ -35,7 +35,7 @@ public class Destroyer : Enemy
         collider = GetComponent<Collider2D>();
         // Relies on child order: child 0 is the visual body that gets flipped, child 1 carries the
         // AI.
-        truckAI = transform.GetChild(1).gameObject.GetComponent<DestroyerAI>();
+        destroyerAI = transform.GetChild(1).gameObject.GetComponent<DestroyerAI>();
 
         sprites = new List<SpriteRenderer>(GetComponentsInChildren<SpriteRenderer>());
 
@@ -50,7 +50,7 @@ public class Destroyer : Enemy
 
     private void Start()
     {
-        truckAI.Init(this);
+        destroyerAI.Init(this);
         weapon.SetWeapon(this);
     }
 
@@ -65,13 +65,13 @@ public class Destroyer : Enemy
     {
         // Velocity is taken in the body's local frame so wheel spin direction follows the facing
         // flip on child 0.
-        Vector2 onreVel = transform.GetChild(0).InverseTransformDirection(rb2.velocity.normalized);
+        Vector2 localDirection = transform.GetChild(0).InverseTransformDirection(rb2.velocity.normalized);
 
         for (int i = 0; i < wheels.Length; i++)
         {
             // Spin scales with speed; at 2 units/s moving along local x and 50 steps per second
             // that is about 0.02*2*70 = 2.8 degrees per step.
-            wheels[i].Rotate(0f, 0f, Time.fixedDeltaTime * Mathf.Abs(rb2.velocity.magnitude) * -onreVel.x * 70f);
+            wheels[i].Rotate(0f, 0f, Time.fixedDeltaTime * Mathf.Abs(rb2.velocity.magnitude) * -localDirection.x * 70f);
         }
     }
 
@@ -102,7 +102,7 @@ public class Destroyer : Enemy
                 ResourceInfo.Add(part.transform.position, xp, ResourceInfoMode.XP);
                 // The AI task is released before the object is destroyed, so the controller does
                 // not keep a task for a dead agent.
-                truckAI?.RemoveAI();
+                destroyerAI?.RemoveAI();
                 Destroy(gameObject);
             }
             else
@@ -112,7 +112,7 @@ public class Destroyer : Enemy
                 SC.System.spawner.CreatePartsExplosion(transform.position, Random.Range(2, 5), 0.1f);
                 SC.System.spawner.CreateExplosion(ExplosionType.Sparks, dmg.damagePoint);
 
-                truckAI?.activeState?.GetDamage(dmg);
+                destroyerAI?.activeState?.GetDamage(dmg);
             }
         }
     }
@@ -151,11 +151,11 @@ public class Destroyer : Enemy
     {
         // Both the target and this vehicle are turned into polar angles around the planet, so
         // travel follows the arc.
-        Vector2 _target = target - (Vector2)SC.System.elysium.transform.position;
-        float deltaTarget = Mathf.Atan2(_target.y, _target.x) * Mathf.Rad2Deg;
-        Vector2 _selfTarget = transform.position - SC.System.elysium.transform.position;
-        float deltaPosition = Mathf.DeltaAngle(Mathf.Atan2(_selfTarget.y, _selfTarget.x) * Mathf.Rad2Deg, deltaTarget);
-        Move(new Vector2(Mathf.Sign(-deltaPosition), 0f));
+        Vector2 toTarget = target - (Vector2)SC.System.elysium.transform.position;
+        float targetAngle = Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg;
+        Vector2 toSelf = transform.position - SC.System.elysium.transform.position;
+        float deltaAngle = Mathf.DeltaAngle(Mathf.Atan2(toSelf.y, toSelf.x) * Mathf.Rad2Deg, targetAngle);
+        Move(new Vector2(Mathf.Sign(-deltaAngle), 0f));
     }
 
     public float DeltaAngle(float angle, bool abs = false)
@@ -176,8 +176,8 @@ public class Destroyer : Enemy
 
     public float DeltaAngle(Vector3 target, bool abs = false)
     {
-        Vector2 _target = target - SC.System.elysium.transform.position;
-        float angle = Mathf.Atan2(_target.y, _target.x) * Mathf.Rad2Deg;
+        Vector2 toTarget = target - SC.System.elysium.transform.position;
+        float angle = Mathf.Atan2(toTarget.y, toTarget.x) * Mathf.Rad2Deg;
 
         float delta = Mathf.DeltaAngle(transform.rotation.eulerAngles.z + 90f, angle);
 

@@ -76,11 +76,11 @@ public class DestroyerAttackState : DestroyerState
 
     public override void OnTriggerExit(Collider2D collision)
     {
-        SpaceObject __so = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
 
-        if (__so != null)
+        if (spaceObject != null)
         {
-            if (__so == localTask.target)
+            if (spaceObject == localTask.target)
             {
                 destroyerAI.BreakTask(destroyerAI, localTask);
             }
@@ -89,20 +89,20 @@ public class DestroyerAttackState : DestroyerState
 
     public override void OnTriggerStay(Collider2D collision)
     {
-        SpaceObject __so = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
 
-        if (__so != null)
+        if (spaceObject != null)
         {
-            if (__so == localTask.target)
+            if (spaceObject == localTask.target)
             {
                 timeCounter = 0f;
             }
         }
 
-        if (__so != null && __so != destroyerAI.destroyer)
+        if (spaceObject != null && spaceObject != destroyerAI.destroyer)
         {
             // Other targets are registered while attacking, but the current task is kept.
-            destroyerAI.RegisterNewTask(__so);
+            destroyerAI.RegisterNewTask(spaceObject);
         }
     }
 

@@ -58,13 +58,13 @@ public class DestroyerPatrolState : DestroyerState
 
     public override void OnTriggerStay(Collider2D collision)
     {
-        SpaceObject __so = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
 
-        if (__so != null && __so != destroyerAI.destroyer)
+        if (spaceObject != null && spaceObject != destroyerAI.destroyer)
         {
             // Runs every physics step while something stays in range; RegisterNewTask filters for
             // target types.
-            if (destroyerAI.RegisterNewTask(__so))
+            if (destroyerAI.RegisterNewTask(spaceObject))
             {
                 destroyerAI.AssignTask(destroyerAI);
             }
