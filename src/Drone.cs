@@ -101,9 +101,9 @@ public class Drone : Enemy
     {
         sprites.ForEach(item => item.color = new Color(1f, 1f, 1f, 0f));
         // Fades sprites in over 4 seconds; e.g. after 1 second alpha is 0.25.
-        StartCoroutine(fq());
+        StartCoroutine(FadeIn());
 
-        IEnumerator fq()
+        IEnumerator FadeIn()
         {
             float counter = 0;
             float duration = 4f;      
@@ -226,7 +226,7 @@ public class Drone : Enemy
 
     public bool AimLaser()
     {
-        bool aimming = false;
+        bool aiming = false;
         // Fire only when a 20-unit ray along the gun hits a robot or neutral object.
         var ray = Physics2D.Raycast(weapon.transform.position, weapon.transform.right, 20f, SC.System.laserLayer);
 
@@ -235,10 +235,10 @@ public class Drone : Enemy
             SpaceObject target = ray.transform.GetComponent<SpaceBody>()?.orginal;
             if (target != null)
                 if (SC.System.IsRobotType(target.type) || SC.System.IsNeutralType(target.type))
-                    aimming = true;
+                    aiming = true;
         }
 
-        return aimming;
+        return aiming;
     }
 
     public void Scan(bool on)

@@ -72,10 +72,10 @@ public class DronePatrolState : DroneState
 
     public override void OnTriggerStay(Collider2D collision)
     {
-        var obj = collision.GetComponent<SpaceObject>();
-        if (obj != null)
-            if (obj != droneAI.drone)
-                if (droneAI.RegisterNewTask(obj, AITaskType.Default))
+        var spaceObject = collision.GetComponent<SpaceObject>();
+        if (spaceObject != null)
+            if (spaceObject != droneAI.drone)
+                if (droneAI.RegisterNewTask(spaceObject, AITaskType.Default))
                     droneAI.AssignTask(droneAI);
     }
 
@@ -100,14 +100,14 @@ public class DroneAttackState : DroneState
     private DestroyTask localTask;
     private float shotCounter, positionCounter;
     private float deltaDistanceTarget;
-    private Vector2 targetPostion;
+    private Vector2 targetPosition;
 
     public override void InitDroneAI(DroneAI droneAI)
     {
         this.droneAI = droneAI;      
         timeCounter = 0f;
         localTask = (DestroyTask)this.droneAI.task;
-        targetPostion = GetTargetPosition();
+        targetPosition = GetTargetPosition();
         droneAI.drone.Scan(false);
     }
 
@@ -121,16 +121,16 @@ public class DroneAttackState : DroneState
             return;
         }
 
-        deltaDistanceTarget = droneAI.drone.DeltaDistance(targetPostion);
+        deltaDistanceTarget = droneAI.drone.DeltaDistance(targetPosition);
         // Beyond 30 units the drone travels round the orbit; nearer it flies straight to the
         // point.
         if(deltaDistanceTarget > 30f)
         {
-            droneAI.drone.MoveToAngle(targetPostion, 1);
+            droneAI.drone.MoveToAngle(targetPosition, 1);
         }
         else if(deltaDistanceTarget > 1f)
         {
-            droneAI.drone.MoveTo(targetPostion, 1); 
+            droneAI.drone.MoveTo(targetPosition, 1); 
         }
         else
         {
@@ -140,7 +140,7 @@ public class DroneAttackState : DroneState
             {
                 // The random start staggers when the next point is chosen.
                 positionCounter = Random.Range(0, 0.5f);
-                targetPostion = GetTargetPosition();               
+                targetPosition = GetTargetPosition();               
             }
         }
 
@@ -172,21 +172,21 @@ public class DroneAttackState : DroneState
 
     public override void OnTriggerExit(Collider2D collision)
     {
-        var obj = collision.GetComponent<SpaceObject>();
-        if (obj != null)
-            if (obj == localTask.target)
+        var spaceObject = collision.GetComponent<SpaceObject>();
+        if (spaceObject != null)
+            if (spaceObject == localTask.target)
                 droneAI.BreakTask(droneAI, localTask);
     }
 
     public override void OnTriggerStay(Collider2D collision)
     {
-        var obj = collision.GetComponent<SpaceObject>();
+        var spaceObject = collision.GetComponent<SpaceObject>();
         {
-            if (obj != null && obj == localTask.target)
+            if (spaceObject != null && spaceObject == localTask.target)
                 timeCounter = 0f;
         }
-        if (obj != null && obj != droneAI.drone)
-            droneAI.RegisterNewTask(obj);   
+        if (spaceObject != null && spaceObject != droneAI.drone)
+            droneAI.RegisterNewTask(spaceObject);   
     }
 
     public override void GetDamage(SpaceDamage dmg)
