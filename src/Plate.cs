@@ -184,11 +184,11 @@ public class Plate : Enemy
 
 		if (hit.collider != null)
 		{
-			SpaceObject obj = hit.transform.GetComponent<SpaceBody>()?.orginal;
+			SpaceObject hitObject = hit.transform.GetComponent<SpaceBody>()?.orginal;
 
-			if (obj != null)
+			if (hitObject != null)
 			{
-				if (SC.System.IsRobotType(obj.type) || SC.System.IsNeutralType(obj.type)) { result = true; }
+				if (SC.System.IsRobotType(hitObject.type) || SC.System.IsNeutralType(hitObject.type)) { result = true; }
 			}
 		}
 

@@ -234,11 +234,11 @@ public class PlatePatrolState : PlateState
 
     public override void OnTriggerStay(Collider2D collision)
     {
-        SpaceObject obj = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
         
         // This runs on every physics step while a target stays inside the trigger, so the
         // controller can receive repeated registrations for the same object.
-        if (obj != null && obj != plateAI.plate && plateAI.RegisterNewTask(obj, AITaskType.Default))
+        if (spaceObject != null && spaceObject != plateAI.plate && plateAI.RegisterNewTask(spaceObject, AITaskType.Default))
         {
             plateAI.AssignTask(plateAI);
         }
@@ -281,7 +281,7 @@ public class PlateAttackState : PlateState
     float shotCounter;
     float positionCounter;
     float deltaDistanceTarget;
-    Vector2 targetPostion;
+    Vector2 targetPosition;
     // -----------------------------------------------------------------------
 
 
@@ -296,7 +296,7 @@ public class PlateAttackState : PlateState
         // instances.
         localTask = (DestroyTask)this.plateAI.task;
 
-        targetPostion = GetTargetPosition();
+        targetPosition = GetTargetPosition();
     }
 
     public override void FixedBehaviour()
@@ -310,19 +310,19 @@ public class PlateAttackState : PlateState
 
 
 
-        deltaDistanceTarget = plateAI.plate.DeltaDistance(targetPostion);
+        deltaDistanceTarget = plateAI.plate.DeltaDistance(targetPosition);
 
         // Distance is too far - rotate and move to target
         if (deltaDistanceTarget > 30.0f)
         {
-            plateAI.plate.MoveToAngle(targetPostion, 1.0f);
+            plateAI.plate.MoveToAngle(targetPosition, 1.0f);
         }
         // Rotate in attack range
         else
         {
             if (deltaDistanceTarget > 1.0f)
             {
-                plateAI.plate.MoveTo(targetPostion, 1.0f);
+                plateAI.plate.MoveTo(targetPosition, 1.0f);
             }
             else
             {
@@ -337,7 +337,7 @@ public class PlateAttackState : PlateState
                     // comes after about 0.5 to 0.8 seconds. The return skips firing in the step
                     // the target point changes.
                     positionCounter = Random.Range(0.2f, 0.5f);
-                    targetPostion = GetTargetPosition();
+                    targetPosition = GetTargetPosition();
 
                     return;
                 }
@@ -369,28 +369,28 @@ public class PlateAttackState : PlateState
 
     public override void OnTriggerExit(Collider2D collision)
     {
-        SpaceObject obj = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
 
-        if (obj != null && obj == localTask.target)
+        if (spaceObject != null && spaceObject == localTask.target)
         {
             plateAI.BreakTask(plateAI, localTask);
         }
     }
     public override void OnTriggerStay(Collider2D collision)
     {
-        SpaceObject obj = collision.GetComponent<SpaceObject>();
+        SpaceObject spaceObject = collision.GetComponent<SpaceObject>();
 
-        if (obj != null && obj == localTask.target)
+        if (spaceObject != null && spaceObject == localTask.target)
         {
             timeCounter = 0;
         }
 
 
-        if (obj != null && obj != plateAI.plate)
+        if (spaceObject != null && spaceObject != plateAI.plate)
         {
             // Nearby valid targets are only queued with the controller. The current attack
             // continues.
-            plateAI.RegisterNewTask(obj);
+            plateAI.RegisterNewTask(spaceObject);
         }
     }
 
