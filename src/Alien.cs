@@ -434,16 +434,16 @@ public class Alien : Enemy
         float currentYRotation = Mathf.Atan2(yAngle.y, yAngle.x) * Mathf.Rad2Deg;
         // Uses the angle of the alien's own position around the central body rather than its
         // rotation.
-        float deltaAngle2 = Mathf.DeltaAngle(currentYRotation, targetYRotation);
-        Move(new Vector2(Mathf.Sign(-deltaAngle2), 0f), speed);
+        float deltaAngle = Mathf.DeltaAngle(currentYRotation, targetYRotation);
+        Move(new Vector2(Mathf.Sign(-deltaAngle), 0f), speed);
     }
     // +-y
     public float DeltaAngle(float angle, bool abs = false)
     {
         // Converts the Z rotation back to the outward angle (+90 undoes the offset set in
         // FixedRotateToElysium); the result is in -180..180.
-        float target = Mathf.DeltaAngle((transform.rotation.eulerAngles.z + 90f) % 360, angle);
-        return abs ? Mathf.Abs(target) : target;
+        float deltaAngle = Mathf.DeltaAngle((transform.rotation.eulerAngles.z + 90f) % 360, angle);
+        return abs ? Mathf.Abs(deltaAngle) : deltaAngle;
     }
     public float DeltaAngle(SpaceObject target, bool abs = false)
     {
@@ -512,23 +512,23 @@ public class Alien : Enemy
         animator.SetBool("Aim", true);
         if (angleSign < 0)
         {
-            var angleS = (Vector2)weapon.transform.parent.position - target;
-            var dirS = Mathf.Atan2(angleS.y, angleS.x) * Mathf.Rad2Deg;
-            float angleTS = -Mathf.DeltaAngle(dirS, transform.rotation.eulerAngles.z);
+            var direction = (Vector2)weapon.transform.parent.position - target;
+            var angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+            float aimAngle = -Mathf.DeltaAngle(angle, transform.rotation.eulerAngles.z);
             FaceTo(false);
             animator.SetLayerWeight(0, 1f);
             animator.SetLayerWeight(1, 1f);
-            animator.SetFloat("AimAngle", angleTS);
+            animator.SetFloat("AimAngle", aimAngle);
         }
         else
         {
-            var angle = target - (Vector2)weapon.transform.parent.position;
-            var dir = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg;
-            float angleT = Mathf.DeltaAngle(dir, transform.rotation.eulerAngles.z);
+            var direction = target - (Vector2)weapon.transform.parent.position;
+            var angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
+            float aimAngle = Mathf.DeltaAngle(angle, transform.rotation.eulerAngles.z);
             FaceTo(true);
             animator.SetLayerWeight(0, 1f);
             animator.SetLayerWeight(1, 1f);
-            animator.SetFloat("AimAngle", angleT);
+            animator.SetFloat("AimAngle", aimAngle);
         }
     }
 
@@ -583,10 +583,10 @@ public class Alien : Enemy
         if (hit.collider != null)
         {
             laserEnd = new Vector2(-(hit.point - (Vector2)laser.transform.position).magnitude, 0f);
-            SpaceObject obj = hit.transform.GetComponent<SpaceBody>()?.orginal;
-            if (obj != null)
+            SpaceObject hitObject = hit.transform.GetComponent<SpaceBody>()?.orginal;
+            if (hitObject != null)
             {
-                if (obj == target)
+                if (hitObject == target)
                 {
                     laser.colorGradient = laserHitColor;
                     isAiming = true;
@@ -612,16 +612,16 @@ public class Alien : Enemy
         if (hit.collider != null)
         {
             laserEnd = new Vector2(-(hit.point - (Vector2)laser.transform.position).magnitude, 0f);
-            SpaceObject obj = hit.transform.GetComponent<SpaceBody>()?.orginal;
-            if (obj != null)
+            SpaceObject hitObject = hit.transform.GetComponent<SpaceBody>()?.orginal;
+            if (hitObject != null)
             {
                 // Only robot or neutral objects count as something to shoot; isTarget further says
                 // whether it is the requested target.
-                if (SC.System.IsRobotType(obj.type) || SC.System.IsNeutralType(obj.type))
+                if (SC.System.IsRobotType(hitObject.type) || SC.System.IsNeutralType(hitObject.type))
                 {
                     laser.colorGradient = laserHitColor;
                     isAiming = true;
-                    isTarget = obj == target;
+                    isTarget = hitObject == target;
                 }
             }
         }
@@ -643,10 +643,10 @@ public class Alien : Enemy
         if (hit.collider != null)
         {
             laserEnd = new Vector2(-(hit.point - (Vector2)laser.transform.position).magnitude, 0f);
-            SpaceObject obj = hit.transform.GetComponent<SpaceBody>()?.orginal;
-            if (obj != null)
+            SpaceObject hitObject = hit.transform.GetComponent<SpaceBody>()?.orginal;
+            if (hitObject != null)
             {
-                if (SC.System.IsRobotType(obj.type) || SC.System.IsNeutralType(obj.type))
+                if (SC.System.IsRobotType(hitObject.type) || SC.System.IsNeutralType(hitObject.type))
                 {
                     laser.colorGradient = laserHitColor;
                     isAiming = true;
@@ -670,13 +670,13 @@ public class Alien : Enemy
         if (hit.collider != null)
         {
             laserEnd = new Vector2(-(hit.point - (Vector2)laser.transform.position).magnitude, 0f);
-            SpaceObject obj = hit.transform.GetComponent<SpaceBody>()?.orginal;
-            if (obj != null)
+            SpaceObject hitObject = hit.transform.GetComponent<SpaceBody>()?.orginal;
+            if (hitObject != null)
             {
                 laser.colorGradient = laserHitColor;
                 laser.SetPosition(0, Vector2.zero);
                 laser.SetPosition(1, laserEnd);
-                return obj;
+                return hitObject;
             }
             else
             {

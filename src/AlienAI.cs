@@ -68,7 +68,7 @@ public class AlienAI : AgentAI
         activeState.InitAlienAI(this);
         activeState.SetSubState<B>();
     }
-    public void ResetRb2d()
+    public void ResetCollider()
     {
         StartCoroutine(ResetColliderRoutine());
     }
