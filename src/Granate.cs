@@ -45,8 +45,8 @@ public class Granate : WeaponBullet
     {
         // Constant pull toward the elysium body, scaled by mass so every grenade accelerates the
         // same.
-        var angle = (SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY;
-        rb2.AddForce(angle * (1.5f) * rb2.mass * Time.fixedDeltaTime);
+        var pull = (SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY;
+        rb2.AddForce(pull * (1.5f) * rb2.mass * Time.fixedDeltaTime);
     }
     
     void OnCollisionEnter2D(Collision2D collision)

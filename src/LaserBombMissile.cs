@@ -27,8 +27,8 @@ public class LaserBombMissile : WeaponBullet
         // Only split fragments feel the pull toward elysium.
         if (reflectCounter > 0)
         {
-            var angle = (SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY;
-            rb2.AddForce(angle * (1.5f) * rb2.mass * Time.fixedDeltaTime);
+            var pull = (SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY;
+            rb2.AddForce(pull * (1.5f) * rb2.mass * Time.fixedDeltaTime);
         }
     }
 

@@ -75,8 +75,8 @@ public class LaserGun : Weapon
 
             missile.transform.rotation = Quaternion.Euler(x, y, z);
             // Single heavy shot scaled 0.9, spread pellets 0.5.
-            float s = special == GeneralNameSpace.LaserGunSpecial.TripleDamage ? 0.9f : 0.5f;
-            missile.transform.localScale = new Vector3(s,s,1f);
+            float scale = special == GeneralNameSpace.LaserGunSpecial.TripleDamage ? 0.9f : 0.5f;
+            missile.transform.localScale = new Vector3(scale,scale,1f);
 
             missile.GetComponent<LaserMissile>().Init(settings, special);
         }

@@ -23,12 +23,12 @@ public class LaserGunSettings
     /// <summary>
     /// Returns a changed copy; the settings passed in stay as they are.
     /// </summary>
-    public static LaserGunSettings operator *(LaserGunSettings settings, float damage)
+    public static LaserGunSettings operator *(LaserGunSettings settings, float factor)
     {
         settings = (LaserGunSettings)settings.MemberwiseClone();
-        settings.damage *= damage;
+        settings.damage *= factor;
         // Force stays an integer; 3 times 7 becomes 21, and 0.5 times 5 rounds to 2.
-        settings.forcePower = Mathf.RoundToInt(settings.forcePower * damage);
+        settings.forcePower = Mathf.RoundToInt(settings.forcePower * factor);
         return settings;
     }
 

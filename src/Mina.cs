@@ -77,9 +77,9 @@ public class Mina : WeaponBullet
 		}
 	}
 
-	public void Push(Vector2 vector2)
+	public void Push(Vector2 direction)
 	{
-		rb2.AddForce(vector2.normalized * Time.fixedDeltaTime * 10f);
+		rb2.AddForce(direction.normalized * Time.fixedDeltaTime * 10f);
 	}
 
 	/// <summary>

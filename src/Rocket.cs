@@ -40,9 +40,9 @@ public class Rocket : WeaponBullet
 		settings.owner = _settings.owner;
 		settings.weapon = _settings.weapon;
 
-		var s = smoke.main;
+		var smokeMain = smoke.main;
 		// The smoke duration ends one second before the timed explosion.
-		s.duration = settings.lifeTime - 1f;
+		smokeMain.duration = settings.lifeTime - 1f;
 		smoke.Play();
 		// If nothing is hit within the lifetime, the rocket explodes anyway.
 		Invoke("Boom", settings.lifeTime);
@@ -69,10 +69,10 @@ public class Rocket : WeaponBullet
 				// outward from its centre.
 				if (collision.gameObject.layer == LayerMask.NameToLayer("Elysium"))
 				{
-					var angle = transform.position - collision.gameObject.transform.position;
+					var offset = transform.position - collision.gameObject.transform.position;
 					// Subtracting 90 degrees turns the mask's local down axis toward the centre.
 					// The 0.3 offset pushes the mask slightly inward from the contact point.
-					var newAngle = Mathf.Atan2(angle.y, angle.x) * Mathf.Rad2Deg - 90;
+					var newAngle = Mathf.Atan2(offset.y, offset.x) * Mathf.Rad2Deg - 90;
 
 					SC.System.spawner.CreateExplosionMask(collision.contacts[0].point +
 					(Vector2)(Quaternion.Euler(0f, 0f, newAngle) * new Vector2(0f, -0.3f)), Quaternion.Euler(0, 0, newAngle), collision.gameObject.transform);
