@@ -109,8 +109,8 @@ public class BattleTrainGun : Enemy {
         RaycastHit2D raycast = Physics2D.Raycast(weapon.transform.position, weapon.transform.right, 30, SC.System.laserLayer);
        
         if (raycast.collider != null) {
-            SpaceObject obj = raycast.transform.GetComponent<SpaceBody>()?.orginal;
-            if (obj != null && SC.System.IsRobotType(obj.type)) {
+            SpaceObject hitObject = raycast.transform.GetComponent<SpaceBody>()?.orginal;
+            if (hitObject != null && SC.System.IsRobotType(hitObject.type)) {
                 return true;
             }
         }

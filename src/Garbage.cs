@@ -83,10 +83,10 @@ public class Garbage : Enemy
     }
     private void FixedWheelMotion()
     {
-        float dot = rb2.transform.GetChild(0).InverseTransformDirection(rb2.velocity.normalized).x;
+        float localDirectionX = rb2.transform.GetChild(0).InverseTransformDirection(rb2.velocity.normalized).x;
         for (int i = 0; i < wheels.Length; i++)
         {
-            wheels[i].Rotate(0, 0, Time.fixedDeltaTime * Mathf.Abs(rb2.velocity.magnitude) * -dot * 70f);
+            wheels[i].Rotate(0, 0, Time.fixedDeltaTime * Mathf.Abs(rb2.velocity.magnitude) * -localDirectionX * 70f);
         }
     }
     public void Move(Vector2 move)

@@ -144,9 +144,9 @@ public class Ufo : Enemy
         float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         Vector2 vector = transform.position - SC.System.elysium.transform.position;
-        float currectAngle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
+        float currentAngle = Mathf.Atan2(vector.y, vector.x) * Mathf.Rad2Deg;
 
-        float deltaAngle = Mathf.DeltaAngle(currectAngle, angle);
+        float deltaAngle = Mathf.DeltaAngle(currentAngle, angle);
 
         Vector2 move = new Vector2(Mathf.Sign(-deltaAngle), 0);
         Move(move, speed);

@@ -217,13 +217,13 @@ public class Weaver : Enemy
         // already at 0.
         if (!hidingWeapon && animator.GetLayerWeight(1) != 0)
         {
-            StartCoroutine(HWeaponLayer());
+            StartCoroutine(HideWeaponLayer());
         }
     }
     /// <summary>
     /// Fades the weapon layer out and the base layer in over 0.5 s, then sets exact final weights.
     /// </summary>
-    IEnumerator HWeaponLayer()
+    IEnumerator HideWeaponLayer()
     {
         hidingWeapon = true;
         float timer, duration;
