@@ -24,7 +24,7 @@ public class Mina : WeaponBullet
 	{
 		if (!isSet)
 		{
-			rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * 550 * 1.5f * rb2.mass * Time.fixedDeltaTime);
+			rb2.AddForce((SC.System.elysiumT.position - transform.position).normalized * SC.GRAVITY * 1.5f * rb2.mass * Time.fixedDeltaTime);
 		}
 		counter += Time.fixedDeltaTime;
 		if(counter > 300)
@@ -77,9 +77,9 @@ public class Mina : WeaponBullet
 		}
 	}
 
-	public void Push(Vector2 vector2)
+	public void Push(Vector2 direction)
 	{
-		rb2.AddForce(vector2.normalized * Time.fixedDeltaTime * 10f);
+		rb2.AddForce(direction.normalized * Time.fixedDeltaTime * 10f);
 	}
 
 	/// <summary>
