@@ -15,10 +15,10 @@ namespace Assets
         {
             // Started in Awake, so the timing begins as soon as AddComponent attaches this
             // component.
-            StartCoroutine(NotificationCorutine());
+            StartCoroutine(NotificationCoroutine());
         }
 
-        IEnumerator NotificationCorutine ()
+        IEnumerator NotificationCoroutine ()
         {
             // The child graphics are collected once; any added later will not fade.
             Image[] images = transform.GetComponentsInChildren<Image>();

@@ -179,11 +179,11 @@ namespace Assets
         {
             // StopCoroutine given a new enumerator does not stop the running one, so effects
             // started close together can overlap.
-            StopCoroutine(BrokenGlassEffectCorutine());
-            StartCoroutine(BrokenGlassEffectCorutine());
+            StopCoroutine(BrokenGlassEffectCoroutine());
+            StartCoroutine(BrokenGlassEffectCoroutine());
         }
 
-        internal static IEnumerator BrokenGlassEffectCorutine()
+        internal static IEnumerator BrokenGlassEffectCoroutine()
         {
             // Picks a random shard image from brokenGlass's children and places it in the central
             // part of the viewport.
