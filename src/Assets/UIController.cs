@@ -249,12 +249,12 @@ namespace Assets
                 yield return new WaitForSeconds(1f);
 
                 float counter = 0f;
-                float duriation = 3f;
+                float duration = 3f;
 
-                while (counter < duriation)
+                while (counter < duration)
                 {
                     counter += Time.deltaTime;
-                    gameOver.color = new Color(1f, 1f, 1f, 1f - counter / duriation);
+                    gameOver.color = new Color(1f, 1f, 1f, 1f - counter / duration);
                     yield return null;
                 }
 
