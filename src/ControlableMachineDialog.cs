@@ -60,7 +60,7 @@ public class ControlableMachineDialog : MonoBehaviour
                 entry1.eventID = EventTriggerType.PointerExit;
                 entry1.callback.AddListener((item) =>
                 {
-                    DefalultName();
+                    DefaultName();
                 });
                 trigger0.triggers.Add(entry1);
 
@@ -159,7 +159,7 @@ public class ControlableMachineDialog : MonoBehaviour
     /// <summary>
     /// Содержимое диалога по умолчанию
     /// </summary>
-    public void DefalultName()
+    public void DefaultName()
     {
         title.text = GC.main.localization.GetText(machine.type.ToString().ToUpper());
     }

@@ -49,7 +49,7 @@ public class RobotDialog : MonoBehaviour
             trigger.triggers.Add(entry1);
             EventTrigger.Entry entry2 = new EventTrigger.Entry();
             entry2.eventID = EventTriggerType.PointerExit;
-            entry2.callback.AddListener((UnityAction<BaseEventData>)((item) => this.DefalultName()));
+            entry2.callback.AddListener((UnityAction<BaseEventData>)((item) => this.DefaultName()));
             trigger.triggers.Add(entry2);
 
             remove.onClick.RemoveAllListeners();
@@ -104,7 +104,7 @@ public class RobotDialog : MonoBehaviour
         Destroy(robot.gameObject);
     }
 
-    public void DefalultName()
+    public void DefaultName()
     {
         title.text = robot.gameObject.name;
     }
