@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
 using UnityEngine.EventSystems;
-using UnityEngine.Events;
 
 /// <summary>
 /// Floating dialog for one robot at a time, with Info and Remove buttons whose hover swaps the
@@ -44,12 +43,12 @@ public class RobotDialog : MonoBehaviour
             EventTrigger trigger = info.gameObject.GetComponent<EventTrigger>();
             EventTrigger.Entry entry1 = new EventTrigger.Entry();
             entry1.eventID = EventTriggerType.PointerEnter;
-            entry1.callback.AddListener((UnityAction<BaseEventData>)((item) => this.InfoDialog()));
+            entry1.callback.AddListener((item) => this.InfoDialog());
             trigger.triggers.Clear();
             trigger.triggers.Add(entry1);
             EventTrigger.Entry entry2 = new EventTrigger.Entry();
             entry2.eventID = EventTriggerType.PointerExit;
-            entry2.callback.AddListener((UnityAction<BaseEventData>)((item) => this.DefaultName()));
+            entry2.callback.AddListener((item) => this.DefaultName());
             trigger.triggers.Add(entry2);
 
             remove.onClick.RemoveAllListeners();
@@ -58,7 +57,7 @@ public class RobotDialog : MonoBehaviour
             EventTrigger trigger2 = remove.gameObject.GetComponent<EventTrigger>();
             EventTrigger.Entry entry3 = new EventTrigger.Entry();
             entry3.eventID = EventTriggerType.PointerEnter;
-            entry3.callback.AddListener((UnityAction<BaseEventData>)((item) => this.RemoveDialog()));
+            entry3.callback.AddListener((item) => this.RemoveDialog());
             trigger2.triggers.Clear();
             trigger2.triggers.Add(entry3);
             // The same PointerExit entry is shared by both buttons, so leaving either restores the
