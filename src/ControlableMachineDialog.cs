@@ -44,57 +44,57 @@ public class ControlableMachineDialog : MonoBehaviour
                 info.onClick.RemoveAllListeners();
                 info.onClick.AddListener(() => Info());
                 // Актуализируем ивенты триггера
-                EventTrigger trigger0 = info.gameObject.GetComponent<EventTrigger>();
-                EventTrigger.Entry entry0 = new EventTrigger.Entry();
+                EventTrigger infoTrigger = info.gameObject.GetComponent<EventTrigger>();
+                EventTrigger.Entry infoEntry = new EventTrigger.Entry();
                 // Если курсор на кнопке
-                entry0.eventID = EventTriggerType.PointerEnter;
-                entry0.callback.AddListener((item) =>
+                infoEntry.eventID = EventTriggerType.PointerEnter;
+                infoEntry.callback.AddListener((item) =>
                 {
                     InfoDialog();
                 });
                 // Clearing first stops hover entries from building up across machines.
-                trigger0.triggers.Clear();
-                trigger0.triggers.Add(entry0);
-                EventTrigger.Entry entry1 = new EventTrigger.Entry();
+                infoTrigger.triggers.Clear();
+                infoTrigger.triggers.Add(infoEntry);
+                EventTrigger.Entry exitEntry = new EventTrigger.Entry();
                 // Если курсор покидает кнопку
-                entry1.eventID = EventTriggerType.PointerExit;
-                entry1.callback.AddListener((item) =>
+                exitEntry.eventID = EventTriggerType.PointerExit;
+                exitEntry.callback.AddListener((item) =>
                 {
                     DefaultName();
                 });
-                trigger0.triggers.Add(entry1);
+                infoTrigger.triggers.Add(exitEntry);
 
                 enter.onClick.RemoveAllListeners();
                 enter.onClick.AddListener(() => Enter());
                 // Актуализируем ивенты триггера
-                EventTrigger trigger1 = enter.gameObject.GetComponent<EventTrigger>();
-                EventTrigger.Entry entry2 = new EventTrigger.Entry();
+                EventTrigger enterTrigger = enter.gameObject.GetComponent<EventTrigger>();
+                EventTrigger.Entry enterEntry = new EventTrigger.Entry();
                 // Если курсор на кнопке
-                entry2.eventID = EventTriggerType.PointerEnter;
-                entry2.callback.AddListener((item) =>
+                enterEntry.eventID = EventTriggerType.PointerEnter;
+                enterEntry.callback.AddListener((item) =>
                 {
                     EnterDialog();
                 });
-                trigger1.triggers.Clear();
-                trigger1.triggers.Add(entry2);
+                enterTrigger.triggers.Clear();
+                enterTrigger.triggers.Add(enterEntry);
                 // The same PointerExit entry is shared by all three buttons, so leaving any of
                 // them brings back the machine's name.
-                trigger1.triggers.Add(entry1);
+                enterTrigger.triggers.Add(exitEntry);
 
                 remove.onClick.RemoveAllListeners();
                 remove.onClick.AddListener(() => Remove());
                 // Актуализируем ивенты триггера
-                EventTrigger trigger2 = remove.gameObject.GetComponent<EventTrigger>();
-                EventTrigger.Entry entry3 = new EventTrigger.Entry();
+                EventTrigger removeTrigger = remove.gameObject.GetComponent<EventTrigger>();
+                EventTrigger.Entry removeEntry = new EventTrigger.Entry();
                 // Если курсор на кнопке
-                entry3.eventID = EventTriggerType.PointerEnter;
-                entry3.callback.AddListener((item) =>
+                removeEntry.eventID = EventTriggerType.PointerEnter;
+                removeEntry.callback.AddListener((item) =>
                 {
                     RemoveDialog();
                 });
-                trigger2.triggers.Clear();
-                trigger2.triggers.Add(entry3);
-                trigger2.triggers.Add(entry1);
+                removeTrigger.triggers.Clear();
+                removeTrigger.triggers.Add(removeEntry);
+                removeTrigger.triggers.Add(exitEntry);
             }
         }
     }

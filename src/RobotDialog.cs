@@ -40,29 +40,29 @@ public class RobotDialog : MonoBehaviour
             info.onClick.RemoveAllListeners();
             info.onClick.AddListener(() => Info());
 
-            EventTrigger trigger = info.gameObject.GetComponent<EventTrigger>();
-            EventTrigger.Entry entry1 = new EventTrigger.Entry();
-            entry1.eventID = EventTriggerType.PointerEnter;
-            entry1.callback.AddListener((item) => this.InfoDialog());
-            trigger.triggers.Clear();
-            trigger.triggers.Add(entry1);
-            EventTrigger.Entry entry2 = new EventTrigger.Entry();
-            entry2.eventID = EventTriggerType.PointerExit;
-            entry2.callback.AddListener((item) => this.DefaultName());
-            trigger.triggers.Add(entry2);
+            EventTrigger infoTrigger = info.gameObject.GetComponent<EventTrigger>();
+            EventTrigger.Entry infoEntry = new EventTrigger.Entry();
+            infoEntry.eventID = EventTriggerType.PointerEnter;
+            infoEntry.callback.AddListener((item) => this.InfoDialog());
+            infoTrigger.triggers.Clear();
+            infoTrigger.triggers.Add(infoEntry);
+            EventTrigger.Entry exitEntry = new EventTrigger.Entry();
+            exitEntry.eventID = EventTriggerType.PointerExit;
+            exitEntry.callback.AddListener((item) => this.DefaultName());
+            infoTrigger.triggers.Add(exitEntry);
 
             remove.onClick.RemoveAllListeners();
             remove.onClick.AddListener(() => Remove());
 
-            EventTrigger trigger2 = remove.gameObject.GetComponent<EventTrigger>();
-            EventTrigger.Entry entry3 = new EventTrigger.Entry();
-            entry3.eventID = EventTriggerType.PointerEnter;
-            entry3.callback.AddListener((item) => this.RemoveDialog());
-            trigger2.triggers.Clear();
-            trigger2.triggers.Add(entry3);
+            EventTrigger removeTrigger = remove.gameObject.GetComponent<EventTrigger>();
+            EventTrigger.Entry removeEntry = new EventTrigger.Entry();
+            removeEntry.eventID = EventTriggerType.PointerEnter;
+            removeEntry.callback.AddListener((item) => this.RemoveDialog());
+            removeTrigger.triggers.Clear();
+            removeTrigger.triggers.Add(removeEntry);
             // The same PointerExit entry is shared by both buttons, so leaving either restores the
             // robot name.
-            trigger2.triggers.Add(entry2);
+            removeTrigger.triggers.Add(exitEntry);
         }
     }
 
