@@ -17,22 +17,22 @@ namespace Assets
         {
             if(newAsset != null)
             {
-                var settings = new List<TextMeshProUGUI>(transform.GetComponentsInChildren<TextMeshProUGUI>(true));
+                var texts = new List<TextMeshProUGUI>(transform.GetComponentsInChildren<TextMeshProUGUI>(true));
 
-                settings.ForEach(item =>
+                texts.ForEach(item =>
                 {
                     item.font = newAsset;
                 });
 
-                settings.ForEach(item =>
+                texts.ForEach(item =>
                 {
                     item.text = "";
                 });
-                settings.ForEach(item =>
+                texts.ForEach(item =>
                 {
                     item.characterSpacing = 0f;
                 });
-                settings.ForEach(item =>
+                texts.ForEach(item =>
                 {
                     item.fontStyle = FontStyles.UpperCase;
                 });
