@@ -88,8 +88,7 @@ public class GameMenu : MonoBehaviour
 
     private void ResumeContent()
     {
-        string txt = "INFINITE ABYSS VER. " + 0.93f.ToString();
-        aboutText.text = txt;
+        aboutText.text = "INFINITE ABYSS VER. " + 0.93f.ToString();
     }
 
     private void UI_Sound()
