@@ -99,7 +99,7 @@ public class GameMenu : MonoBehaviour
     public void Resume()
     {
         // Saves all settings on every resume, not only graphics ones.
-        ApplyGraphicsSettings();
+        SaveSettings();
         // Clears the controlled body's velocity so it does not drift on resume.
         SC.System.controledObject.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
         StartCoroutine(HideMenu());
@@ -231,7 +231,7 @@ public class GameMenu : MonoBehaviour
         creditsPanel.SetActive(true);
     }
 
-    private void ApplyGraphicsSettings()
+    private void SaveSettings()
     {
         GameStatus.SaveStatus();
     }
@@ -257,28 +257,28 @@ public class GameMenu : MonoBehaviour
     /// </summary>
     public void FrameRate(int value)
     {
-        int val;
+        int limit;
         switch (value)
         {
             case 0:
-                val = 30;
+                limit = 30;
                 break;
             case 1:
-                val = 60;
+                limit = 60;
                 break;
             case 2:
-                val = 90;
+                limit = 90;
                 break;
             case 3:
-                val = 300;
+                limit = 300;
                 break;
             default:
-                val = 300;
+                limit = 300;
                 break;
         }
 
-        GameStatus.status.fpsLimit = val;
-        Application.targetFrameRate = val;
+        GameStatus.status.fpsLimit = limit;
+        Application.targetFrameRate = limit;
     }
     public void VSync(bool on)
     {
