@@ -64,9 +64,9 @@ public class BuildingSlotMenu : MonoBehaviour
 		// button gets a copied loop index, so its click shows the matching building.
 		for (int i = 0; i < buildButtons.Length; i++)
 		{
-			int local = i;
+			int index = i;
 			buildButtons[i].onClick.RemoveAllListeners();
-			buildButtons[i].onClick.AddListener(() => ShowDetails(local));
+			buildButtons[i].onClick.AddListener(() => ShowDetails(index));
 
 			buildButtons[i].interactable = SystemStatus.status.buildingUnlockStatus[i];
 			buildButtons[i].transform.GetChild(0).GetComponent<Image>().sprite = SystemStatus.status.buildingUnlockStatus[i] ? SC.System.spawner.buildingsPrefabs[i].thumbnailColor : SC.System.spawner.buildingsPrefabs[i].thumbnailWhite;

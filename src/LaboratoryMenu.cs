@@ -95,11 +95,11 @@ public class LaboratoryMenu : BuildingMenu
         for (int i = 0; i < technologyButtons.Length; i++)
         {
             // Capture 'i' safely in a local constant
-            int _i = i;
+            int index = i;
             // Listeners are cleared first because this method runs again after every unlock, and
             // adding without clearing would stack duplicate TryUnlock calls.
             technologyButtons[i].onClick.RemoveAllListeners();
-            technologyButtons[i].onClick.AddListener(() => TryUnlock(_i));
+            technologyButtons[i].onClick.AddListener(() => TryUnlock(index));
             // Unlocked technologies get disabled buttons, so they cannot be bought twice.
             technologyButtons[i].interactable = !SystemStatus.status.technologyStatus[i];
         }

@@ -169,9 +169,9 @@ public class MachinePortMenu : BuildingMenu
         for (int i = 0; i < machineButtons.Length; i++)
         {
             // Capture 'i' safely in a local constant
-            int _i = i;
+            int index = i;
             machineButtons[i].onClick.RemoveAllListeners();
-            machineButtons[i].onClick.AddListener(() => ShowDetails(_i));
+            machineButtons[i].onClick.AddListener(() => ShowDetails(index));
             // A locked machine's button is disabled, shows the white thumbnail and its child 1,
             // which the code switches on only when locked.
             machineButtons[i].interactable = SystemStatus.status.machinesUnlockStatus[i];
