@@ -180,7 +180,7 @@ public class LaboratoryMenu : BuildingMenu
         }
         else
         {
-            AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+            AC.sound.Play(SC.System.controledObject.transform.position, "ErrorNotification", 1f);
             Notifications.Add(GC.main.localization.GetText("NO_RESOURCES"), true);
 
         }
@@ -193,10 +193,10 @@ public class LaboratoryMenu : BuildingMenu
         switch (index)
         {
             case 3:
-                price = (float)(technologyCosts[3] - (SystemStatus.status.technologyStatus[2] ? technologyCosts[2] : 0));
+                price = technologyCosts[3] - (SystemStatus.status.technologyStatus[2] ? technologyCosts[2] : 0);
                 break;
             case 4:
-                price = (float)(technologyCosts[4] - (SystemStatus.status.technologyStatus[2] ? technologyCosts[2] : 0) - (SystemStatus.status.technologyStatus[3] ? technologyCosts[3] : 0));
+                price = technologyCosts[4] - (SystemStatus.status.technologyStatus[2] ? technologyCosts[2] : 0) - (SystemStatus.status.technologyStatus[3] ? technologyCosts[3] : 0);
                 break;
             default:
                 price = technologyCosts[index];
@@ -208,7 +208,7 @@ public class LaboratoryMenu : BuildingMenu
     public void Unlock(int index)
     {
         if (!SystemStatus.RemoveXP((int)Price(index))) return;
-        AC.sound.Play((Vector2)SC.System.mainCameraT.position, "TechnologyBuild", 1f);
+        AC.sound.Play(SC.System.mainCameraT.position, "TechnologyBuild", 1f);
         Technology.UnlockTechnology(index);
         // Rebuilds the window so the newly unlocked button is disabled and the resource labels
         // refresh.

@@ -269,17 +269,17 @@ public class MachinePortMenu : BuildingMenu
                 // later ones at 100.
                 SystemStatus.status.machinesData[index].isBuildedFirstTime = true;
 
-                AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "RobotBuild", 1f);
+                AC.sound.Play(SC.System.controledObject.transform.position, "RobotBuild", 1f);
 
             }
             else
             {
                 Notifications.Add(GC.main.localization.GetText("NO_RESOURCES"), true);
-                AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+                AC.sound.Play(SC.System.controledObject.transform.position, "ErrorNotification", 1f);
             }
         else
         {
-            AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+            AC.sound.Play(SC.System.controledObject.transform.position, "ErrorNotification", 1f);
             Notifications.Add(GC.main.localization.GetText("MACHINE_ACTIVE"), true);
         }
     }
