@@ -48,8 +48,7 @@ public class ObservatoryMenu : BuildingMenu
             }
             else if (Input.GetMouseButton(0))
             {
-                Vector2 newMapPosition = SC.System.mainCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y));
-                lastMapPosition = newMapPosition;
+                lastMapPosition = SC.System.mainCamera.ScreenToWorldPoint(new Vector3(Input.mousePosition.x, Input.mousePosition.y));
             }
         }
     }
