@@ -49,8 +49,8 @@ public class RadarIndicators : MonoBehaviour
         {
             transform.GetChild(5).GetChild(i).gameObject.SetActive(true);
 
-            Vector2 conv = alien.transform.position - SC.System.controledObject.transform.position;
-            float angle = Mathf.Atan2(conv.y, conv.x) * Mathf.Rad2Deg;
+            Vector2 dir = alien.transform.position - SC.System.controledObject.transform.position;
+            float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
             // Converts the world bearing to one relative to the controlled object's rotation, so
             // the radar turns with the ship.
             angle = -Mathf.DeltaAngle(angle, SC.System.controledObject.transform.eulerAngles.z);
