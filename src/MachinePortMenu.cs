@@ -84,7 +84,7 @@ public class MachinePortMenu : BuildingMenu
             machineEnergyLevel = (activeSlot.building as MachinePort)?.machine?.GetPercentEnergy() < 1f;
             // Requires more energy than one frame of tanking at 100 per second, so tanking cannot
             // start with an empty store.
-            energyLevel = SystemStatus.status.energy > 100f * Time.deltaTime;
+            energyLevel = SystemStatus.status.energy > MachinePort.TANKING_SPEED * Time.deltaTime;
             // Casts without a null check; the active slot's building is expected to always be a
             // MachinePort.
             portNotTanking = !(activeSlot.building as MachinePort).isTanking;
@@ -250,7 +250,7 @@ public class MachinePortMenu : BuildingMenu
 
                 // Spawns 44 units from the elysium, 2 to 4 degrees either side of its current
                 // rotation, so the machine does not appear at a fixed spot.
-                Vector2 pos = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1f : -1f) * Random.Range(2f, 4f)) * new Vector2(44f, 0f);
+                Vector2 pos = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1f : -1f) * Random.Range(2f, 4f)) * new Vector2(SC.ELYSIUM_RADIUS, 0f);
 
                 // Closing and reopening resets the menu to its dialog state over the same slot.
                 Close();

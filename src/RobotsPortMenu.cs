@@ -234,7 +234,7 @@ public class RobotsPortMenu : BuildingMenu
             if (SystemStatus.RemoveParts((int)SC.System.spawner.robotsPrefabs[indexRobot].cost))
             {
                 // Определяем стартовую точку
-                Vector2 spawnPoint = SC.System.elysiumT.position + Quaternion.Euler(0, 0, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1 : -1) * Random.Range(2f, 4f)) * new Vector2(44, 0);
+                Vector2 spawnPoint = SC.System.elysiumT.position + Quaternion.Euler(0, 0, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1 : -1) * Random.Range(2f, 4f)) * new Vector2(SC.ELYSIUM_RADIUS, 0);
 
                 // Закрываем окно и отправляем информацию о разворачивании робота
                 CloseWindow();

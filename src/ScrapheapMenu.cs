@@ -62,7 +62,7 @@ public class ScrapheapMenu : BuildingMenu
     /// Cast with "as", so this is only valid when the slot's building is a Scrapheap. The 3 is a
     /// fixed denominator shown as the count of junk boxes.
     /// </summary>
-    public void DialogJunkInfo() { dialogTitle.text = (activeSlot.building as Scrapheap).junkBoxes.ToString() + "/" + 3.ToString(); }
+    public void DialogJunkInfo() { dialogTitle.text = (activeSlot.building as Scrapheap).junkBoxes.ToString() + "/" + Scrapheap.JUNK_BOX_COUNT.ToString(); }
 
     /// <summary>
     /// Стандартная информация для диалога, показывается всплывающий диалог строительства
