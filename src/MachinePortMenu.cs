@@ -84,7 +84,7 @@ public class MachinePortMenu : BuildingMenu
             machineEnergyLevel = (activeSlot.building as MachinePort)?.machine?.GetPercentEnergy() < 1f;
             // Requires more energy than one frame of tanking at 100 per second, so tanking cannot
             // start with an empty store.
-            energyLevel = SystemStatus.status.energy > 100f * Time.deltaTime;
+            energyLevel = SystemStatus.status.energy > MachinePort.TANKING_SPEED * Time.deltaTime;
             // Casts without a null check; the active slot's building is expected to always be a
             // MachinePort.
             portNotTanking = !(activeSlot.building as MachinePort).isTanking;
@@ -169,9 +169,9 @@ public class MachinePortMenu : BuildingMenu
         for (int i = 0; i < machineButtons.Length; i++)
         {
             // Capture 'i' safely in a local constant
-            int _i = i;
+            int index = i;
             machineButtons[i].onClick.RemoveAllListeners();
-            machineButtons[i].onClick.AddListener(() => ShowDetails(_i));
+            machineButtons[i].onClick.AddListener(() => ShowDetails(index));
             // A locked machine's button is disabled, shows the white thumbnail and its child 1,
             // which the code switches on only when locked.
             machineButtons[i].interactable = SystemStatus.status.machinesUnlockStatus[i];
@@ -250,7 +250,7 @@ public class MachinePortMenu : BuildingMenu
 
                 // Spawns 44 units from the elysium, 2 to 4 degrees either side of its current
                 // rotation, so the machine does not appear at a fixed spot.
-                Vector2 pos = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1f : -1f) * Random.Range(2f, 4f)) * new Vector2(44f, 0f);
+                Vector2 pos = SC.System.elysiumT.position + Quaternion.Euler(0f, 0f, SC.System.controledObject.elysiumRotation.eulerAngles.z + (Random.value > 0.5f ? 1f : -1f) * Random.Range(2f, 4f)) * new Vector2(SC.ELYSIUM_RADIUS, 0f);
 
                 // Closing and reopening resets the menu to its dialog state over the same slot.
                 Close();
@@ -269,17 +269,17 @@ public class MachinePortMenu : BuildingMenu
                 // later ones at 100.
                 SystemStatus.status.machinesData[index].isBuildedFirstTime = true;
 
-                AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "RobotBuild", 1f);
+                AC.sound.Play(SC.System.controledObject.transform.position, "RobotBuild", 1f);
 
             }
             else
             {
                 Notifications.Add(GC.main.localization.GetText("NO_RESOURCES"), true);
-                AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+                AC.sound.Play(SC.System.controledObject.transform.position, "ErrorNotification", 1f);
             }
         else
         {
-            AC.sound.Play((Vector2)SC.System.controledObject.transform.position, "ErrorNotification", 1f);
+            AC.sound.Play(SC.System.controledObject.transform.position, "ErrorNotification", 1f);
             Notifications.Add(GC.main.localization.GetText("MACHINE_ACTIVE"), true);
         }
     }

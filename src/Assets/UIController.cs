@@ -179,11 +179,11 @@ namespace Assets
         {
             // StopCoroutine given a new enumerator does not stop the running one, so effects
             // started close together can overlap.
-            StopCoroutine(BrokenGlassEffectCorutine());
-            StartCoroutine(BrokenGlassEffectCorutine());
+            StopCoroutine(BrokenGlassEffectCoroutine());
+            StartCoroutine(BrokenGlassEffectCoroutine());
         }
 
-        internal static IEnumerator BrokenGlassEffectCorutine()
+        internal static IEnumerator BrokenGlassEffectCoroutine()
         {
             // Picks a random shard image from brokenGlass's children and places it in the central
             // part of the viewport.
@@ -249,12 +249,12 @@ namespace Assets
                 yield return new WaitForSeconds(1f);
 
                 float counter = 0f;
-                float duriation = 3f;
+                float duration = 3f;
 
-                while (counter < duriation)
+                while (counter < duration)
                 {
                     counter += Time.deltaTime;
-                    gameOver.color = new Color(1f, 1f, 1f, 1f - counter / duriation);
+                    gameOver.color = new Color(1f, 1f, 1f, 1f - counter / duration);
                     yield return null;
                 }
 
