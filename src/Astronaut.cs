@@ -910,7 +910,7 @@ public class Astronaut : SpaceObject
                             this.CustomInvoke(() =>
                             {
                                 box?.Jump(Random.Range(3000, 5000), Random.Range(-100, 100));
-                                box?.KickBox(new Vector2(dotProduct < 0 ? FLY_FORCE : -1000, 0));
+                                box?.KickBox(new Vector2(dotProduct < 0 ? 1000 : -1000, 0));
                             }, 0.2f);
                         }
                     }
@@ -1223,7 +1223,7 @@ public class Astronaut : SpaceObject
                                     this.CustomInvoke(() =>
                                     {
                                         box?.Jump(Random.Range(3000, 5000), Random.Range(-100, 100));
-                                        box?.KickBox(new Vector2(dotProduct < 0 ? FLY_FORCE : -1000, 0));
+                                        box?.KickBox(new Vector2(dotProduct < 0 ? 1000 : -1000, 0));
                                     }, 0.5f);
                                 }
                             }
