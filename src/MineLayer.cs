@@ -288,9 +288,9 @@ public class MineLayer : ControlableMachine
 		// The beam narrows and reaches further as the cursor moves away; at distance 15 the inner
 		// angle is 20 and the outer angle 30.
 		float distance = Vector2.Distance(reflector.position, SC.System.MousePos());
-		reflectorLight2D.pointLightInnerAngle = Mathf.Clamp(50 - SHOT_COST * (distance/15), 5, SHOT_COST);
+		reflectorLight2D.pointLightInnerAngle = Mathf.Clamp(50 - 30 * (distance/15), 5, 30);
 		reflectorLight2D.pointLightOuterAngle = Mathf.Clamp(70 - 40 * (distance / 15), 10, 50);
-		reflectorLight2D.pointLightInnerRadius = Mathf.Clamp(10 + 5 * (distance / 15), 5, SHOT_COST);
+		reflectorLight2D.pointLightInnerRadius = Mathf.Clamp(10 + 5 * (distance / 15), 5, 30);
 		reflectorLight2D.pointLightOuterRadius = Mathf.Clamp(15 + 5 * (distance / 15), 5, 50);
 	}
 	public void Mina()
