@@ -175,7 +175,7 @@ public class Arachnid : ControlableMachine {
         // Moving drains 1 energy per second. At 1 or less the machine shuts down, and it refuels
         // from the station when the station has more than 10.
         if (energy > 1) {
-            energy -= 1 * Time.deltaTime;
+            energy -= MOVE_COST * Time.deltaTime;
             if (SC.System.controledObject == this) {
                 ((FadeStatusUI)statusUI).SetHealthEnergy((GetPercentHealth()), GetPercentEnergy());
             }
@@ -262,8 +262,8 @@ public class Arachnid : ControlableMachine {
     public void Shot() {
         // Costs 2 * deltaTime per shot and needs more than 2 energy; on empty energy it behaves
         // the same as Move.
-        if (energy > 2) {
-            energy -= 2 * Time.deltaTime;
+        if (energy > SHOT_COST) {
+            energy -= SHOT_COST * Time.deltaTime;
             if (SC.System.controledObject == this) {
                 ((FadeStatusUI)statusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());
             }

@@ -305,7 +305,7 @@ public class Dragonfly : ControlableMachine
                 animator.SetBool("Down", false);
             }
             // Uses 1 energy per second while above 10, whatever power is given.
-            energy -= 1f * Time.deltaTime;
+            energy -= MOVE_COST * Time.deltaTime;
         }
         else
         {
@@ -400,12 +400,12 @@ public class Dragonfly : ControlableMachine
 
     public void Shot()
     {
-        if (energy > 2f)
+        if (energy > SHOT_COST)
         {
             if (!isGrounded)
             {
                 // Holding fire drains 2 energy per second even between shots.
-                energy -= 2f * Time.deltaTime;
+                energy -= SHOT_COST * Time.deltaTime;
 
                 if (SC.System.controledObject == this)
                 {

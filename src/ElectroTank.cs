@@ -231,7 +231,7 @@ public class ElectroTank : ControlableMachine
             {
                 // Burns 1 unit per second of input, so a full 600 tank lasts about 10 minutes of
                 // driving.
-                energy -= 1f * Time.deltaTime;
+                energy -= MOVE_COST * Time.deltaTime;
                 if ((SC.System.controledObject == this))
                 {
                     ((statusUI as FadeStatusUI)).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());
@@ -370,10 +370,10 @@ public class ElectroTank : ControlableMachine
     }
     public void Shot()
     {
-        if (energy > 2)
+        if (energy > SHOT_COST)
         {
             // Energy drains at 2 per second while fire is held, even between shots.
-            energy -= 2f * Time.deltaTime;
+            energy -= SHOT_COST * Time.deltaTime;
             if (SC.System.controledObject == this)
             {
                 ((statusUI as FadeStatusUI)).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());

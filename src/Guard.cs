@@ -234,7 +234,7 @@ public class Guard : ControlableMachine
         {
             // Drains 1 energy per second of input; Move is called from FixedUpdate, so
             // Time.deltaTime there returns the fixed step.
-            energy -= 1*Time.deltaTime;
+            energy -= MOVE_COST * Time.deltaTime;
             if (SC.System.controledObject == this)
             {
                 (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());
@@ -320,10 +320,10 @@ public class Guard : ControlableMachine
 
     public void Shot()
     {
-        if (energy > 2)
+        if (energy > SHOT_COST)
         {
             // Energy is drained on every call, even while the shot timer blocks firing.
-            energy -= 2 * Time.deltaTime;
+            energy -= SHOT_COST * Time.deltaTime;
             if (SC.System.controledObject == this)
             {
                 (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());

@@ -287,7 +287,7 @@ public class Lounger : ControlableMachine
         {
             if (Mathf.Abs(move.x) > 0.01f)
             {
-                energy -= 1 * Time.deltaTime;
+                energy -= MOVE_COST * Time.deltaTime;
                 if (SC.System.controledObject == this)
                 {
                     (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());

@@ -336,7 +336,7 @@ public class Racer : ControlableMachine
             else if (Mathf.Abs(move.x) > 0.01f)
             {
                 // Minus energy
-                energy -= 1.0f * Time.deltaTime;
+                energy -= MOVE_COST * Time.deltaTime;
                 if (SC.System.controledObject == this)
                 {
                     (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());
@@ -502,11 +502,11 @@ public class Racer : ControlableMachine
     public void Shot()
     {
         // Check energy
-        if (energy > 2)
+        if (energy > SHOT_COST)
         {
             // Energy drains while the trigger is held, even between shots. A shot only fires when
             // shotTimer passes 1.1 seconds.
-            energy -= 2.0f * Time.deltaTime;
+            energy -= SHOT_COST * Time.deltaTime;
             if (SC.System.controledObject == this)
             {
                 (statusUI as FadeStatusUI).SetHealthEnergy(GetPercentHealth(), GetPercentEnergy());
