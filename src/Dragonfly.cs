@@ -413,7 +413,7 @@ public class Dragonfly : ControlableMachine
                 }
 
                 // Fires no more than once every 0.5 seconds, the same value as SHOT_FREQUENCY.
-                if (shotTimer > 0.5f)
+                if (shotTimer > SHOT_FREQUENCY)
                 {
                     weapon.Shot();
                     animator.SetTrigger("Shot");
