@@ -109,7 +109,7 @@ public class Transporter : ControlableMachine
     private void FixedRotateToElysium()
     {
         Vector2 upDirection = SC.System.elysiumT.transform.position - transform.position;
-        float angleOfRotation = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+        float angleOfRotation = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
 
         rb2.SetRotation(angleOfRotation + 90);
     }
@@ -480,7 +480,7 @@ public class Transporter : ControlableMachine
         if (Vector3.Dot(transform.right, target - (Vector2)transform.position) < 0)
         {
             Vector2 upDirection = (Vector2)lightPipe.position - target;
-            float angle = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+            float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
             angle = -Mathf.DeltaAngle(angle, transform.rotation.eulerAngles.z);
 
             animator.SetLayerWeight(0, 1);
@@ -490,7 +490,7 @@ public class Transporter : ControlableMachine
         else
         {
             Vector2 upDirection = target - (Vector2)lightPipe.position;
-            float angle = Mathf.Atan2(upDirection.y, upDirection.x) * (180 / Mathf.PI);
+            float angle = Mathf.Atan2(upDirection.y, upDirection.x) * Mathf.Rad2Deg;
             angle = Mathf.DeltaAngle(angle, transform.rotation.eulerAngles.z);
 
             animator.SetLayerWeight(0, 1);
