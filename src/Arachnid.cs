@@ -270,7 +270,7 @@ public class Arachnid : ControlableMachine {
             weapon.Shot();
             AC.sound.Play(transform.position, "HeavyCarabineShot", 1);
             weaponParticle.Play();
-            SC.System.mainCameraControl.SetShakeVector((Vector2)(.3f * weapon.transform.right));
+            SC.System.mainCameraControl.SetShakeVector(.3f * weapon.transform.right);
         }
         else {
             Disable();

@@ -55,6 +55,6 @@ public class RobotGetAwayState : RobotSubState
         var angle = robotStateAI.robotAI.robot.transform.rotation.eulerAngles.z;
         // The escape heading is the robot's rotation plus 90, then plus or minus 25–40 degrees,
         // kept within 0–360: 300 gives 390 ± 25–40, wrapped to about 0–70.
-        return (float)((angle + 90 + (Random.value > 0.5f ? 1 : -1) * Random.Range(25f, 40f)) % (360));
+        return (angle + 90 + (Random.value > 0.5f ? 1 : -1) * Random.Range(25f, 40f)) % (360);
     }
 }

@@ -327,7 +327,7 @@ public class RobotAttack : RobotState
             {
                 SetSubState<RobotGetAwayState>();
             }
-            else if (dmg.sender != ((robotAI.task as DestroyTask).target as SpaceObject) && robotAI.RegisterNewTask(dmg.sender, AITaskType.Destroy))
+            else if (dmg.sender != (robotAI.task as DestroyTask).target && robotAI.RegisterNewTask(dmg.sender, AITaskType.Destroy))
             {
                 robotAI.BreakTask(robotAI, robotAI.task, false);
                 robotAI.AssignTask(robotAI, robotAI.GetTask(dmg.sender, AITaskType.Destroy));
@@ -880,7 +880,7 @@ public class RobotCollectState : RobotSubState
 
         // This value is an angular delta, but the thresholds below (1 and 0.35) are the same ones
         // the load state uses for distance.
-        deltaAngleTrolley = robotAPI.DeltaAngle((Vector3)targetTrolleyPosition, true);
+        deltaAngleTrolley = robotAPI.DeltaAngle(targetTrolleyPosition, true);
 
         // Far away, the robot closes in at full speed. Nearer, it slows to 0.8. Only inside the
         // last band does it push.
