@@ -14,7 +14,7 @@ public class Robot : SpaceObject
 
     //Хранит части робота
     private Transform appearance;
-    private Transform lightAntenn;
+    private Transform lightAntenna;
     private List<Animator> animators;
 
     public RobotAI robotAI { get; private set; }
@@ -38,7 +38,7 @@ public class Robot : SpaceObject
         animators.ForEach(item => item.enabled = false);
 
         collider = GetComponent<Collider2D>();
-        lightAntenn = GetComponentInChildren<UnityEngine.Experimental.Rendering.Universal.Light2D>(true).transform;
+        lightAntenna = GetComponentInChildren<UnityEngine.Experimental.Rendering.Universal.Light2D>(true).transform;
         // Expects the AI on the second child, just as the appearance is taken from the first.
         robotAI = transform.GetChild(1).GetComponent<RobotAI>();
 
@@ -76,8 +76,8 @@ public class Robot : SpaceObject
     private void FixedRotateToElysium()
     {
         // Measured from the appearance, not the root, so the visual part faces the planet.
-        Vector2 diference = SC.System.elysiumT.transform.position - appearance.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = SC.System.elysiumT.transform.position - appearance.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         // Adding 90 degrees turns the robot's up axis away from the planet center; for a robot
         // straight right of the planet the angle is 180, so the rotation is 270.
         rb2.SetRotation(yAngle + 90f);
@@ -198,25 +198,25 @@ public class Robot : SpaceObject
     {
         // A signed delta, with -1 or +1 choosing the direction around the planet. The angle is in
         // degrees around the planet center.
-        float diference = DeltaAngle(angle, abs: false);
-        Move(new Vector2(Mathf.Sign(-diference), 0f), percent, fear);
+        float difference = DeltaAngle(angle, abs: false);
+        Move(new Vector2(Mathf.Sign(-difference), 0f), percent, fear);
     }
 
     public void MoveToAngle(SpaceObject target, float percent = 1f, bool fear = false)
     {
-        Vector2 diference = target.transform.position - SC.System.elysium.transform.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = target.transform.position - SC.System.elysium.transform.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         float delta = DeltaAngle(yAngle, abs: false);
         Move(new Vector2(Mathf.Sign(-delta), 0f), percent, fear);
     }
 
     public void MoveToAngle(Vector2 target, float percent = 1f, bool fear = false)
     {
-        Vector2 diference = target - (Vector2)SC.System.elysium.transform.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = target - (Vector2)SC.System.elysium.transform.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
 
-        Vector2 diference2 = transform.position - SC.System.elysium.transform.position;
-        float yAngle2 = Mathf.Atan2(diference2.y, diference2.x) * Mathf.Rad2Deg;
+        Vector2 difference2 = transform.position - SC.System.elysium.transform.position;
+        float yAngle2 = Mathf.Atan2(difference2.y, difference2.x) * Mathf.Rad2Deg;
 
         // Gives the shortest way from the target angle to the robot's own angle, so its sign picks
         // the direction with no extra negation.
@@ -235,16 +235,16 @@ public class Robot : SpaceObject
 
     public float DeltaAngle(SpaceObject target, bool abs = false)
     {
-        Vector2 diference = target.transform.position - SC.System.elysium.transform.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = target.transform.position - SC.System.elysium.transform.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         float delta = Mathf.DeltaAngle(transform.rotation.eulerAngles.z + 90f, yAngle);
         return abs ? Mathf.Abs(delta) : delta;
     }
 
-    public float DeltaAngle(Vector3 vector2, bool abs = false)
+    public float DeltaAngle(Vector3 target, bool abs = false)
     {
-        Vector2 diference = vector2 - SC.System.elysium.transform.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = target - SC.System.elysium.transform.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         float delta = Mathf.DeltaAngle(transform.rotation.eulerAngles.z + 90f, yAngle);
         return abs ? Mathf.Abs(delta) : delta;
     }
@@ -286,16 +286,16 @@ public class Robot : SpaceObject
         animators.ForEach(item => item.SetTrigger("Explore"));
     }
 
-    public void TurnLight(bool on) => lightAntenn.gameObject.SetActive(on);
+    public void TurnLight(bool on) => lightAntenna.gameObject.SetActive(on);
 
-    public void AngleLight(float angle) => lightAntenn.transform.rotation = Quaternion.Euler(0, 0, angle);
+    public void AngleLight(float angle) => lightAntenna.transform.rotation = Quaternion.Euler(0, 0, angle);
 
     public void Aim(Vector2 target)
     {
         animators.ForEach(item => item.SetBool("Aim", true));
 
-        Vector2 diference = target - (Vector2)weapon.transform.position;
-        float yAngle = Mathf.Atan2(diference.y, diference.x) * Mathf.Rad2Deg;
+        Vector2 difference = target - (Vector2)weapon.transform.position;
+        float yAngle = Mathf.Atan2(difference.y, difference.x) * Mathf.Rad2Deg;
         // Turns the world angle to the target into an angle relative to the robot's own rotation.
         yAngle = -Mathf.DeltaAngle(yAngle, (transform.eulerAngles.z));
         // Together with the next line this wraps the angle into [0, 360); for example -30 becomes
@@ -471,8 +471,8 @@ public class Robot : SpaceObject
         SC.System.spawner.CreateDistributor(SC.System.elysiumT.position + Quaternion.Euler(0, 0, transform.eulerAngles.z + 90f) * new Vector2(44.5f, 0f));
     }
 
-    public float GetLightAngle() => lightAntenn.eulerAngles.z;
+    public float GetLightAngle() => lightAntenna.eulerAngles.z;
 
-    public Transform GetLightTransporm() => lightAntenn;
+    public Transform GetLightTransform() => lightAntenna;
     #endregion
 }

@@ -575,7 +575,7 @@ public class RobotIntrestedState : RobotSubState
                     robotAPI.Idle();
                     timeOverTarget += Time.fixedDeltaTime;
 
-                    Vector3 dir = robotAPI.GetLightTransporm().position - robotStateAI.intrestingObject.transform.position;
+                    Vector3 dir = robotAPI.GetLightTransform().position - robotStateAI.intrestingObject.transform.position;
 
                     float angle = Mathf.Atan2(dir.y, dir.x) * Mathf.Rad2Deg;
                     // The +90 offset turns the atan2 angle, measured from +x, into the light's
