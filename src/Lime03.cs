@@ -16,7 +16,7 @@ public class Lime03 : ControlableMachine {
     const float MAX_ENGINE_POWER = 15 * 1000;
     const float MIN_ENGINE_POWER = 9 * 1000;
     const float ACCELERATION = 2 * 1000;
-    const float TORGUE = 700;
+    const float TORQUE = 700;
     public float aceleration;
 
     /// <summary>
@@ -189,14 +189,14 @@ public class Lime03 : ControlableMachine {
         if(dir != 0) {
             if(dir > 0) {
                 animator.SetBool("RightWing", true);
-                rb2.AddTorque(-TORGUE * Time.fixedDeltaTime);
+                rb2.AddTorque(-TORQUE * Time.fixedDeltaTime);
             } else {
                 animator.SetBool("RightWing", false);
             }
 
             if(dir < 0) {
                 animator.SetBool("LeftWing", true);
-                rb2.AddTorque(TORGUE * Time.fixedDeltaTime);
+                rb2.AddTorque(TORQUE * Time.fixedDeltaTime);
             } else {
                 animator.SetBool("LeftWing", false);
             }

@@ -277,16 +277,16 @@ public class Mech : ControlableMachine {
 		if (cos < 0f) {
 			Vector2 dif = (Vector2)leftArm.position - target;
 			float currentLeftAngle = leftArm.rotation.eulerAngles.z % 360f;
-			float lefAngle = Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg;
+			float leftAngle = Mathf.Atan2(dif.y, dif.x) * Mathf.Rad2Deg;
 			// Converts the world angle into one relative to the body so it can drive the
 			// animator's aiming parameter.
-			lefAngle = -Mathf.DeltaAngle(lefAngle, transform.eulerAngles.z);
+			leftAngle = -Mathf.DeltaAngle(leftAngle, transform.eulerAngles.z);
 			animator.SetBool("aimingRight", false);
 			animator.SetBool("aimingLeft", true);
-			animator.SetFloat("aimingAngleLeft", lefAngle);
+			animator.SetFloat("aimingAngleLeft", leftAngle);
 			// Returns the remaining turn between the desired and current arm angle in degrees,
 			// within -180..180.
-			return Mathf.DeltaAngle(lefAngle, currentLeftAngle);
+			return Mathf.DeltaAngle(leftAngle, currentLeftAngle);
 		} else {
 			Vector2 dif = target - (Vector2)rightArm.position;
 			float currentRightAngle = rightArm.rotation.eulerAngles.z % 360f;

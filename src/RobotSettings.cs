@@ -24,9 +24,9 @@ public class RobotSettings
     public const float MIN_SHOT_DAMAGE = 20f;
     public const float MAX_SHOT_DAMAGE = 40f;
     [Range(MIN_SHOT_DAMAGE, MAX_SHOT_DAMAGE)] public float SHOT_DAMAGE;
-    public const float MIN_COURGAE = 0.2f;
+    public const float MIN_COURAGE = 0.2f;
     public const float MAX_COURAGE = 1f;
-    [Range(MIN_COURGAE, MAX_COURAGE)] public float COURAGE;
+    [Range(MIN_COURAGE, MAX_COURAGE)] public float COURAGE;
     public const float MIN_CURIOSITY = 0f;
     public const float MAX_CURIOSITY = 1f;
     [Range(MIN_CURIOSITY, MAX_CURIOSITY)] public float CURIOSITY;
