@@ -8,18 +8,18 @@ using GeneralNameSpace;
 public class MineLayerInput : InputPC
 {
 	#region Variables
-	private MineLayer mine;  
+	private MineLayer mineLayer;  
 	private bool activated, getout, brake, ambientLight, mina;
 	private Vector2 move, mousePos; 
 	#endregion
 
 	#region Functions
-	public void EnableInput(MineLayer mine)
+	public void EnableInput(MineLayer mineLayer)
 	{ 
-		this.mine = mine; 
+		this.mineLayer = mineLayer; 
 	} 
 	/// <summary>
-	/// EnableInput has to be called before the first FixedUpdate, because FixedUpdate reads mine
+	/// EnableInput has to be called before the first FixedUpdate, because FixedUpdate reads mineLayer
 	/// without a check.
 	/// </summary>
 	private void Update() 
@@ -38,7 +38,7 @@ public class MineLayerInput : InputPC
 	}
 	private void FixedUpdate()
 	{
-		switch (mine.activeAnim)
+		switch (mineLayer.activeAnim)
 		{
 			// While the machine is waiting or activating, the latched exit and mine requests are
 			// dropped so they do not fire later.
@@ -48,7 +48,7 @@ public class MineLayerInput : InputPC
 
 				if (activated)
 				{
-					mine.Activate();
+					mineLayer.Activate();
 					activated = false;
 				}
 				break;
@@ -56,18 +56,18 @@ public class MineLayerInput : InputPC
 				getout = false;
 				mina = false;
 				activated = false;
-				mine.Activating();
+				mineLayer.Activating();
 				break;
 			case AnimState.Idle:
 			case AnimState.Moving: 
 				activated = false;
 				// The driver can get out only while the machine is idle, not while moving.
-				if (getout && mine.activeAnim == AnimState.Idle) { mine.Disable(); mina = false; }
+				if (getout && mineLayer.activeAnim == AnimState.Idle) { mineLayer.Disable(); mina = false; }
 				getout = false;
 
-				if (ambientLight) { mine.Light(mousePos); }
-				if (mina) { mine.Mina(); mina = false; }
-				mine.Accelerate(move);
+				if (ambientLight) { mineLayer.Light(mousePos); }
+				if (mina) { mineLayer.Mina(); mina = false; }
+				mineLayer.Accelerate(move);
 				break;
 			default: break;
 		}

@@ -6,7 +6,7 @@ public abstract class RobotSubState
     /// Set in InitSubRobotAI by each subclass from the parent state.
     /// </summary>
     protected Robot robotAPI;
-    protected RobotState gz;
+    protected RobotState parentState;
     /// <summary>
     /// The substate's own timer, separate from the parent state's timeCounter.
     /// </summary>
