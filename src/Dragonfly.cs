@@ -305,7 +305,7 @@ public class Dragonfly : ControlableMachine
                 animator.SetBool("Down", false);
             }
             // Uses 1 energy per second while above 10, whatever power is given.
-            energy -= 1f * Time.deltaTime;
+            energy -= MOVE_COST * Time.deltaTime;
         }
         else
         {
@@ -400,12 +400,12 @@ public class Dragonfly : ControlableMachine
 
     public void Shot()
     {
-        if (energy > 2f)
+        if (energy > SHOT_COST)
         {
             if (!isGrounded)
             {
                 // Holding fire drains 2 energy per second even between shots.
-                energy -= 2f * Time.deltaTime;
+                energy -= SHOT_COST * Time.deltaTime;
 
                 if (SC.System.controledObject == this)
                 {
@@ -413,7 +413,7 @@ public class Dragonfly : ControlableMachine
                 }
 
                 // Fires no more than once every 0.5 seconds, the same value as SHOT_FREQUENCY.
-                if (shotTimer > 0.5f)
+                if (shotTimer > SHOT_FREQUENCY)
                 {
                     weapon.Shot();
                     animator.SetTrigger("Shot");
