@@ -59,8 +59,8 @@ public class ScrapheapMenu : BuildingMenu
 
 
     /// <summary>
-    /// Cast with "as", so this is only valid when the slot's building is a Scrapheap. The 3 is a
-    /// fixed denominator shown as the count of junk boxes.
+    /// Cast with "as", so this is only valid when the slot's building is a Scrapheap. The
+    /// denominator is the number of junk boxes one conversion takes.
     /// </summary>
     public void DialogJunkInfo() { dialogTitle.text = (activeSlot.building as Scrapheap).junkBoxes.ToString() + "/" + Scrapheap.JUNK_BOX_COUNT.ToString(); }
 
