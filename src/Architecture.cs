@@ -87,7 +87,7 @@ public class Architecture
         return null;
     }
 
-    public void SetAcitveSlot(BuildingSlot slot)
+    public void SetActiveSlot(BuildingSlot slot)
     {
         activeSlot = slot;
     }

@@ -77,7 +77,7 @@ public class BuildingSlot : MonoBehaviour
         // slot is set either way.
         if (isUnlocked && collision.gameObject.GetComponent<Astronaut>())
         {
-            SC.System.elysium.architecture.SetAcitveSlot(this);
+            SC.System.elysium.architecture.SetActiveSlot(this);
             if (SC.System.controledObject is Astronaut && SC.System.controledObject.GetComponent<Astronaut>().mode == AstronautMode.Hammer)
             {
                 PlayerEntered(this);

@@ -37,7 +37,7 @@ public class BuildingSlotMenu : MonoBehaviour
 	/// </summary>
 	public void OnPlayerEntered(BuildingSlot slot)
 	{
-		SC.System.elysium.architecture?.SetAcitveSlot(slot);
+		SC.System.elysium.architecture?.SetActiveSlot(slot);
 		activeSlot = slot;
 		TurnMenuOn();
 

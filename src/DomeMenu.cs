@@ -7,7 +7,7 @@ public class DomeMenu : BuildingMenu
 
 	public override void OnPlayerEntered(BuildingSlot slot)
 	{
-		SC.System.elysium.architecture?.SetAcitveSlot(slot);
+		SC.System.elysium.architecture?.SetActiveSlot(slot);
 		activeSlot = slot;
 		
 		mainWindow.gameObject.SetActive(false);

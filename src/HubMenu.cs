@@ -17,7 +17,7 @@ public class HubMenu : BuildingMenu
 
 	public override void OnPlayerEntered(BuildingSlot slot)
 	{
-		SC.System.elysium.architecture?.SetAcitveSlot(slot);
+		SC.System.elysium.architecture?.SetActiveSlot(slot);
 		activeSlot = slot;
 
 		dialog.gameObject.SetActive(true);

@@ -36,7 +36,7 @@ public class LaboratoryMenu : BuildingMenu
 
     public override void OnPlayerEntered(BuildingSlot slot)
     {
-    SC.System.elysium.architecture?.SetAcitveSlot(slot);
+    SC.System.elysium.architecture?.SetActiveSlot(slot);
         activeSlot = slot;
         mainWindow.gameObject.SetActive(false);
         dialog.gameObject.SetActive(true);

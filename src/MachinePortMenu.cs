@@ -53,7 +53,7 @@ public class MachinePortMenu : BuildingMenu
 
     public override void OnPlayerEntered(BuildingSlot slot)
     {
-        SC.System.elysium.architecture?.SetAcitveSlot(slot);
+        SC.System.elysium.architecture?.SetActiveSlot(slot);
         activeSlot = slot;
         dialog.gameObject.SetActive(true);
         machineWindow.gameObject.SetActive(false);

@@ -16,7 +16,7 @@ public class ObservatoryMenu : BuildingMenu
 
     public override void OnPlayerEntered(BuildingSlot slot)
     {
-        SC.System.elysium.architecture?.SetAcitveSlot(slot);
+        SC.System.elysium.architecture?.SetActiveSlot(slot);
         activeSlot = slot;
         mainWindow.gameObject.SetActive(false);
         dialog.gameObject.SetActive(true);

@@ -55,7 +55,7 @@ public class RobotsPortMenu : BuildingMenu
     public override void OnPlayerEntered(BuildingSlot slot)
     {
         // Актуализируем состояние контролируемого космонавта 
-        SC.System.elysium.architecture?.SetAcitveSlot(slot);
+        SC.System.elysium.architecture?.SetActiveSlot(slot);
         activeSlot = slot;
         // The management window is closed first, so re-entering always starts from the small
         // dialog, never from a window left open.

@@ -16,7 +16,7 @@ public class ScrapheapMenu : BuildingMenu
     public override void OnPlayerEntered(BuildingSlot slot)
     {
         // Актуализируем состояние контролируемого космонавта 
-        SC.System.elysium.architecture?.SetAcitveSlot(slot);
+        SC.System.elysium.architecture?.SetActiveSlot(slot);
         // Sets the slot before positioning, because Update and DialogJunkInfo both read
         // activeSlot.
         activeSlot = slot;

@@ -24,7 +24,7 @@ public class UniversalBuildingMenu : BuildingMenu
     public override void OnPlayerEntered(BuildingSlot slot)
     {
         // Актуализируем состояние контролируемого космонавта 
-        SC.System.elysium.architecture?.SetAcitveSlot(slot);
+        SC.System.elysium.architecture?.SetActiveSlot(slot);
         activeSlot = slot;
         // Активируем меню
         dialog.gameObject.SetActive(true);
